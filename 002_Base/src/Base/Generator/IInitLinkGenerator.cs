@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Norrinex.ORMapper.Base.Generator
+{
+	public interface IInitLinkGenerator
+	{
+		void SetLinkInfo(string targetClassName, List<PropertyGenerator> fromFields);
+	}
+}

@@ -1,0 +1,51 @@
+using System;
+
+namespace Norrinex.ORMapper.Base
+{
+	/// <summary>
+	/// Indicates the type of the value and indicates behaviour when dealing with the value.
+	/// </summary>
+	public enum NControlPropertyTypes 
+	{
+		/// <summary>
+		/// The property has no Norrinex role
+		/// </summary>
+		None = 0,
+		/// <summary>
+		/// The property contains the PK value for the row
+		/// </summary>
+		Identity,
+		/// <summary>
+		/// The property contains the version for the row
+		/// </summary>
+		Version,
+		/// <summary>
+		/// The property contains the type of the row
+		/// </summary>
+		ClassType,
+		/// <summary>
+		/// The property contains the schemaversion
+		/// </summary>
+		SchemaVersion,
+		/// <summary>
+		/// The property contains the time of the last modificaiton
+		/// </summary>
+		Modified,
+		/// <summary>
+		/// The property contains the from that modfified the row
+		/// </summary>
+		Modifier,
+		/// <summary>
+		/// The property is true if the row is deleted
+		/// </summary>
+		DeleteFlag,
+		/// <summary>
+		/// The property contains the time of the row creaation
+		/// </summary>
+		Created,
+		/// <summary>
+		/// The property contains the from that created the row
+		/// </summary>
+		Creator
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+
+namespace Norrinex.ORMapper.Base
+{
+	/// <summary>
+	/// Lifetime phases for an object regarding the database queries and commit
+	/// </summary>
+	public enum OdbObjectStates
+	{
+		Uninitialized = 0,
+		New,			// new - not saved
+		Loaded,			// loaded from dataview or dataset
+		Modified,		// modified in this transaciton - waiting for udpate
+		Deleted,		// deleted in this transaciton - waiting for delete
+		History			// loaded in history mode - cannot be edited/deleted 
+	}
+	#region LOBState externals
+
+	/// <summary>
+	/// Used as EventArgs for the TransactionObjectStateChange event. Shows what has happened.
+	/// </summary>
+	public enum OdbStateChange
+	{
+		New = 1,
+		Modify = 2,
+		Delete = 3,
+		Undelete = 4
+	}
+
+	#endregion
+}

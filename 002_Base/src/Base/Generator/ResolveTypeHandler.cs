@@ -1,0 +1,5 @@
+namespace Norrinex.ORMapper.Base
+{
+	public delegate void ResolveTypeHandler(object sender, ResolveTypeArgs args);
+
+}

@@ -1,0 +1,7 @@
+namespace Norrinex.ORMapper.CodeGen
+{
+	public interface IInitRelationGenerator
+	{
+		void SetRelationInfo(string targetClassName, string fromField);
+	}
+}

@@ -1,0 +1,183 @@
+using System;
+using Norrinex.ORMapper.Base;
+using Norrinex.ORMapper.Loading;
+using System.Data;
+using System.Data.Common;
+using System.Drawing.Design;
+using System.Windows.Forms;
+using System.Windows.Forms.Design;
+using System.ComponentModel;
+using Norrinex.ORMapper.Collection;
+using System.Web;
+using System.Configuration;
+
+namespace Norrinex.ORMapper.DataProviders
+{
+    public class SQLCommonProvider : SQLDataProvider
+    {
+#region Resources
+		[Translatable]
+		private const string errNoFactory = "The DbProviderFactory must be provided or else you must use the OpenFromConfig functionality";
+#endregion
+        string factoryName;
+        string paramNameFormat;
+        string quoteFormat;
+
+        DbProviderFactory factory;
+        DbCommandBuilder cmdBuilder;
+
+        public SQLCommonProvider(string name)
+            : base(name)
+        {
+            paramNameFormat = "@{0}";
+            quoteFormat = "{0}";
+        }
+
+        public override void Open()
+        {
+            if (factory == null)
+                factory = DbProviderFactories.GetFactory(factoryName);
+            cmdBuilder = factory.CreateCommandBuilder();
+            if (factory == null)
+                throw new FendatoException("errNoFactory", errNoFactory);
+            base.Open();
+        }
+
+        public void Open(System.Data.Common.DbProviderFactory providerFactory, string connectionString)
+        {
+            factory = providerFactory;
+            cmdBuilder = factory.CreateCommandBuilder();
+            ConnectionString = connectionString;
+            Open();
+        }
+
+        [EditorAttribute(typeof(FactoryNameEditor),
+            typeof(System.Drawing.Design.UITypeEditor))]
+        public string FactoryName
+        {
+            get
+            {
+                return factoryName;
+            }
+            set
+            {
+                factoryName = value;
+            }
+        }
+
+        public string ParamNameFormat
+        {
+            get
+            {
+                return paramNameFormat;
+            }
+            set
+            {
+                paramNameFormat = value;
+            }
+        }
+
+        public string QuoteFormat
+        {
+            get
+            {
+                return quoteFormat;
+            }
+            set
+            {
+                quoteFormat = value;
+            }
+        }
+
+        #region SQLDataProvider Members
+
+        public override void OpenFromConfig(string configName)
+        {
+            ConnectionStringSettings cs = ConfigurationManager.ConnectionStrings[configName];
+
+            factory = DbProviderFactories.GetFactory(cs.ProviderName);
+            cmdBuilder = factory.CreateCommandBuilder();
+
+            ConnectionString = cs.ConnectionString;
+            Open();
+        }
+
+        public override SQLBlockBuilder GetSQLBuilder()
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        #endregion
+
+
+        protected override Connection newConnection(string connectionString)
+        {
+            DbConnection con = factory.CreateConnection();
+            con.ConnectionString = connectionString;
+            con.Open();
+            return new Connection(this, con);
+        }
+
+        protected override long BeginUpdate(Connection con)
+        {
+            {
+                con.BeginTransaction();
+                // Allocate a new version of the database, not used in SQL-Server
+                return NextCounterValue("VERSION", 1);
+            }
+        }
+    }
+
+	public class FactoryNameEditor : System.Drawing.Design.UITypeEditor
+	{
+		IWindowsFormsEditorService edSvc;
+		ListBox lb;
+		string selection;
+		public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+		{
+			return UITypeEditorEditStyle.DropDown;
+		}
+
+		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+		{
+			selection = null;
+
+			//  uses the IWindowsFormsEditorService to display a 
+			//  drop-down UI in the Properties window.
+			edSvc = (IWindowsFormsEditorService)
+			   provider.GetService(typeof(IWindowsFormsEditorService));
+			if (edSvc == null) {
+				return null;
+			}
+
+			//  creates a new ListBox to act as the UI for this editor.
+			lb = new ListBox();
+			// Add DbProvider factories
+			DataTable dt = DbProviderFactories.GetFactoryClasses();
+			foreach (DataRow row in dt.Rows)
+			{
+				lb.Items.Add((string)row["InvariantName"]);
+			}
+
+			//  adds an event handler to be notified when the 
+			//  value of the ListBox changes.
+			lb.SelectedIndexChanged += new EventHandler(lb_SelectedIndexChanged);
+
+			// drops down the ListBox.
+			edSvc.DropDownControl(lb);
+
+			return selection;
+		}
+
+		//  stores the selected provider name and closes the drop-down.
+		private void lb_SelectedIndexChanged(object sender, EventArgs e)
+		{
+			if (lb.SelectedIndex >= 0)
+			{
+				selection = lb.SelectedItem as string;
+			}
+			edSvc.CloseDropDown();
+		}
+	}
+
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Telerik.Cms
+{
+	[System.ComponentModel.ToolboxItem(typeof(Norrinex.ORMapper.Base.Designer.QueryToolBoxItem))]
+	public class GetAllPages_TB : Norrinex.ORMapper.Base.Designer.Query
+	{
+		public override Type ActualType()
+		{
+			return typeof(GetAllPages);
+		}
+	}
+}

@@ -1,0 +1,121 @@
+namespace Telerik
+{
+	using System;
+	using System.Reflection;
+	using System.Collections;
+	using System.Collections.Generic;
+	using System.Web;
+	using System.Web.UI;
+	using System.Web.Compilation;
+	using System.Web.Hosting;
+
+	using Telerik.Resources;
+	using Telerik.Utilities;
+	
+	/// <summary>
+	/// Summary description for Assembly management
+	/// </summary>
+	public static class ModuleManager
+	{
+		private static bool loaded = false;
+
+		private static object syncRoot = new object();
+		private static Dictionary<string, IWebModule> webModules = new Dictionary<string, IWebModule>();
+		private static Dictionary<string, IWinModule> winModules = new Dictionary<string, IWinModule>();
+
+		public static IDictionary<string, IWebModule> WebModules
+		{
+			get { return webModules; }
+		}
+
+		public static IDictionary<string, IWinModule> WinModules
+		{
+			get	{ return winModules; }
+		}
+
+		static ModuleManager()
+		{
+			LoadModules();
+		}
+
+		public static void LoadModules()
+		{
+			LoadModules(true);
+		}
+
+		public static void LoadModules(bool reload)
+		{
+			// clear the caches
+			if (reload || !loaded )
+			{
+				lock (syncRoot)
+				{
+					AppDomain appdomain = AppDomain.CreateDomain("PluginLoader");
+					
+					string path		= Assembly.GetExecutingAssembly().Location;
+					PluginFinder pf = (PluginFinder)appdomain.CreateInstanceFromAndUnwrap(path, "Telerik.PluginFinder");
+					if (HostingEnvironment.IsHosted && HttpContext.Current != null)
+						path = HttpContext.Current.Request.PhysicalApplicationPath + "bin";
+
+					// searching for IModules
+					IList<Type> modules = pf.SearchPath(path);
+					
+					AppDomain.Unload(appdomain);
+
+					// clear the caches
+					webModules.Clear();
+					winModules.Clear();
+
+					List<IModule> tmpWebModules = new List<IModule>();
+					foreach (Type module in modules)
+					{
+						try 
+						{
+							IModule m = (IModule)Activator.CreateInstance(module);
+						
+							if (m is IWebModule)
+								tmpWebModules.Add(m);
+
+							if (m is IWinModule)
+								winModules.Add(m.Name, (IWinModule)m);
+						} 
+						catch (Exception ex) 
+						{
+							Log.Exception(module, Messages.ErrorLoadingModule, ex);
+						}
+					}
+
+					// load web modules only if service is running under HTTP context
+					if (HostingEnvironment.IsHosted)
+					{
+						foreach (Assembly assembly in BuildManager.CodeAssemblies)
+						{
+							// locate types there implement IModule interface
+							foreach (Type module in assembly.GetTypes())
+							{
+								foreach (Type i in module.GetInterfaces())
+								{
+									if (i.Equals(typeof(IWebModule)))
+									{
+										tmpWebModules.Add((IModule)Activator.CreateInstance(module));					
+
+										TypeResolutionService.RegisterAssembly(assembly.GetName());
+										
+										break;
+									}
+								}
+							}
+						}
+					}
+
+					tmpWebModules.Sort(delegate( IModule mdl1,IModule mdl2 ) { return mdl1.Name.CompareTo(mdl2.Name); });
+					
+					foreach (IWebModule mdl in tmpWebModules)
+						webModules.Add(mdl.Name, mdl);
+
+					loaded = true;
+				}
+			}
+		}
+	}
+}

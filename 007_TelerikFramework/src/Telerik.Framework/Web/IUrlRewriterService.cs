@@ -1,0 +1,9 @@
+namespace Telerik.Web
+{
+	public interface IUrlRewriterService
+	{
+		IUrlRewriteData GetPath();
+
+		IUrlRewriteData GetPath(string rowUrl);
+	}
+}

@@ -1,0 +1,11 @@
+namespace Telerik.Web
+{
+	public interface IUrlRewriteData
+	{
+		string Key {get;}
+
+		object Data {get;}
+
+		string QueryString { get; }
+	}
+}

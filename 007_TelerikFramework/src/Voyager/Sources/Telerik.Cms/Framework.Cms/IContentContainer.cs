@@ -1,0 +1,14 @@
+namespace Telerik.Cms
+{
+	/// <summary>
+	/// Summary description for IContentContainer.
+	/// </summary>
+	public interface IContentContainer
+	{
+		object Content
+		{
+			get;
+			set;
+		}
+	}
+}

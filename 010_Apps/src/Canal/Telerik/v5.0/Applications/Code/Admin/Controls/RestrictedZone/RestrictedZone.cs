@@ -1,0 +1,13 @@
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+
+namespace Telerik.Security.WebControls
+{
+    public class RestrictedZone
+    {
+        public RestrictedZone()
+        {
+        }
+    }
+}

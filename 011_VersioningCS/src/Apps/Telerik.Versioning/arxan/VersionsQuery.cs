@@ -1,0 +1,12 @@
+using Norrinex.ORMapper.Base;
+
+
+namespace Telerik.Versioning.PresistentObjects
+{
+	public class VersionsQuery : Query<VersionItem>
+	{
+		public VersionsQuery()
+		{
+		}
+	}
+}
