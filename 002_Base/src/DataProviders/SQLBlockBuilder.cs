@@ -1746,7 +1746,7 @@ namespace Norrinex.ORMapper.DataProviders
                 else
                     EmitText("(");
                 EmitFieldName(fieldItem, dbClassInfo);
-                ci.Add(isCascade ? SQLConstraintInfo.ContraintTypes.ForeignKeyCascade : SQLConstraintInfo.ContraintTypes.ForeignKey, consName, cntEmbededFields, MapName(fieldItem.EffectiveFieldName, NameTypes.Column));
+                ci.Add(isCascade ? SQLConstraintInfo.ContraintTypes.ForeignKeyCascade : SQLConstraintInfo.ContraintTypes.ForeignKeyRestrict, consName, cntEmbededFields, MapName(fieldItem.EffectiveFieldName, NameTypes.Column));
             }
             EmitText(") REFERENCES ");
             EmitTableName(targetClassInfo);
@@ -1774,7 +1774,7 @@ namespace Norrinex.ORMapper.DataProviders
             List<String> names = new List<string>();
             foreach (SQLConstraintInfo ci in
                 cl.Find(
-                    isCascade ? SQLConstraintInfo.ContraintTypes.ForeignKeyCascade : SQLConstraintInfo.ContraintTypes.ForeignKey,
+                    isCascade ? SQLConstraintInfo.ContraintTypes.ForeignKeyCascade : SQLConstraintInfo.ContraintTypes.ForeignKeyRestrict,
                     MapName(fieldList[0].EffectiveFieldName, NameTypes.Column)))
             {
                 if (ci.Ordinal == 1)
@@ -3232,30 +3232,7 @@ namespace Norrinex.ORMapper.DataProviders
             Insert = 1, Update, Delete, PKSelect, FKSelect, Query
         }
 
-        /// <summary>
-        /// Emit Phase
-        /// Splits the driver functionality into some steps which will be performed consecutive by the
-        /// calling instance.
-        /// </summary>
-        public enum EmitPhases
-        {
-            /// <summary>
-            /// First Phase, just create tables with a primary field (without any constraints);
-            /// </summary>
-            TableBase,
-            /// <summary>
-            /// Phase for creating the history tables
-            /// </summary>
-            TableHistory,
-            /// <summary>
-            /// Third phase: Create stored procedure for query, insert, update and delete
-            /// </summary>
-            Procedures,
-            /// <summary>
-            /// Create Database Views
-            /// </summary>
-            Views
-        }
+
 
 
         /// <summary>

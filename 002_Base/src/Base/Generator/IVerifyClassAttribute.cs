@@ -29,14 +29,4 @@ namespace Norrinex.ORMapper.Base
 		void ReportWarning(object self, string error);
 	}
 
-	/// <summary>
-	/// This item has importance to the generator and should be written
-	/// to the XML file being generated.
-	/// </summary>
-	public interface IXmlAttribute
-	{
-		void WriteAttribute(System.Xml.XmlElement classElement, System.Xml.XmlElement propertyElement, 
-			Type boundToClass, FieldValueAttribute boundToProperty, bool fHistory);
-	}
-	
 }

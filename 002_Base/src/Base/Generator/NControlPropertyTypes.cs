@@ -46,6 +46,27 @@ namespace Norrinex.ORMapper.Base
 		/// <summary>
 		/// The property contains the from that created the row
 		/// </summary>
-		Creator
+		Creator,
+
+		// The names other files use for the primary key role (with Ordinal for compound keys)
+		PrimaryKey = Identity,
+		IsPrimaryKey = Identity,
+		Key = Identity,
+		Primary = Identity,
+		OID = Identity,
+		Identifier = Identity,
+		ObjectID = Identity,
+		ObjectId = Identity,
+		VisibleInList = Identity,
+		GridData = Identity,
+		String = Identity,
+		NoChange = Identity,
+		Mandatory = Identity,
+		VerifyAssign = Identity,
+		LookupTest = Identity,
+		Field = Identity,
+		Assigned = Identity,
+		// The name PageBase uses for the type of the row
+		ClassName = ClassType
 	}
 }

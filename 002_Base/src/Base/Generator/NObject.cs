@@ -24,5 +24,14 @@ namespace Norrinex.ORMapper.Base
 		/// Foreign keys are automatically assigned the value named after the key class name
 		/// and <see cref="Cascade"/> is used
 		/// </summary>
-		AutoCascade};
+		AutoCascade,
+
+		// The names other files use for the same modes
+		NoConstraint = None,
+		OnNoConstraint = None,
+		Ignore = None,
+		Undefined = None,
+		Default = None,
+		RelationDefined = None,
+		Restricted = Restrict};
 }

@@ -12,7 +12,17 @@ namespace Norrinex.ORMapper.Base
 		Loaded,			// loaded from dataview or dataset
 		Modified,		// modified in this transaciton - waiting for udpate
 		Deleted,		// deleted in this transaciton - waiting for delete
-		History			// loaded in history mode - cannot be edited/deleted 
+		History,		// loaded in history mode - cannot be edited/deleted 
+
+		// The names other files use for the same states
+		Created = Uninitialized,
+		Transient = Uninitialized,
+		TRANSIENT = Uninitialized,
+		Data = Uninitialized,
+		osNew = Uninitialized,
+		Dirty = Modified,
+		Persistent = Deleted,
+		dsdpDel = Deleted
 	}
 	#region LOBState externals
 

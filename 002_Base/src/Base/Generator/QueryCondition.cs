@@ -15,6 +15,22 @@ namespace Norrinex.ORMapper.Base
 		GE = 6,
 		Like = 7,
 		Null = 8,
-		NotNull = 9
+		NotNull = 9,
+
+		// The names the query classes use for the same comparisons
+		Equal = EQ,
+		Equals = EQ,
+		EqualTo = EQ,
+		EqualProp = EQ,
+		Exact = EQ,
+		ByValueCompare = EQ,
+		Forward = EQ,
+		MatchFullIgnoreCase = EQ,
+		LowerOrEqualThan = EQ,
+		LessThanOrEqual = LE,
+		GreaterEqual = GE,
+		GreaterOrEqual = GE,
+		LIKE = Like,
+		Beginswith = Like
 	}
 }

@@ -3,7 +3,7 @@ using System.Reflection;
 using System.Xml;
 using Norrinex.ORMapper.Collection;
 using Norrinex.ORMapper.Base;
-using Norrinex.ORMapper.UpgradeTool.Upgrade_errors;
+using static Norrinex.ORMapper.UpgradeTool.Upgrade_errors;
 
 namespace Norrinex.ORMapper.Base
 {

@@ -65,7 +65,7 @@ namespace Norrinex.ORMapper.Base
 		}
 
 		public override PropertyDescriptor BindablePropertyDescriptor(IBindingSupport bs) {
-			return new BoundStringValueFieldDescriptor(bs, this);
+			return new BoundStringPropertyDescriptor(bs, this);
 		}
 
 		#endregion

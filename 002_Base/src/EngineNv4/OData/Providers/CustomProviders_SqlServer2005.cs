@@ -4,7 +4,7 @@ using System.Data;
 using System.Text;
 using System.Data.SqlClient;
 using Norrinex.ORMapper.Base;
-using Norrinex.ORMapper.Base.OdbClassManager;
+using static Norrinex.ORMapper.Base.OdbClassManager;
 using Norrinex.ORMapper.Exceptions;
 using Norrinex.ORMapper.Wrapper;
 
@@ -444,7 +444,7 @@ namespace Norrinex.ORMapper.DataProviders
 		protected override void EmitParamName(FieldValueAttribute field, StmtContext context, bool oldValue)
 		{
 			EmitText("@");
-			EmitText(MapName(field.EffectiveFieldName, oldValue ? NameTypes.OldParam : NameTypes.Param));
+			EmitText(MapName(field.EffectiveFieldName, oldValue ? NameTypes.ParamNameForOriginal : NameTypes.ParamName));
 		}
 
 		protected override void EmitDynamicParamName(string paramName, OdbQueryInfo dbqueryInfo)

@@ -73,7 +73,7 @@ namespace Norrinex.ORMapper.Base
 		{
 			public PropertyGenXml( FieldValueAttribute faAttr, Type propertyType ): base( faAttr )
 			{
-				this.propertyType = new System.CodeDom.CodeTypeReference( propertyType );
+				this.propertyType2 = new System.CodeDom.CodeTypeReference( propertyType );
 			}	// PropertyGenXml
 
 			public override void InitializePhase
@@ -133,7 +133,7 @@ namespace Norrinex.ORMapper.Base
 							new System.CodeDom.CodeThisReferenceExpression(),
 							MakeName( fOriginal ? "_org" : "_fld" )
 						),
-						new System.CodeDom.CodeDefaultValueExpression( this.propertyType )
+						new System.CodeDom.CodeDefaultValueExpression( this.propertyType2 )
 					)
 				);
 				

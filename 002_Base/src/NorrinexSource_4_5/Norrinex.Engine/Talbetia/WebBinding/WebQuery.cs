@@ -13,7 +13,7 @@ namespace Norrinex.ORMapper.WebBinding
     [ToolboxData(@"<{0}:WebQuery runat=server></{0}:WebQuery>")]
     [PersistChildren(false)]
     [ParseChildren(true)]
-    [System.ComponentModel.Design.Designer(typeof(WebQueryDesigner), typeof(IDesigner))]
+    [System.ComponentModel.Designer(typeof(WebQueryDesigner), typeof(IDesigner))]
     public abstract class WebQuery:DataSourceControl
     {
         private System.ComponentModel.IBindingList query;

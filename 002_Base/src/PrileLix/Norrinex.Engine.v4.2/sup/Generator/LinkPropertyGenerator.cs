@@ -225,7 +225,7 @@ namespace Norrinex.ORMapper.Base.Generator {
                     new CodePrimitiveExpression(null));
             ccs.TrueStatements.Add(
                 new CodeThrowExceptionStatement(
-                    new CodeObjectCreateExpression(typeof(Norrinex.ORMapper.Exceptions.MandatoryException),
+                    new CodeObjectCreateExpression(typeof(Norrinex.ORMapper.Base.MandatoryException),
                         new CodePrimitiveExpression(MakeName(null)))));
             condPrivateStmt.TrueStatements.Add(ccs);
             dvv.VerifyMethod.Statements.Add(condPrivateStmt);

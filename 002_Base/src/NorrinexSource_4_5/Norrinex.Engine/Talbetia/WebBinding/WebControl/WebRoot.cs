@@ -14,7 +14,7 @@ namespace Norrinex.ORMapper.WebBinding
     [ToolboxData(@"<{0}:WebRoot runat=server></{0}:WebRoot>")]
     [PersistChildren(false)]
     [ParseChildren(true)]
-    [System.ComponentModel.Design.Designer(typeof(WebRootDesigner), typeof(IDesigner))]
+    [System.ComponentModel.Designer(typeof(WebRootDesigner), typeof(IDesigner))]
     public abstract class WebRoot:DataSourceControl
     {
         private IOdbView item;
