@@ -94,7 +94,7 @@ namespace Norrinex.ORMapper.Base
 				return true;
 			}
 
-			return key1.provider != key2.provider || !key1.KeysEqual(key2);
+			return !(key1 == key2);
 		}
 
 		/// <summary>

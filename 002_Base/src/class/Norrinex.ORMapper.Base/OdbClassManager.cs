@@ -33,6 +33,7 @@ namespace Norrinex.ORMapper.Base
 		// Table of all registered queries by name
 		static Map<string,OdbQueryInfo> queriesByClassname = new Map<string,OdbQueryInfo>();
 		static Map<Type,OdbQueryInfo> queriesByType = new Map<Type,OdbQueryInfo>();
+		static List<Assembly> registeredAssemblies = new List<Assembly>();
 
 		/// <summary>
 		/// Create a database class definition object for each database class and register
@@ -53,10 +54,16 @@ namespace Norrinex.ORMapper.Base
 
 			lock (classesByClassname)
 			{
+				// Several providers register the same assembly: register it once.
+				if (registeredAssemblies.Contains(assembly))
+					return;
+				registeredAssemblies.Add(assembly);
+
 				foreach (Type t in assembly.GetTypes())
 				{
 					arv = t.GetCustomAttributes(typeof(NViewAttribute), false);
-					if (arv.Length > 0)
+					// Obsolete classes (SNObject) are no database classes any more
+					if (arv.Length > 0 && !t.IsDefined(typeof(ObsoleteAttribute), false))
 					{
 						acv = new OdbClassInfo(t);
 						classesByClassname.SetAt(acv.EffectiveClassName, acv);
