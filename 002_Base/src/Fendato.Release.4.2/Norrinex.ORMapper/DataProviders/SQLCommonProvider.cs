@@ -35,11 +35,11 @@ namespace Norrinex.ORMapper.DataProviders
 
         public override void Open()
         {
-            if (factory == null)
+            if (factory == null && factoryName != null)
                 factory = DbProviderFactories.GetFactory(factoryName);
-            cmdBuilder = factory.CreateCommandBuilder();
             if (factory == null)
                 throw new FendatoException("errNoFactory", errNoFactory);
+            cmdBuilder = factory.CreateCommandBuilder();
             base.Open();
         }
 
@@ -104,7 +104,13 @@ namespace Norrinex.ORMapper.DataProviders
 
         public override SQLBlockBuilder GetSQLBuilder()
         {
-            throw new Exception("The method or operation is not implemented.");
+            return new PostgreSqlStmtBuilder(this, GetConnection());
+        }
+
+        protected override void FillTypeMap()
+        {
+            base.FillTypeMap();
+            PostgreSqlStmtBuilder.FillTypeMap(TypeMaps);
         }
 
         #endregion

@@ -134,6 +134,14 @@ namespace Norrinex.ORMapper.Base {
         }
 
         /// <summary>
+        /// Registers a provider under another name, "" for the default provider
+        /// </summary>
+        public static void SetProvider( string name, OdbDataProvider provider ) {
+            lock( providers )
+                providers.SetAt( name, provider );
+        }
+
+        /// <summary>
         /// Close all providers
         /// </summary>
         /// <param name="clearConfig">parameter indicates if the ConfigProvider is cleared as well</param>
