@@ -19,5 +19,5 @@ fi
 . ./scripts/database.sh
 start_database
 
-dotnet build 002_Base/Norrinex.Engine.V4.2.csproj
+dotnet build Telerik.Cms.csproj
 dotnet test tests/Tests.csproj "$@"

@@ -151,7 +151,10 @@ namespace Norrinex.ORMapper.Base
 				DataColumn idColumn = dt.Columns.Contains("$id") ? dt.Columns["$id"] : dt.Columns.Add("$id", typeof(long));
 				foreach (DataRow row in dt.Rows)
 				{
+					bool unchanged = row.RowState == DataRowState.Unchanged;
 					row[idColumn] = ++id;
+					if (unchanged)
+						row.AcceptChanges();
 					roots.Rows.Add(id, ItemRoot + (id - 1).ToString(), 0, DBNull.Value);
 				}
 			}

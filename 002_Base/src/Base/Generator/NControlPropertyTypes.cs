@@ -69,4 +69,19 @@ namespace Norrinex.ORMapper.Base
 		// The name PageBase uses for the type of the row
 		ClassName = ClassType
 	}
+
+	/// <summary>
+	/// The names of the control types: ToString() may give any of the names that share a value.
+	/// </summary>
+	public static class NControlPropertyNames
+	{
+		private static readonly string[] names = { "None", "Identity", "Version", "ClassType", "SchemaVersion",
+			"Modified", "Modifier", "DeleteFlag", "Created", "Creator" };
+
+		public static string Name(NControlPropertyTypes type)
+		{
+			int i = (int)type;
+			return i >= 0 && i < names.Length ? names[i] : type.ToString();
+		}
+	}
 }

@@ -477,7 +477,7 @@ namespace Norrinex.ORMapper.Base
                 if (cpa != null)
                 {
                     WriteXmlStruct.CreateAttribute(propertyElement, "IsMandatory", "1");
-                    WriteXmlStruct.CreateAttribute(propertyElement, "ControlType", cpa.ControlType.ToString());
+                    WriteXmlStruct.CreateAttribute(propertyElement, "ControlType", NControlPropertyNames.Name(cpa.ControlType));
                     WriteXmlStruct.CreateAttribute(propertyElement, "ControlOrdinal", cpa.Ordinal.ToString());
                 }
                 else

@@ -380,7 +380,7 @@ namespace Norrinex.ORMapper.Base.Generator
 		{
 			CodeAttributeDeclaration res=new CodeAttributeDeclaration();
 			res.Name=typeof(NControlPropertyAttribute).FullName;
-			res.Arguments.Add(new CodeAttributeArgument(new CodeFieldReferenceExpression(new CodeTypeReferenceExpression(new CodeTypeReference(typeof(NControlPropertyTypes))),cpAttr.ControlType.ToString())));
+			res.Arguments.Add(new CodeAttributeArgument(new CodeFieldReferenceExpression(new CodeTypeReferenceExpression(new CodeTypeReference(typeof(NControlPropertyTypes))),NControlPropertyNames.Name(cpAttr.ControlType))));
 			if(cpAttr.Ordinal>0)
 				res.Arguments.Add(new CodeAttributeArgument("Ordinal",new CodePrimitiveExpression(cpAttr.Ordinal)));
 			return res;
