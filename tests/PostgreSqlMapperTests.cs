@@ -172,6 +172,12 @@ namespace Tests
 			all.Load(1, 1);
 			Assert.Equal(new[] { "alps" }, Names(all));
 
+			// An int parameter against the bool column
+			GetOrdersByFlag flagged = new GetOrdersByFlag();
+			flagged.Active = 0;
+			flagged.LoadAll();
+			Assert.Equal(new[] { "alps", "beta" }, Names(flagged));
+
 			TestOrders adHoc = new TestOrders();
 			adHoc.AndCondition("Amount", QueryCondition.GE, 2);
 			adHoc.OrderBy = "Name DESC";

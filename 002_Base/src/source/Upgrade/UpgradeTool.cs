@@ -352,7 +352,7 @@ namespace Norrinex.ORMapper.UpgradeTool
 			{
 			}
 
-			static Set<string> conditions = new Set<string> ();
+			Set<string> conditions = new Set<string> ();
 
 			public override void Run (Converter converter, XPathNavigator current, string[] args)
 			{
@@ -788,7 +788,7 @@ namespace Norrinex.ORMapper.UpgradeTool
                 Assembly a = Assembly.Load(asm);
                 if (a == typeof(string).Assembly)
                 {
-                    return null; // system worldではresolvingしない
+                    continue; // system worldではresolvingしない
                 }
                 else
                 {
