@@ -172,11 +172,11 @@ namespace Tests
 			all.Load(1, 1);
 			Assert.Equal(new[] { "alps" }, Names(all));
 
-			// An int parameter against the bool column
+			// An int parameter against the bool column; the query's MaxRows
 			GetOrdersByFlag flagged = new GetOrdersByFlag();
 			flagged.Active = 0;
 			flagged.LoadAll();
-			Assert.Equal(new[] { "alps", "beta" }, Names(flagged));
+			Assert.Equal(new[] { "alps" }, Names(flagged));
 
 			TestOrders adHoc = new TestOrders();
 			adHoc.AndCondition("Amount", QueryCondition.GE, 2);

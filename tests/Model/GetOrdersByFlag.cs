@@ -4,9 +4,9 @@ using Norrinex.ORMapper.Base;
 namespace Tests.Model
 {
 	/// <summary>
-	/// Declared query whose parameter is an int compared with the bool column Active, as the polls queries do.
+	/// Declared query whose parameter is an int compared with the bool column Active, as the polls queries do; one row at most.
 	/// </summary>
-	[QueryProcedure("GetOrdersByFlag", OrderBy = "Name")]
+	[QueryProcedure("GetOrdersByFlag", OrderBy = "Name", MaxRows = 1)]
 	public class GetOrdersByFlag : QueryProcedure<TestOrder>
 	{
 		private int _fld__Active;
