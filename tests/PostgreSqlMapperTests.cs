@@ -124,6 +124,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AUtcDateIsStoredInUniversalTimeAndReadBackAsLocalTime()
+		{
+			DateTime local = new DateTime(2026, 7, 1, 12, 30, 15, DateTimeKind.Local);
+			Transaction tran = new Transaction();
+			TestOrder order = NewOrder(tran, "dated", 1, true);
+			order.Created = local;
+			tran.Commit();
+
+			Assert.Equal(local.ToUniversalTime(), (DateTime)PostgreSqlDatabase.Scalar("SELECT created FROM test_order"));
+			Assert.Equal(local, Load(order.ID, new ObDataCache()).Created);
+		}
+
+		[Fact]
 		public void AStaleUpdateRaisesUpdateConflictException()
 		{
 			Transaction tran = new Transaction();

@@ -179,8 +179,8 @@ namespace Tests.Model
 			this._org__Active = BooleanValueAttribute.ValueFromDS(serInfo.GetValue("Active", true));
 			this._fld__Version = LongValueAttribute.ValueFromDS(serInfo.GetValue("Version", false));
 			this._org__Version = LongValueAttribute.ValueFromDS(serInfo.GetValue("Version", true));
-			this._fld__Created = DateValueAttribute.ValueFromDS(serInfo.GetValue("Created", false));
-			this._org__Created = DateValueAttribute.ValueFromDS(serInfo.GetValue("Created", true));
+			this._fld__Created = Telerik.DataAccess.CustomTypes.UtcDateTimeValueAttribute.ValueFromDS(serInfo.GetValue("Created", false));
+			this._org__Created = Telerik.DataAccess.CustomTypes.UtcDateTimeValueAttribute.ValueFromDS(serInfo.GetValue("Created", true));
 			this._fld__Lines = new Relation__Lines(this, "Order_lnk", false);
 		}
 
@@ -205,7 +205,7 @@ namespace Tests.Model
 			serInfo.SetValue("Amount", this, IntegerValueAttribute.ValueToDS(this._fld__Amount), IntegerValueAttribute.ValueToDS(this._org__Amount), typeof(int));
 			serInfo.SetValue("Active", this, BooleanValueAttribute.SaveAsBool(this._fld__Active), BooleanValueAttribute.SaveAsBool(this._org__Active), typeof(bool));
 			serInfo.SetValue("Version", this, LongValueAttribute.ValueToDS(this._fld__Version), LongValueAttribute.ValueToDS(this._org__Version), typeof(long));
-			serInfo.SetValue("Created", this, DateValueAttribute.ValueToDS(this._fld__Created), DateValueAttribute.ValueToDS(this._org__Created), typeof(DateTime));
+			serInfo.SetValue("Created", this, Telerik.DataAccess.CustomTypes.UtcDateTimeValueAttribute.ValueToDS(this._fld__Created), Telerik.DataAccess.CustomTypes.UtcDateTimeValueAttribute.ValueToDS(this._org__Created), typeof(DateTime));
 		}
 
 		public virtual void Create(Transaction tran, OdbDataProvider provider, ObDataCache cache)

@@ -451,7 +451,7 @@ namespace Telerik.Versioning
             odbProvider.Upgrade();
 
             // get the application name
-            app = Versioning.ApplicationHelper.GetApplication(config);
+            app = Telerik.ApplicationHelper.GetApplication(config);
             
             // Call the base class's Initialize method
             base.Initialize(name, config);

@@ -54,8 +54,9 @@ namespace Telerik
 					
 					string path		= Assembly.GetExecutingAssembly().Location;
 					PluginFinder pf = (PluginFinder)appdomain.CreateInstanceFromAndUnwrap(path, "Telerik.PluginFinder");
-					if (HostingEnvironment.IsHosted && HttpContext.Current != null)
-						path = HttpContext.Current.Request.PhysicalApplicationPath + "bin";
+					// search the folder of the assemblies (not of their shadow copies), the site's bin when hosted
+					path = HostingEnvironment.IsHosted ? HttpRuntime.BinDirectory :
+						System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
 
 					// searching for IModules
 					IList<Type> modules = pf.SearchPath(path);
@@ -95,7 +96,7 @@ namespace Telerik
 							{
 								foreach (Type i in module.GetInterfaces())
 								{
-									if (i.Equals(typeof(IWebModule)))
+									if (i.Equals(typeof(IWebModule)) && !module.IsAbstract)
 									{
 										tmpWebModules.Add((IModule)Activator.CreateInstance(module));					
 

@@ -53,7 +53,7 @@ namespace Telerik
 					// we select all the classes that implements the IModule interface
 					foreach (Type i in module.GetInterfaces())
 					{
-						if (i.Equals(typeof(IModule)))
+						if (i.Equals(typeof(IModule)) && !module.IsAbstract)
 						{
 							types.Add(module);
 							break;

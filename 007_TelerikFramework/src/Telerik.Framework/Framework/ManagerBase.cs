@@ -11,7 +11,11 @@ namespace Telerik
 
 	using Norrinex.ORMapper.Base;
 
-	public abstract class ObjectManager<T> where T : ProviderBase
+	/// <summary>
+	/// Base of the managers of the modules: the providers of type T are built once from the
+	/// module's configuration (ProvidersSettings) and shared by all managers of that type.
+	/// </summary>
+	public abstract class ManagerBase<T> where T : ProviderBase
 	{
 		private static bool _initialized = false;
 		private static Exception _initializeException;
@@ -23,8 +27,8 @@ namespace Telerik
 		private Transaction _transaction;
 		private bool _autoTransaction = false;
 
-		protected ObjectManager() : this(String.Empty) { }
-		protected ObjectManager(string provider)
+		protected ManagerBase() : this(String.Empty) { }
+		protected ManagerBase(string provider)
 		{
 			Initialize();
 			if (String.IsNullOrEmpty(provider))
@@ -33,8 +37,8 @@ namespace Telerik
 			SetProvider(provider);
 		}
         
-		protected ObjectManager(Transaction transaction) : this(String.Empty, transaction) { }
-		protected ObjectManager(string provider, Transaction transaction)
+		protected ManagerBase(Transaction transaction) : this(String.Empty, transaction) { }
+		protected ManagerBase(string provider, Transaction transaction)
 			: this(provider)
 		{
 			_transaction = transaction;
@@ -108,6 +112,8 @@ namespace Telerik
 
 				lock (Lock)
 				{
+					if (_initialized)
+						return;
 					try
 					{
 						_providers = new Dictionary<string, T>();
@@ -118,9 +124,10 @@ namespace Telerik
 						_initializeException = ex;
 						throw;
 					}
+					// set before OnInitialized, which may create another manager
+					_initialized = true;
+					OnInitialized();
 				}
-
-				_initialized = true;
 			}
 			else if (_initializeException != null)
 				throw _initializeException;
@@ -129,6 +136,21 @@ namespace Telerik
 		public static IDictionary<string, T> Providers
 		{
 			get { return _providers; }
+		}
+
+		/// <summary>
+		/// The providers of the module by name.
+		/// </summary>
+		public IDictionary<string, T> GetProviders()
+		{
+			return _providers;
+		}
+
+		/// <summary>
+		/// Runs once, after the providers have been built.
+		/// </summary>
+		protected virtual void OnInitialized()
+		{
 		}
 
 		private static void InstantiateProviders(ProviderSettingsCollection configProviders, IDictionary<string, T> providers, Type providerType)
@@ -187,6 +209,11 @@ namespace Telerik
 		/// <summary>
 		/// abstract property. should hold the provider name from the configuration file.
 		/// </summary>
-		protected abstract string DefaultProvider { get; }
+		public abstract string DefaultProvider { get; }
+
+		/// <summary>
+		/// The name of the module the manager belongs to.
+		/// </summary>
+		public abstract string ModuleName { get; }
 	}
 }
