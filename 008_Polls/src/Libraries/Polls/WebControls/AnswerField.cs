@@ -14,7 +14,7 @@ namespace Telerik.Polls.WebControls
         Answer answer;
         int index;
         string oldColor = string.Empty;
-        Telerik.Web.UI.ColorPicker colorPicker;
+        ColorPicker colorPicker;
         PollManager manager;
 
         public AnswerField(int index, Answer data)
@@ -106,7 +106,7 @@ namespace Telerik.Polls.WebControls
             colorsBox.Attributes.Add("class", "colors");
             parentBox.Controls.Add(colorsBox);
 
-            colorPicker = new Telerik.Web.UI.ColorPicker();
+            colorPicker = new ColorPicker();
             colorPicker.ID = "colorPicker";
 
             DropDownPanel source = new DropDownPanel();

@@ -200,6 +200,26 @@ function createColorTable (){
             }
         }
 
+        /// <summary>
+        /// Gets or sets the selected color; Color.Empty when none is selected.
+        /// It is <see cref="SelectedColor"/> ("#rrggbb") as a <see cref="System.Drawing.Color"/>.
+        /// </summary>
+        public Color Color
+        {
+            get
+            {
+                this.EnsureChildControls();
+                string color = this.SelectedColor;
+                if (string.IsNullOrEmpty(color))
+                    return Color.Empty;
+                return ColorTranslator.FromHtml(color);
+            }
+            set
+            {
+                this.SelectedColor = value.IsEmpty ? string.Empty : getColorName(value);
+            }
+        }
+
         private static ColorConverter conv = new ColorConverter();
 
         HtmlInputHidden hiddenSelectedColor;
