@@ -537,7 +537,7 @@ namespace Telerik.Security {
         /// Gets a current list of user roles.
         /// </summary>
         public static string[] GetCurrentUserRoles() {
-            return GetCurrentUserRoles(Default.MembershipProvider.Name);
+            return GetCurrentUserRoles(Default.RoleProvider.Name);
         }
 
         /// <summary>
@@ -555,7 +555,7 @@ namespace Telerik.Security {
         }
 
         public static bool IsCurrentUserInRole(string roleName) {
-            return IsCurrentUserInRole(roleName, Default.MembershipProvider.Name);
+            return IsCurrentUserInRole(roleName, Default.RoleProvider.Name);
         }
 
         public static bool IsCurrentUserInRole(string roleName, string providerName) {

@@ -10,6 +10,8 @@ using Telerik.Web.UI;
 
 namespace Telerik.Security.WebControls
 {
+	using ISecured = Telerik.Security.Permissions.ISecured;
+
 	/// <summary>
 	/// Represents the Telerik.Security-aware check boxes that allows the administrator to match and block access rights on the specified item.
 	/// </summary>
