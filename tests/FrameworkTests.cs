@@ -24,6 +24,7 @@ namespace Tests
 	/// <summary>
 	/// The framework's services (007) and the data access helpers of Telerik.DataAccess.
 	/// </summary>
+	[Collection("PostgreSQL")]
 	public class FrameworkTests
 	{
 		[Fact]

@@ -11,6 +11,10 @@ namespace Tests
 {
 	/// <summary>
 	/// The mapper on the PostgreSQL database that test.sh prepares: one provider, its schema made by Upgrade().
+	/// It is the fixture of the tests that read the configuration or use System.Web: under Mono, the first
+	/// use of System.Web's hosting classes (HostingEnvironment, HttpRuntime) replaces the configuration
+	/// system with the web one, which outside a web application no longer reads the tests' App.config.
+	/// The connection the code caches from the configuration is opened here, before that happens.
 	/// </summary>
 	public class PostgreSqlDatabase
 	{
@@ -18,9 +22,12 @@ namespace Tests
 			"Host=127.0.0.1;Port=5432;Database=sitefinity_test;Username=sitefinity;Password=sitefinity";
 
 		public readonly SQLCommonProvider Provider;
+		public readonly OdbDataProvider Site, SiteDefault;
 
 		public PostgreSqlDatabase()
 		{
+			Site = Telerik.DataAccess.NorrinexHelper.SetConnection("Sitefinity", "TestProvider");
+			SiteDefault = OdbDataProvider.GetProvider("");
 			TestModel.Register();
 			Execute("DROP TABLE IF EXISTS test_line, test_order, nn_counters CASCADE");
 			Provider = new SQLCommonProvider("pgtest");
@@ -56,9 +63,11 @@ namespace Tests
 	public class PostgreSqlMapperTests
 	{
 		private readonly OdbDataProvider provider;
+		private readonly PostgreSqlDatabase fixture;
 
 		public PostgreSqlMapperTests(PostgreSqlDatabase db)
 		{
+			fixture = db;
 			provider = db.Provider;
 			PostgreSqlDatabase.Execute("DELETE FROM test_line; DELETE FROM test_order");
 		}
@@ -240,19 +249,13 @@ namespace Tests
 		[Fact]
 		public void NorrinexHelperOpensTheConnectionStringOnceAsTheDefaultProvider()
 		{
-			OdbDataProvider site = Telerik.DataAccess.NorrinexHelper.SetConnection("Sitefinity", "TestProvider");
-			try
-			{
-				Assert.IsType<SQLCommonProvider>(site);
-				Assert.Same(site, Telerik.DataAccess.NorrinexHelper.SetConnection("Sitefinity"));
-				Assert.Same(site, OdbDataProvider.GetProvider(""));
-				Assert.Same(site, OdbDataProvider.GetProvider("Sitefinity"));
-				Assert.Empty(site.GetSchemaChanges(false));
-			}
-			finally
-			{
-				OdbDataProvider.SetProvider("", provider);
-			}
+			// The fixture opened it from the "Sitefinity" connection string of App.config
+			OdbDataProvider site = fixture.Site;
+			Assert.IsType<SQLCommonProvider>(site);
+			Assert.Same(site, Telerik.DataAccess.NorrinexHelper.SetConnection("Sitefinity"));
+			Assert.Same(site, fixture.SiteDefault);
+			Assert.Same(site, OdbDataProvider.GetProvider("Sitefinity"));
+			Assert.Empty(site.GetSchemaChanges(false));
 		}
 
 		private static string[] Names(System.Collections.Generic.IList<TestOrder> orders)

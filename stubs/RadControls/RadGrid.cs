@@ -424,7 +424,7 @@ namespace Telerik.WebControls
 	}
 
 	/// <summary>The data key values of the rows on the page, one Hashtable (key name to value) per row.</summary>
-	public class GridDataKeyArray : IEnumerable
+	public class GridDataKeyArray
 	{
 		private readonly ArrayList keys;
 
@@ -434,12 +434,6 @@ namespace Telerik.WebControls
 		}
 
 		public Hashtable this[int index] { get { return (Hashtable)keys[index]; } }
-		public int Count { get { return keys.Count; } }
-
-		public IEnumerator GetEnumerator()
-		{
-			return keys.GetEnumerator();
-		}
 	}
 
 	public class GridPagerStyle : TableItemStyle

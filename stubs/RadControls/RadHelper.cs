@@ -1,6 +1,5 @@
 // Stand-in for Telerik RadControls (Telerik.WebControls): helpers shared by the stand-in controls
 // (typed ViewState access, postback links, the skin's style sheet link, HTML encoding).
-using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;

@@ -9,7 +9,7 @@ using System.Web.UI.WebControls;
 
 namespace Telerik.WebControls
 {
-	public class RadPanelbar : WebControl
+	public class RadPanelbar : WebControl, INamingContainer
 	{
 		private RadPanelItemCollection items;
 

@@ -1,5 +1,6 @@
 using Norrinex.ORMapper.Base;
 using Telerik.WebControls;
+using RadEditorUtils = Telerik.WebControls.RadEditorUtils;
 using System;
 using System.Collections.Generic;
 using System.Web.UI;

@@ -50,10 +50,11 @@ namespace Telerik
 			{
 				lock (syncRoot)
 				{
-					AppDomain appdomain = AppDomain.CreateDomain("PluginLoader");
 					
 					string path		= Assembly.GetExecutingAssembly().Location;
-					PluginFinder pf = (PluginFinder)appdomain.CreateInstanceFromAndUnwrap(path, "Telerik.PluginFinder");
+					// PluginFinder is serializable, not MarshalByRefObject: a second AppDomain would hand back a
+					// copy that searches in this domain anyway, and Mono's AppDomain.Unload is fragile
+					PluginFinder pf = new PluginFinder();
 					// search the folder of the assemblies (not of their shadow copies), the site's bin when hosted
 					path = HostingEnvironment.IsHosted ? HttpRuntime.BinDirectory :
 						System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
@@ -61,7 +62,6 @@ namespace Telerik
 					// searching for IModules
 					IList<Type> modules = pf.SearchPath(path);
 					
-					AppDomain.Unload(appdomain);
 
 					// clear the caches
 					webModules.Clear();
