@@ -144,7 +144,7 @@ namespace Tests
 			nm.AddNamespace("n", WriteXmlStruct.NN_Namespace);
 			XmlElement root = doc.DocumentElement;
 
-			Assert.Equal(5, count);		// two classes, three declared queries
+			Assert.Equal(6, count);		// three classes, three declared queries
 			XmlElement order = (XmlElement)root.SelectSingleNode("n:Class[@name='Tests.Model.TestOrder']", nm);
 			Assert.NotNull(order);
 			Assert.Equal("test_Order", order.GetAttribute("TableName"));
@@ -190,12 +190,13 @@ namespace Tests
 
 				string[] lines = converter.Output.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 				Array.Sort(lines, StringComparer.Ordinal);
-				Assert.Equal(5, lines.Length);
+				Assert.Equal(6, lines.Length);
 				Assert.Equal("query GetLinesByOrderName of Tests.Model.TestLine", lines[0]);
 				Assert.Equal("query GetOrdersByFlag of Tests.Model.TestOrder", lines[1]);
 				Assert.Equal("query GetTestOrders of Tests.Model.TestOrder", lines[2]);
 				Assert.Equal(new[] { "*ID", "OrderID", "Text" }, Columns(lines[3], "table test_Line:"));
 				Assert.Equal(new[] { "*ID", "Active", "Amount", "Created", "Name", "Version" }, Columns(lines[4], "table test_Order:"));
+				Assert.Equal(new[] { "*ID", "Deny", "Grant", "ItemID", "Role" }, Columns(lines[5], "table test_PagePermission:"));
 			}
 			finally
 			{

@@ -373,7 +373,6 @@ namespace Telerik.DataAccess.AspnetProviders
 			serInfo.SetValue("UserId", this, GuidValueAttribute.ValueToDS(_fld__UserId), GuidValueAttribute.ValueToDS(this._org__UserId), typeof(System.Guid));
 			serInfo.SetValue("PropertyName", this, _fld__PropertyName, _org__PropertyName, typeof(string));
 			serInfo.SetValue("ValueType", this, ((int)(_fld__ValueType)), ((int)(_org__ValueType)), typeof(int));
-			serInfo.SetValue("ValueType", this, _fld__ValueType, _org__ValueType, typeof(int));
 			serInfo.SetValue("Text", this, _fld__Text, _org__Text, typeof(string));
 			serInfo.SetValue("DateTime", this, DateValueAttribute.ValueToDS(_fld__DateTime), DateValueAttribute.ValueToDS(this._org__DateTime), typeof(System.DateTime));
 			serInfo.SetValue("Integer", this, IntegerValueAttribute.ValueToDS(_fld__Integer), IntegerValueAttribute.ValueToDS(this._org__Integer), typeof(int));

@@ -19,6 +19,10 @@ namespace Norrinex.ORMapper.Base
             this.controlType = controlType;
         }
 
+        public NControlPropertyAttribute()
+        {
+        }
+
         /// <summary>
         /// The kind of control property represented by this attribute.  See the 
         /// documentation for NControlPropertyTypes for the list of control property types.
@@ -29,6 +33,15 @@ namespace Norrinex.ORMapper.Base
             {
                 return controlType;
             }
+        }
+
+        /// <summary>
+        /// The same as ControlType, settable as a named argument.
+        /// </summary>
+        public NControlPropertyTypes ControlPropertyType
+        {
+            get { return controlType; }
+            set { controlType = value; }
         }
 
         public int Ordinal

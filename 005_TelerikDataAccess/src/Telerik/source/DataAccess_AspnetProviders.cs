@@ -293,7 +293,7 @@ public class Profile : IOdbClass, IOdbView, INotifyPropertyChanged, IOdbEventDel
 
 		nn_LoadDSData(serInfo);
 		
-		return OdbClassHelper.EndLoadClass(this, serInfo, out nn_state, out nn_transaction, out nn_provider, out nn_cache);
+		return OdbClassHelper.EndLoadClass(this, serInfo, ref nn_state, ref nn_transaction, ref nn_provider, ref nn_cache);
 	}
 
 	protected virtual void nn_LoadDSData(OdbSerializationLoad serInfo)
@@ -358,23 +358,23 @@ public class Profile : IOdbClass, IOdbView, INotifyPropertyChanged, IOdbEventDel
 	{
 		nn_committed();
 
-		OdbClassHelper.CreateClass(this, tran, provider, cache, out nn_state, out nn_provider, out nn_cache);
+		OdbClassHelper.CreateClass(this, tran, provider, cache, ref nn_state, ref nn_provider, ref nn_cache);
 	}
 
 	void IOdbClass.Undelete()
 	{
-		OdbClassHelper.UndeleteClass(this, out nn_state);
+		OdbClassHelper.UndeleteClass(this, ref nn_state);
 	}
 
 	void IOdbView.Attach(OdbDataProvider provider, ObDataCache cache)
 	{
-		OdbClassHelper.AttachProvider(this, provider, cache, out nn_state, out nn_provider, out nn_cache);
+		OdbClassHelper.AttachProvider(this, provider, cache, ref nn_state, ref nn_provider, ref nn_cache);
 	}
 
 	public virtual void Delete()
 	{
 		nn_DeleteObject();
-		OdbClassHelper.DeleteClass(this, out nn_state);
+		OdbClassHelper.DeleteClass(this, ref nn_state);
 
 	}
 
@@ -404,14 +404,14 @@ public class Profile : IOdbClass, IOdbView, INotifyPropertyChanged, IOdbEventDel
 
 	void IOdbClass.Join(Transaction tran)
 	{
-		OdbClassHelper.JoinTransaction(this, tran, out nn_transaction, out nn_state);
+		OdbClassHelper.JoinTransaction(this, tran, ref nn_transaction, ref nn_state);
 
 
 	}
 
 	void IOdbClass.Leave(Transaction tran, bool undo)
 	{
-		OdbClassHelper.LeaveTransaction(this, tran, undo, out nn_transaction, out nn_state);
+		OdbClassHelper.LeaveTransaction(this, tran, undo, ref nn_transaction, ref nn_state);
 		if( undo )
 			nn_undo();
 		else
@@ -690,12 +690,12 @@ public class GetAllProfilesQry : QueryProcedure<Profile>
 
 	#region Parameter IsAnonymous
 
-	bool _fld__IsAnonymous;
+	bool? _fld__IsAnonymous;
 
 	[BooleanValue()]
 	[QueryConditionAttribute(QueryCondition=Norrinex.ORMapper.Base.QueryCondition.Exact ,ConditionField="User_lnk.IsAnonymous" ,Optional=true)]
 
-	public virtual bool IsAnonymous
+	public virtual bool? IsAnonymous
 	{
 		get
 		{
@@ -703,7 +703,7 @@ public class GetAllProfilesQry : QueryProcedure<Profile>
 		}
 		set
 		{
-		    _fld__IsAnonymous = (bool)value;
+		    _fld__IsAnonymous = (bool?)value;
 
 		}
 	}
@@ -832,12 +832,12 @@ public class FindProfilesByUserNameQry : QueryProcedure<Profile>
 
 	#region Parameter IsAnonymous
 
-	bool _fld__IsAnonymous;
+	bool? _fld__IsAnonymous;
 
 	[BooleanValue()]
 	[QueryConditionAttribute(QueryCondition=Norrinex.ORMapper.Base.QueryCondition.Exact ,ConditionField="User_lnk.IsAnonymous" ,Optional=true)]
 
-	public virtual bool IsAnonymous
+	public virtual bool? IsAnonymous
 	{
 		get
 		{
@@ -845,7 +845,7 @@ public class FindProfilesByUserNameQry : QueryProcedure<Profile>
 		}
 		set
 		{
-		    _fld__IsAnonymous = (bool)value;
+		    _fld__IsAnonymous = (bool?)value;
 
 		}
 	}

@@ -910,7 +910,6 @@ namespace Telerik.DataAccess.AspnetProviders
             serInfo.SetValue("LastActivityDate", this, DateValueAttribute.ValueToDS(_fld__LastActivityDate), DateValueAttribute.ValueToDS(_org__LastActivityDate), typeof(DateTime));
             serInfo.SetValue("Password", this, _fld__Password, _org__Password, typeof(string));
             serInfo.SetValue("PasswordFormat", this, (int)_fld__PasswordFormat, (int)_org__PasswordFormat, typeof(int));
-            serInfo.SetValue("PasswordFormat", this, _fld__PasswordFormat, _org__PasswordFormat, typeof(int));
             serInfo.SetValue("PasswordSalt", this, _fld__PasswordSalt, _org__PasswordSalt, typeof(string));
             serInfo.SetValue("MobilePIN", this, _fld__MobilePIN, _org__MobilePIN, typeof(string));
             serInfo.SetValue("Email", this, _fld__Email, _org__Email, typeof(string));

@@ -36,7 +36,7 @@ namespace Norrinex.ORMapper.Base
 	#endregion
 	#region Assign/Link
 		/// <summary>Check an assignment to a property</summary>
-		public static void CheckAssign(IOdbView clView, string propertyName, 
+		public static void CheckAssign(this IOdbView clView, string propertyName, 
 																	object oldValue, object newValue)
 		{
 			IOdbClass cl = clView as IOdbClass;
@@ -47,13 +47,13 @@ namespace Norrinex.ORMapper.Base
 		}
 
 		/// <summary>Check a assignment to a foreign key/reference</summary>
-		public static void CheckLinkAssign(IOdbView clView, string propertyName, 
+		public static void CheckLinkAssign(this IOdbView clView, string propertyName, 
 																		object oldValue, object newValue)
 		{
 		}
 
 		/// <summary>Check an assignment to a ContainerPrimaryKey</summary>
-		public static void CheckCPAssign(IOdbView clView, string propertyName, 
+		public static void CheckCPAssign(this IOdbView clView, string propertyName, 
 																	object oldValue, object newValue)
 		{
 			IOdbClass cl = clView as IOdbClass;
@@ -64,7 +64,7 @@ namespace Norrinex.ORMapper.Base
 		}
 
 		/// <summary>Do the necessary actions after assignment to the foreign key</summary>
-		public static void UpdateFK(IOdbView clView, Type fkType)
+		public static void UpdateFK(this IOdbView clView, Type fkType)
 		{
 			IOdbClass c = clView as IOdbClass;
 			/// No cache, no refresh.
@@ -78,7 +78,7 @@ namespace Norrinex.ORMapper.Base
 	#endregion
 	#region Leave/Join Transaction
 		/// <summary>Join a transaction</summary>
-		public static void JoinTransaction(IOdbClass cl, Transaction tran, ref Transaction curTransaction,
+		public static void JoinTransaction(this IOdbClass cl, Transaction tran, ref Transaction curTransaction,
 				                ref OdbObjectStates state)
 		{
 			/// Already existing transaction? Good, bye
@@ -109,7 +109,7 @@ namespace Norrinex.ORMapper.Base
 		}
 
 		/// <summary>Leave the transaction, undo if needed</summary>
-		public static void LeaveTransaction(IOdbClass cl, Transaction tran, bool undo, ref Transaction curTransaction,
+		public static void LeaveTransaction(this IOdbClass cl, Transaction tran, bool undo, ref Transaction curTransaction,
 				                ref OdbObjectStates state)
 		{
 			/// No transaction
@@ -159,7 +159,7 @@ namespace Norrinex.ORMapper.Base
 		/// <summary>Verifies the contents of the class</summary>
 		/// <param name="cl">Class.</param>
 		/// <remarks>Verification must be inside the class</remarks>
-		public static void VerifyClass(IOdbClass cl)
+		public static void VerifyClass(this IOdbClass cl)
 		{
 			if (cl is IOdbEventVerify)
 				((IOdbEventVerify)cl).VerifyObject();
@@ -169,7 +169,7 @@ namespace Norrinex.ORMapper.Base
 		/// <summary>Constructor helper for every OdbClass class constructor.</summary>
 		/// <param name="cl">Class.</param>
 		/// <remarks>It is needed to run wit the proper constructor, it cannot be called from a constructors of an OdbClass</remarks>
-		public static void ContructClass(IOdbView cl)
+		public static void ContructClass(this IOdbView cl)
 		{
 			Norrinex.ORMapper.Base.ObEnlist.Enlist(cl);
 		}
@@ -177,7 +177,7 @@ namespace Norrinex.ORMapper.Base
 		/// <param name="cl">Class.</param>
 		/// <param name="serInfo">Serialization. </param>
 		/// <remarks>It is needed to run wit the proper constructor, it cannot be called from a constructors of an OdbClass</remarks>
-		public static void BeginLoadClass(IOdbClass cl, OdbSerializationLoad serInfo)
+		public static void BeginLoadClass(this IOdbClass cl, OdbSerializationLoad serInfo)
 		{
 			/// The object should be unintialized. Otherwise, a previous instance got lost.
 			if (cl.CurrentState != OdbObjectStates.Uninitialized  && !(serInfo is OdbSerializationCopyLoad))
@@ -192,7 +192,7 @@ namespace Norrinex.ORMapper.Base
 		/// <param name="curCache">Current cache to assign.</param>
 		/// <returns>Final object to assign (or null to skip the result)</returns>
 		/// <remarks>You need this helper unless you work in the base class.</remarks>
-		public static IOdbView EndLoadClass(IOdbClass cl, OdbSerializationLoad serInfo, ref OdbObjectStates state, 
+		public static IOdbView EndLoadClass(this IOdbClass cl, OdbSerializationLoad serInfo, ref OdbObjectStates state, 
 				ref Transaction curTransaction, ref OdbDataProvider curProvider, ref ObDataCache curCache)
 		{
 			/// OC: Special loading
@@ -283,7 +283,7 @@ namespace Norrinex.ORMapper.Base
 		/// <summary>Constructor helper for every OdbClass class constructor to save data.</summary>
 		/// <param name="clView">Class.</param>
 		/// <param name="serInfo">Serialization.</param>
-		public static void SaveClass(IOdbView clView, OdbSerializationSave serInfo)
+		public static void SaveClass(this IOdbView clView, OdbSerializationSave serInfo)
 		{
 			if (clView is IOdbEventPersist)
 				((IOdbEventPersist)clView).PersistObject(serInfo);
@@ -300,7 +300,7 @@ namespace Norrinex.ORMapper.Base
 		/// <param name="cache">Cache to enlist the object</param>
 		/// <param name="provider">Provider to enlist the object</param>
 		/// <remarks>Must be run in the class</remarks>
-		public static void CreateClass(IOdbClass cl, Transaction tran, OdbDataProvider provider, ObDataCache cache,
+		public static void CreateClass(this IOdbClass cl, Transaction tran, OdbDataProvider provider, ObDataCache cache,
 				ref OdbObjectStates state, ref OdbDataProvider curProvider, ref ObDataCache curCache)
 		{
 			/// No object has been created
@@ -340,7 +340,7 @@ namespace Norrinex.ORMapper.Base
 
 		/// <summary>Mark a class as removed from the transaction</summary>
 		/// <param name="cl">Class.</param>
-		public static void DeleteClass(IOdbClass cl, ref OdbObjectStates state)
+		public static void DeleteClass(this IOdbClass cl, ref OdbObjectStates state)
 		{
 			if (cl.CurrentTransaction == null) { throw new FendatoException("errNoTransaction2", errNoTransaction2); }
 			if (state != OdbObjectStates.New && state != OdbObjectStates.Loaded && state != OdbObjectStates.Modified) 
@@ -362,7 +362,7 @@ namespace Norrinex.ORMapper.Base
 
 		/// <summary>Mark a class as valid after removal from the transaction</summary>
 		/// <param name="cl">Class.</param>
-		public static void UndeleteClass(IOdbClass cl, ref OdbObjectStates state)
+		public static void UndeleteClass(this IOdbClass cl, ref OdbObjectStates state)
 		{
 			if (cl.CurrentTransaction == null) { throw new FendatoException(NNErrors.SR.errState2); }
 			if (state != OdbObjectStates.Uninitialized && state != OdbObjectStates.Deleted) 
@@ -384,7 +384,7 @@ namespace Norrinex.ORMapper.Base
 		/// <summary>Attach/detach a provider</summary>
 		/// <param name="cl">Class.</param>
 		/// <param name="provider">Provider</param>
-		public static void AttachProvider(IOdbClass cl, OdbDataProvider provider, ObDataCache cache, 
+		public static void AttachProvider(this IOdbClass cl, OdbDataProvider provider, ObDataCache cache, 
 					ref OdbObjectStates state, ref OdbDataProvider curProvider, ref ObDataCache curCache)
 		{
 			/// No provider detached.

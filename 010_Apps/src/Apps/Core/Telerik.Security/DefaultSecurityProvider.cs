@@ -34,12 +34,12 @@ namespace Telerik.Security
 			return (SecurityPermission)OdbClass.LoadByPrimaryKey(key, odbProvider, ObDataCache.Current);
 		}
 
-		public override IAccessPermisson GetPermission(ISecured securedObject, string role)
+		public override IAccessPermisson GetPermission(Permissions.ISecured securedObject, string role)
 		{
 			return Load(securedObject.ID, role);
 		}
 
-		public override IList GetPermissions(ISecured securedObject)
+		public override IList GetPermissions(Permissions.ISecured securedObject)
 		{
 			SecurityPermissionsQuery query = new SecurityPermissionsQuery();
 			query.Provider = odbProvider;
@@ -48,7 +48,7 @@ namespace Telerik.Security
 			return query;
 		}
 
-		public override void SetPermissions(ISecured securedObject, int grant, int deny, params string[] roles)
+		public override void SetPermissions(Permissions.ISecured securedObject, int grant, int deny, params string[] roles)
 		{
 			Transaction tran = new Transaction();
 			foreach (string role in roles)

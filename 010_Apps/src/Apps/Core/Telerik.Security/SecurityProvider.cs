@@ -58,16 +58,16 @@ namespace Telerik.Security
 		/// <summary>
 		/// The stored permission of the role on the object, or null.
 		/// </summary>
-		public abstract IAccessPermisson GetPermission(ISecured securedObject, string role);
+		public abstract IAccessPermisson GetPermission(Permissions.ISecured securedObject, string role);
 
 		/// <summary>
 		/// The stored permissions (IAccessPermisson) of all roles on the object.
 		/// </summary>
-		public abstract IList GetPermissions(ISecured securedObject);
+		public abstract IList GetPermissions(Permissions.ISecured securedObject);
 
 		/// <summary>
 		/// Stores the grant and deny masks of the roles on the object.
 		/// </summary>
-		public abstract void SetPermissions(ISecured securedObject, int grant, int deny, params string[] roles);
+		public abstract void SetPermissions(Permissions.ISecured securedObject, int grant, int deny, params string[] roles);
 	}
 }

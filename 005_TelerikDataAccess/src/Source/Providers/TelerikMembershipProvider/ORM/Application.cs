@@ -523,8 +523,8 @@ namespace Telerik.DataAccess.AspnetProviders {
         internal System.Collections.Generic.IList<UsersInRole> FindUsersInRole(string usernameToMatch, string roleName) {
             global::Telerik.DataAccess.AspnetProviders.FindUsersInRoleQry query = new global::Telerik.DataAccess.AspnetProviders.FindUsersInRoleQry();
             query.Application = this.ApplicationId;
-            query.RoleName = roleName;
-            query.Username = usernameToMatch;
+            query.RoleName = roleName.ToLower();
+            query.Username = usernameToMatch.ToLower();
             query.LoadAll();
             return query;
         }
@@ -575,6 +575,7 @@ namespace Telerik.DataAccess.AspnetProviders {
         internal System.Collections.Generic.IList<Profile> FindProfilesByUserName(System.Web.Profile.ProfileAuthenticationOption authenticationOption, string username, int pageIndex, int pageSize, out int totalRecords, System.DateTime activityDate) {
             global::Telerik.DataAccess.AspnetProviders.FindProfilesByUserNameQry query = new global::Telerik.DataAccess.AspnetProviders.FindProfilesByUserNameQry();
             query.Application = this.ApplicationId;
+            query.Username = username.ToLower();
             if ((authenticationOption == System.Web.Profile.ProfileAuthenticationOption.Anonymous)) {
                 query.IsAnonymous = true;
             }
@@ -601,7 +602,7 @@ namespace Telerik.DataAccess.AspnetProviders {
         internal static Application GetApplication(string name) {
             Application app;
             global::Telerik.DataAccess.AspnetProviders.GetApplicationQry query = new global::Telerik.DataAccess.AspnetProviders.GetApplicationQry();
-            query.Name = name;
+            query.Name = name.ToLower();
             query.Load();
             if ((query.Count == 1)) {
                 app = query[0];

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Web.Hosting;
+
+namespace Tests
+{
+	/// <summary>
+	/// Runs code in an ASP.NET application hosted in this process (System.Web.Hosting) whose
+	/// configuration is tests/Site/web.config. Under Mono, System.Web reads its configuration
+	/// (membership, roles, ...) only in a hosted application, not from the tests' App.config.
+	/// The application's bin is a copy of the tests' output folder.
+	/// </summary>
+	public class HostedSite : MarshalByRefObject
+	{
+		private static HostedSite instance;
+		private static readonly object syncRoot = new object();
+
+		public static T Run<T>(Func<T> code)
+		{
+			return Instance.Invoke(code);
+		}
+
+		public static void Run(Action code)
+		{
+			Instance.Invoke(delegate { code(); return true; });
+		}
+
+		public T Invoke<T>(Func<T> code)
+		{
+			return code();
+		}
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+
+		private static HostedSite Instance
+		{
+			get
+			{
+				lock (syncRoot)
+				{
+					if (instance == null)
+					{
+						string output = Path.GetDirectoryName(new Uri(typeof(HostedSite).Assembly.CodeBase).LocalPath);
+						string site = Path.Combine(Path.GetTempPath(), "sitefinity-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id);
+						string bin = Path.Combine(site, "bin");
+						Directory.CreateDirectory(bin);
+						File.Copy(Path.Combine(output, "Site", "web.config"), Path.Combine(site, "web.config"), true);
+						foreach (string file in Directory.GetFiles(output, "*.dll"))
+							File.Copy(file, Path.Combine(bin, Path.GetFileName(file)), true);
+						instance = (HostedSite)ApplicationHost.CreateApplicationHost(typeof(HostedSite), "/", site);
+					}
+					return instance;
+				}
+			}
+		}
+	}
+}
