@@ -15,19 +15,26 @@ namespace Tests
 		private static HostedSite instance;
 		private static readonly object syncRoot = new object();
 
-		public static T Run<T>(Func<T> code)
-		{
-			return Instance.Invoke(code);
-		}
-
+		/// <summary>
+		/// Runs a static method in the hosted application; its exceptions come back to the caller.
+		/// </summary>
 		public static void Run(Action code)
 		{
-			Instance.Invoke(delegate { code(); return true; });
+			Instance.Invoke(code);
 		}
 
-		public T Invoke<T>(Func<T> code)
+		public void Invoke(Action code)
 		{
-			return code();
+			// The principal the code logs in with stays in the application
+			System.Security.Principal.IPrincipal principal = System.Threading.Thread.CurrentPrincipal;
+			try
+			{
+				code();
+			}
+			finally
+			{
+				System.Threading.Thread.CurrentPrincipal = principal;
+			}
 		}
 
 		public override object InitializeLifetimeService()

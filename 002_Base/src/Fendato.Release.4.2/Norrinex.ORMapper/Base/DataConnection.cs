@@ -93,7 +93,8 @@ namespace Norrinex.ORMapper.Base
 
 		static public void InitWebRequest()
 		{
-			Logout(true);
+			// a new request starts with an empty object cache; the request's principal stays
+			ObDataCache.Current = null;
 		}
 
 		static bool FendatoDll(Assembly asm)
