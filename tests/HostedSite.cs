@@ -31,6 +31,11 @@ namespace Tests
 			{
 				code();
 			}
+			catch (Exception e) when (!(e is Xunit.Sdk.XunitException))
+			{
+				// the application's exceptions need not cross application domains: their text does
+				throw new Exception(e.ToString());
+			}
 			finally
 			{
 				System.Threading.Thread.CurrentPrincipal = principal;

@@ -139,7 +139,8 @@ namespace Telerik.Workflow
 
                 ActivityExecutionStatus status = Activity.Execute(this._runtime);
 
-                if (status == ActivityExecutionStatus.Closed)
+                // the main activity's ExecutionStatusChanged may have completed the workflow already
+                if (status == ActivityExecutionStatus.Closed && this.Status != WorkflowStatus.Completed)
                 {
                     this.Status = WorkflowStatus.Completed;
                     if (ConfigHelper.WorkflowHandler.DeleteOnCompletion)

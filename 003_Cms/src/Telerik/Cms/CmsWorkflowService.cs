@@ -53,8 +53,12 @@ namespace Telerik.Cms
 				return workflow.ApprovalStatus==ApprovalStatus.Approved;
 			}
 		}
+		/// <summary>
+		/// Registers the service with the workflow runtime (the static instance does it once).
+		/// </summary>
 		public static void Initialize()
 		{
+			GC.KeepAlive(instance);
 		}
 		public static CmsWorkflowService Instance
 		{
