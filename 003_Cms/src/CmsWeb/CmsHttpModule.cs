@@ -69,7 +69,7 @@ namespace Telerik.Cms.Web
         {
             string startUpWizUrl = appPath + "cmsstartup.aspx";
             string fullUrl = HttpContext.Current.Request.FilePath;
-            if (fullUrl.IndexOf(".aspx") < 0 || fullUrl.Equals(startUpWizUrl))
+            if (fullUrl.IndexOf(".aspx") < 0 || fullUrl.Equals(startUpWizUrl, StringComparison.OrdinalIgnoreCase))
                 return;
             else
                 HttpContext.Current.Response.Redirect(startUpWizUrl);
@@ -113,7 +113,7 @@ namespace Telerik.Cms.Web
             if (id != null)
             {
                 CmsManager manager = new CmsManager();
-                Telerik.Cms.Web.CmsPage page = manager.GetPage((Guid)id);
+                Telerik.Cms.CmsPage page = manager.GetPage((Guid)id);
 
                 if (page.DenyAnonymous && !user.Identity.IsAuthenticated)
                     RedirectToLogin();
@@ -193,6 +193,7 @@ namespace Telerik.Cms.Web
             {
                 response.Status = "301 Moved Permanently";
                 response.AddHeader("Location", UrlPath.ResolveUrl(url, true));
+                response.End();
             }
             else
             {

@@ -90,7 +90,7 @@ namespace Telerik.Cms.Web
             }
         }
 
-        protected virtual CmsSiteMapNode CreateSiteMapNode(Telerik.Cms.Web.CmsPage page)
+        protected virtual CmsSiteMapNode CreateSiteMapNode(Telerik.Cms.CmsPage page)
         {
             return new CmsSiteMapNode(this, page);
         }

@@ -750,7 +750,6 @@ namespace Telerik.Cms
             serInfo.SetValue("DateModified", this, UtcDateTimeValueAttribute.ValueToDS(_fld__DateModified), UtcDateTimeValueAttribute.ValueToDS(_org__DateModified), typeof(DateTime));
             serInfo.SetValue("Stamp", this, UtcModifiedValueAttribute.ValueToDS(_fld__Stamp), UtcModifiedValueAttribute.ValueToDS(_org__Stamp), typeof(DateTime));
             serInfo.SetValue("Status", this, (int)_fld__Status, (int)_org__Status, typeof(int));
-            serInfo.SetValue("Status", this, _fld__Status, _org__Status, typeof(int));
             serInfo.SetValue("Version", this, IntegerValueAttribute.ValueToDS(_fld__Version), IntegerValueAttribute.ValueToDS(_org__Version), typeof(int));
             serInfo.SetValue("ContainesUrlSrvc", this, BooleanValueAttribute.SaveAsBool(_fld__ContainesUrlSrvc), BooleanValueAttribute.SaveAsBool(_org__ContainesUrlSrvc), typeof(bool));
         }

@@ -61,7 +61,7 @@ namespace Telerik.Cms.Web.UI
               {
                   EnsureChildControls();
                   StagedPage page = this.webBinder.Root;
-                  if (page != null && page.CurrentTransaction == null)
+                  if (page != null && ((Norrinex.ORMapper.Base.IOdbClass)page).CurrentTransaction == null)
                       this.Manager.Transaction.Join(this.webBinder.Root);
                   return page;
               }
@@ -69,7 +69,7 @@ namespace Telerik.Cms.Web.UI
               {
                   EnsureChildControls();
                   webBinder.Root = value;
-                  if (value != null && value.CurrentTransaction == null)
+                  if (value != null && ((Norrinex.ORMapper.Base.IOdbClass)value).CurrentTransaction == null)
                       this.Manager.Transaction.Join(value);
                   if (value != null)
                   {
@@ -503,16 +503,16 @@ namespace Telerik.Cms.Web.UI
               switch (this.DataMode)
               {
                   case PageMode.PageTemplate:
-                      Page.Response.Redirect("~/admin/templates.aspx?select=" + id, true);
+                      Page.Response.Redirect("~/Admin/Templates.aspx?select=" + id, true);
                       break;
                   default:
                       if (!string.IsNullOrEmpty(this.Page.Request.QueryString["returntemplate"]))
-                          Page.Response.Redirect("~/admin/templates.aspx?select=" + this.Page.Request.QueryString["returntemplate"], true);
+                          Page.Response.Redirect("~/Admin/Templates.aspx?select=" + this.Page.Request.QueryString["returntemplate"], true);
                       else if (!string.IsNullOrEmpty(this.Page.Request["returnTemplates"]))
-                          Page.Response.Redirect("~/admin/templates.aspx");
+                          Page.Response.Redirect("~/Admin/Templates.aspx");
                       else
                       {
-                          string url = "~/admin/pages.aspx?select=" + id;
+                          string url = "~/Admin/Pages.aspx?select=" + id;
                           if (published)
                               url += "&action=saved";
                           Page.Response.Redirect(url, true);

@@ -141,6 +141,18 @@ namespace Norrinex.ORMapper.DataProviders
 			OdbClassManager.OdbQueryInfo dbqueryInfo, DataRow queryData, int parCount)
 		{
 			conditionColumn = condition.ConditionFieldInfo(dbqueryInfo.ClassInfo);
+			if (field != null && queryData != null && !condition.Optional && condition.Condition == QueryCondition.EQ &&
+				queryData[field.EffectiveFieldName] == DBNull.Value)
+			{
+				// an empty link (Guid.Empty) is stored as NULL: "= NULL" would find nothing
+				OdbClassManager.OdbClassInfo info = condition.TargetClass(dbqueryInfo.ClassInfo);
+				EmitTableName(info.DeclaringClass(conditionColumn));
+				EmitText(".");
+				EmitFieldName(conditionColumn, info);
+				EmitText(" IS NULL ");
+				conditionColumn = null;
+				return;
+			}
 			try
 			{
 				base.EmitCondition(condition, field, dbqueryInfo, queryData, parCount);

@@ -171,7 +171,7 @@ namespace Telerik.Cms.Web
 				}
 			}
 			else
-			{	Transaction t = cmsPage.Staged.CurrentTransaction;
+			{	Transaction t = ((IOdbClass)cmsPage.Staged).CurrentTransaction;
 				
 				if (t == null)
 				{	t = new Transaction();
@@ -199,7 +199,7 @@ namespace Telerik.Cms.Web
             else if (this.stgPage.Parent is CmsPage && this.stgPage.Template != null && !string.IsNullOrEmpty(this.stgPage.Template.Theme))
 				this.Theme = this.stgPage.Template.Theme;
 
-			this.Title = string.Format(Messages.Edit_PageName, this.stgPage.Parent.MenuName) + " - " + Telerik.Cms.CmsHelper.ProductShortVersion;
+			this.Title = string.Format(Messages.Edit_PageName, this.stgPage.Parent.MenuName) + " - " + Telerik.Cms.Web.CmsHelper.ProductShortVersion;
 
 			#region navigation
 

@@ -9,7 +9,7 @@ namespace Telerik.Cms.Web.UI
         {
         }
 
-        public HeaderTagAttribute(string name, string[] predefinedValues)
+        public HeaderTagAttribute(string name, params string[] predefinedValues)
         {
             this.name = name;
             this.predefinedValues = predefinedValues;

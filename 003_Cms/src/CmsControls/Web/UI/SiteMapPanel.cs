@@ -165,7 +165,7 @@ namespace Telerik.Cms.Web.UI
             {
                 if (Page != null)
                 {
-                    string templatePath = string.IsNullOrEmpty(ItemTemplatePath) ? ConfigHelper.Handler.SiteMapPanelTemplate : ItemTemplatePath;
+                    string templatePath = string.IsNullOrEmpty(ItemTemplatePath) ? Telerik.Sitefinity.Configuration.ConfigHelper.Handler.SiteMapPanelTemplate : ItemTemplatePath;
                     if (File.Exists(Page.MapPath(templatePath)))
                         itemTemplate = Page.LoadTemplate(templatePath);
                     else

@@ -19,6 +19,11 @@ namespace Telerik.FileManager
 		/// <summary>
 		/// Upload mode.
 		/// </summary>
-        Upload
+        Upload,
+
+		/// <summary>
+		/// The folders tree alone (the name TemplateUpload uses for None).
+		/// </summary>
+        Folders = None
     }
 }

@@ -36,7 +36,7 @@ namespace Telerik.Cms {
 		public override void DeleteObject()
 		{
 			base.DeleteObject();
-			Transaction tran = CurrentTransaction;
+			Transaction tran = ((IOdbClass)this).CurrentTransaction;
 			if (PageLinks.Count > 0)
 			{
 				CmsWebControlLink [] arr = new CmsWebControlLink[ PageLinks_static.Count];
@@ -86,7 +86,7 @@ namespace Telerik.Cms {
 				throw new ArgumentNullException("propertyName");
 			if (content == null)
 				throw new ArgumentNullException("content");
-			Transaction tran = CurrentTransaction;
+			Transaction tran = ((IOdbClass)this).CurrentTransaction;
 			if (tran == null)
 				throw new InvalidOperationException(Telerik.Cms.Resources.Messages.E0003);
 			bool objectCreated = false;
@@ -130,7 +130,7 @@ namespace Telerik.Cms {
 				CmsContentLink link = ContentLinks_static[i];
 				if (link.Property == propertyName)
                     {
-					Transaction tran = CurrentTransaction;
+					Transaction tran = ((IOdbClass)this).CurrentTransaction;
 		            if (tran == null)
 			            throw new InvalidOperationException(Telerik.Cms.Resources.Messages.E0003);
 					System.Web.UI.Control ctrl = LoadControl();
@@ -157,7 +157,7 @@ namespace Telerik.Cms {
 
 		protected override void SaveControlState(System.Web.UI.Control control, System.Web.UI.Control defCtrl, PropertyDescriptorCollection properties)
 		{
-			Transaction tran = CurrentTransaction;
+			Transaction tran = ((IOdbClass)this).CurrentTransaction;
 			for (int i = 0; i < ContentLinks.Count; i++)
 				{
 				CmsContentLink link = ContentLinks_static[i];
@@ -190,7 +190,7 @@ namespace Telerik.Cms {
 			{
 				WebControlBase.Copy(source, target);
                 target.Name = source.Name;
-				Transaction tran = target.CurrentTransaction;
+				Transaction tran = ((IOdbClass)target).CurrentTransaction;
 				if (target.ContentLinks.Count > 0)
 				{
 					CmsContentLink[] arr = new CmsContentLink[target.ContentLinks_static.Count];
@@ -255,7 +255,7 @@ namespace Telerik.Cms {
 			{
 				if (_fld__PageLinks == null)
 					_fld__PageLinks = new Relation__PageLinks(this, "Control", false);
-				_fld__PageLinks.DoAutoRefresh(new CmsWebControlLink.FK__Control(GetPrimaryKey()));
+				_fld__PageLinks.DoAutoRefresh(new CmsWebControlLink.FK__Control(((IOdbClass)this).GetPrimaryKey()));
 				return _fld__PageLinks;
 			}
 		}
@@ -277,7 +277,7 @@ namespace Telerik.Cms {
 			{
 				if (_fld__StagedLinks == null)
 					_fld__StagedLinks = new Relation__StagedLinks(this, "Control", false);
-				_fld__StagedLinks.DoAutoRefresh(new StagedControlLink.FK__Control(GetPrimaryKey()));
+				_fld__StagedLinks.DoAutoRefresh(new StagedControlLink.FK__Control(((IOdbClass)this).GetPrimaryKey()));
 				return _fld__StagedLinks;
 			}
 		}
@@ -299,7 +299,7 @@ namespace Telerik.Cms {
 			{
 				if (_fld__EditorOptions == null)
 					_fld__EditorOptions = new Relation__EditorOptions(this, "Control", false);
-				_fld__EditorOptions.DoAutoRefresh(new EditorOptionsControl.FK__Control(GetPrimaryKey()));
+				_fld__EditorOptions.DoAutoRefresh(new EditorOptionsControl.FK__Control(((IOdbClass)this).GetPrimaryKey()));
 				return _fld__EditorOptions;
 			}
 		}
@@ -321,7 +321,7 @@ namespace Telerik.Cms {
 			{
 				if (_fld__ContentLinks == null)
 					_fld__ContentLinks = new Relation__ContentLinks(this, "Control", false);
-				_fld__ContentLinks.DoAutoRefresh(new CmsContentLink.FK__Control(GetPrimaryKey()));
+				_fld__ContentLinks.DoAutoRefresh(new CmsContentLink.FK__Control(((IOdbClass)this).GetPrimaryKey()));
 				return _fld__ContentLinks;
 			}
 		}
@@ -350,10 +350,10 @@ namespace Telerik.Cms {
 		protected override void nn_LoadedDSData(GroupLoader loader)
 		{
 			base.nn_LoadedDSData(loader);
-			PageLinks_static.LoadRelation2(loader, new CmsWebControlLink.FK__Control(GetPrimaryKey()), null);
-			StagedLinks_static.LoadRelation2(loader, new StagedControlLink.FK__Control(GetPrimaryKey()), null);
-			EditorOptions_static.LoadRelation2(loader, new EditorOptionsControl.FK__Control(GetPrimaryKey()), null);
-			ContentLinks_static.LoadRelation2(loader, new CmsContentLink.FK__Control(GetPrimaryKey()), null);
+			PageLinks_static.LoadRelation2(loader, new CmsWebControlLink.FK__Control(((IOdbClass)this).GetPrimaryKey()), null);
+			StagedLinks_static.LoadRelation2(loader, new StagedControlLink.FK__Control(((IOdbClass)this).GetPrimaryKey()), null);
+			EditorOptions_static.LoadRelation2(loader, new EditorOptionsControl.FK__Control(((IOdbClass)this).GetPrimaryKey()), null);
+			ContentLinks_static.LoadRelation2(loader, new CmsContentLink.FK__Control(((IOdbClass)this).GetPrimaryKey()), null);
 		}
 
 		protected override void nn_SaveDSData(OdbSerializationSave serInfo)
@@ -368,10 +368,10 @@ namespace Telerik.Cms {
 		protected override void nn_DeleteObject()
 		{
 			base.nn_DeleteObject();
-			PageLinks.CheckDelete(new CmsWebControlLink.FK__Control(GetPrimaryKey()), "Control");
-			StagedLinks.CheckDelete(new StagedControlLink.FK__Control(GetPrimaryKey()), "Control");
-			EditorOptions.CheckDelete(new EditorOptionsControl.FK__Control(GetPrimaryKey()), "Control");
-			ContentLinks.CheckDelete(new CmsContentLink.FK__Control(GetPrimaryKey()), "Control");
+			PageLinks.CheckDelete(new CmsWebControlLink.FK__Control(((IOdbClass)this).GetPrimaryKey()), "Control");
+			StagedLinks.CheckDelete(new StagedControlLink.FK__Control(((IOdbClass)this).GetPrimaryKey()), "Control");
+			EditorOptions.CheckDelete(new EditorOptionsControl.FK__Control(((IOdbClass)this).GetPrimaryKey()), "Control");
+			ContentLinks.CheckDelete(new CmsContentLink.FK__Control(((IOdbClass)this).GetPrimaryKey()), "Control");
 		}
 
 		protected override void nn_verifyData()

@@ -1,4 +1,4 @@
-namespace Telerik.Web
+namespace Telerik.Cms.Web
 {
 	using System;
 	using System.Web;
