@@ -144,7 +144,7 @@ namespace Tests
 			nm.AddNamespace("n", WriteXmlStruct.NN_Namespace);
 			XmlElement root = doc.DocumentElement;
 
-			Assert.Equal(6, count);		// three classes, three declared queries
+			Assert.Equal(7, count);		// three classes, four declared queries
 			XmlElement order = (XmlElement)root.SelectSingleNode("n:Class[@name='Tests.Model.TestOrder']", nm);
 			Assert.NotNull(order);
 			Assert.Equal("test_Order", order.GetAttribute("TableName"));
@@ -190,13 +190,14 @@ namespace Tests
 
 				string[] lines = converter.Output.ToString().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 				Array.Sort(lines, StringComparer.Ordinal);
-				Assert.Equal(6, lines.Length);
-				Assert.Equal("query GetLinesByOrderName of Tests.Model.TestLine", lines[0]);
-				Assert.Equal("query GetOrdersByFlag of Tests.Model.TestOrder", lines[1]);
-				Assert.Equal("query GetTestOrders of Tests.Model.TestOrder", lines[2]);
-				Assert.Equal(new[] { "*ID", "OrderID", "Text" }, Columns(lines[3], "table test_Line:"));
-				Assert.Equal(new[] { "*ID", "Active", "Amount", "Created", "Name", "Version" }, Columns(lines[4], "table test_Order:"));
-				Assert.Equal(new[] { "*ID", "Deny", "Grant", "ItemID", "Role" }, Columns(lines[5], "table test_PagePermission:"));
+				Assert.Equal(7, lines.Length);
+				Assert.Equal("query GetLinesByOrder of Tests.Model.TestLine", lines[0]);
+				Assert.Equal("query GetLinesByOrderName of Tests.Model.TestLine", lines[1]);
+				Assert.Equal("query GetOrdersByFlag of Tests.Model.TestOrder", lines[2]);
+				Assert.Equal("query GetTestOrders of Tests.Model.TestOrder", lines[3]);
+				Assert.Equal(new[] { "*ID", "OrderID", "Text" }, Columns(lines[4], "table test_Line:"));
+				Assert.Equal(new[] { "*ID", "Active", "Amount", "Created", "Name", "Version" }, Columns(lines[5], "table test_Order:"));
+				Assert.Equal(new[] { "*ID", "Deny", "Grant", "ItemID", "Role" }, Columns(lines[6], "table test_PagePermission:"));
 			}
 			finally
 			{

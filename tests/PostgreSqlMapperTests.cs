@@ -230,6 +230,20 @@ namespace Tests
 			byOrder.OrderName = "with lines";
 			byOrder.LoadAll();
 			Assert.Equal(2, byOrder.Count);
+
+			// an empty link is stored as NULL and found by the empty key
+			tran = new Transaction();
+			TestLine loose = new TestLine();
+			tran.Create(loose, provider);
+			loose.Text = "loose";
+			tran.Commit();
+			GetLinesByOrder lines = new GetLinesByOrder();
+			lines.OrderID = order.ID;
+			lines.LoadAll();
+			Assert.Equal(2, lines.Count);
+			lines = new GetLinesByOrder();
+			lines.LoadAll();
+			Assert.Equal("loose", Assert.Single(lines).Text);
 		}
 
 		[Fact]

@@ -573,7 +573,7 @@ namespace Telerik.Cms.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Permissions for {0}.
+        ///   Looks up a localized string similar to Permissions: {0}.
         /// </summary>
         internal static string L0010 {
             get {
