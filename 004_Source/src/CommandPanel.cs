@@ -93,7 +93,7 @@ namespace Telerik.Cms.Engine.WebControls.Admin
             if (String.IsNullOrEmpty(providerName))
             {
                 // get the global permissions
-                GlobalPermissions globalPermissions = (GlobalPermissions)ContentManager.SecurityRoots[ConfigHelper.Handler.DefaultProvider];
+                Telerik.Cms.Engine.Security.GlobalPermissions globalPermissions = (Telerik.Cms.Engine.Security.GlobalPermissions)ContentManager.SecurityRoots[ConfigHelper.Handler.DefaultProvider];
                 // create a GlobalPermission that demands access to view the control panel
                 GlobalPermission globalPermission = new GlobalPermission(globalPermissions, CrudRights.View);
                 // if current user has permissions to view the control panel select default provider
@@ -112,7 +112,7 @@ namespace Telerik.Cms.Engine.WebControls.Admin
                 {
                     if (provider.Visible)
                     {
-                        GlobalPermission globalPermission = new GlobalPermission((GlobalPermissions)ContentManager.SecurityRoots[provider.Name], CrudRights.View);
+                        GlobalPermission globalPermission = new GlobalPermission((Telerik.Cms.Engine.Security.GlobalPermissions)ContentManager.SecurityRoots[provider.Name], CrudRights.View);
                         // if current user has permissions to view a provider select the provider
                         if (globalPermission.CheckDemand())
                         {

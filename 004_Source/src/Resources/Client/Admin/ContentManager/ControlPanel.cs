@@ -634,7 +634,7 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 		}
 		private void PermSet_Updating(object sender, CancelEventArgs e)
 		{
-			GlobalPermission grant = new GlobalPermission((GlobalPermissions)this.permCnt.PermSet.Item, CrudRights.ChangePermissions);
+			GlobalPermission grant = new GlobalPermission((Telerik.Cms.Engine.Security.GlobalPermissions)this.permCnt.PermSet.Item, CrudRights.ChangePermissions);
 			grant.Demand();
 		}
 		#endregion

@@ -80,11 +80,11 @@ namespace Telerik.Cms.Engine
 		/// <summary>
 		/// Gets the permissions root.
 		/// </summary>
-		public GlobalPermissions Permissions
+		public Telerik.Cms.Engine.Security.GlobalPermissions Permissions
 		{
 			get
 			{
-				return (GlobalPermissions)SecurityRoots[Provider.Name];
+				return (Telerik.Cms.Engine.Security.GlobalPermissions)SecurityRoots[Provider.Name];
 			}
 		}
 
@@ -111,7 +111,7 @@ namespace Telerik.Cms.Engine
 				{
 					securityRoots = new Dictionary<String, ISecured>(Providers.Count);
 					foreach (String key in Providers.Keys)
-						securityRoots.Add(key, new GlobalPermissions(key));
+						securityRoots.Add(key, new Telerik.Cms.Engine.Security.GlobalPermissions(key));
 				}
 				return securityRoots;
 			}
