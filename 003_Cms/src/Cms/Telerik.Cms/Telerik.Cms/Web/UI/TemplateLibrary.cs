@@ -193,6 +193,9 @@ namespace Telerik.Cms.Web.UI
             WebPageBitmap p = new WebPageBitmap(data.url, data.cookies, 1024, 768, 320, 240);
             
             Bitmap bitmap = p.GetBitmap();
+            // no screenshot (no browser on the server): the default thumbnail shows
+            if (bitmap == null)
+                return;
             
             if (!Directory.Exists(this.Page.Server.MapPath("~/App_Master/Library")))
 				Directory.CreateDirectory(this.Page.Server.MapPath("~/App_Master/Library"));
