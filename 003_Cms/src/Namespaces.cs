@@ -21,3 +21,4 @@ namespace Telerik.Cms.Web.UI.Utility { }
 namespace Telerik.Sitefinity.Web.UI { }
 namespace Telerik.Sitefinity.Data.ContentLinks { }
 namespace Telerik.Security.Principals { }
+namespace Norrinex.ORMapper.QueryClasses.Conditions2 { }

@@ -219,7 +219,7 @@ namespace Telerik.Cms
       }
 
       //if we do not have any permissions applied and we were created, load the permissions from the container
-      if (obj.CurrentState == OdbObjectStates.Created)
+      if (obj.CurrentState == OdbObjectStates.New)
         if (this.InheritsPermissionsImpl)
         {
           ISecured<PagePermissions> dir = ((ISecured<PagePermissions>)this).Parent;

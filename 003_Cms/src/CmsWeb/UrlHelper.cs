@@ -80,7 +80,7 @@ namespace Telerik.Cms.Web
 			int i = requested.IndexOf('?');
 			if (i > -1)
 				requested = requested.Substring(0, i);
-			requested = HttpUtility.UrlPathDecode(requested);
+			requested = HttpUtility.UrlDecode(requested);
 			if (!requested.StartsWith(appPath, StringComparison.OrdinalIgnoreCase))
 				return item;
 			string relative = requested.Substring(appPath.Length);

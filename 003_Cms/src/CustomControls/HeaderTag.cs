@@ -172,7 +172,7 @@ namespace Telerik.Cms.Web.UI
 
 				wb.Query = new HtmlAttributes();
 
-				if (control.CurrentState == Norrinex.ORMapper.Base.OdbObjectStates.Transient && control.Attributes.Count == 0
+				if (((Norrinex.ORMapper.Base.IOdbClass)control).CurrentState == Norrinex.ORMapper.Base.OdbObjectStates.Transient && control.Attributes.Count == 0
 					|| control.Attributes.Count == 0)
 				{
 					int i = 0;

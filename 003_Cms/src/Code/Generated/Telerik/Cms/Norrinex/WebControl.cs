@@ -101,7 +101,7 @@ namespace Telerik.Cms {
 					link.Delete();
 					}
 				}
-			if (content.CurrentState == OdbObjectStates.New)
+			if (((IOdbClass)content).CurrentState == OdbObjectStates.New)
 				{
 				tran.Create(content);
 				objectCreated = true;
@@ -161,7 +161,7 @@ namespace Telerik.Cms {
 			for (int i = 0; i < ContentLinks.Count; i++)
 				{
 				CmsContentLink link = ContentLinks_static[i];
-				if (link.CurrentState != OdbObjectStates.Created)
+				if (((IOdbClass)link).CurrentState != OdbObjectStates.Created)
 					{
 					PropertyDescriptor pd = properties.Find(link.Property, false);
 					if (pd != null)

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="Telerik.Cms.Web.EditPage" MasterPageFile="~/Admin/Fallback.master" %>

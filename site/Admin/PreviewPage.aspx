@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="Telerik.Cms.Web.PreviewPage" MasterPageFile="~/Admin/Fallback.master" %>

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="Telerik.Cms.Web.InternalPage" MasterPageFile="~/Admin/Fallback.master" %>
