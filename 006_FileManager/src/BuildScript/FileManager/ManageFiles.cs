@@ -205,12 +205,12 @@ namespace Telerik.FileManager
                 }
                 else
                 {
-                    return System.Web.Hosting.HostingEnvironment.MapPath(HttpContext.Current.Request.ApplicationPath).TrimEnd(new char[] { '\\' });
+                    return System.Web.Hosting.HostingEnvironment.MapPath(HttpContext.Current.Request.ApplicationPath).TrimEnd(new char[] { '\\', '/' });
                 }
             }
             set
             {
-                ViewState["RootFolderPath"] = value;
+                ViewState["RootFolderPath"] = value.TrimEnd(new char[] { '\\', '/' });
             }
         }
 
@@ -759,8 +759,8 @@ namespace Telerik.FileManager
 
                     FileSystemInfo item = null;
                     if ((e.Item as GridDataItem)["Icon"].Text.Equals("folder"))
-                        item = this.FileManager.GetFolder(this.SelectedFolder + ((!String.IsNullOrEmpty((e.Item as GridDataItem)["Name"].Text)) ? "\\" + (e.Item as GridDataItem)["Name"].Text : String.Empty));
-                    else item = this.FileManager.GetFile(this.SelectedFolder + "\\" + (e.Item as GridDataItem)["Name"].Text);
+                        item = this.FileManager.GetFolder(Path.Combine(this.SelectedFolder.FullName, (e.Item as GridDataItem)["Name"].Text));
+                    else item = this.FileManager.GetFile(Path.Combine(this.SelectedFolder.FullName, (e.Item as GridDataItem)["Name"].Text));
                     if (item != null)
                     {
                         fsItems.Add(item);
@@ -768,7 +768,7 @@ namespace Telerik.FileManager
                     }
                     return;
                 case "Open":
-                    this.SelectedFolderName = this.SelectedFolder.FullName + "\\" + (e.Item as GridDataItem)["Name"].Text;
+                    this.SelectedFolderName = Path.Combine(this.SelectedFolder.FullName, (e.Item as GridDataItem)["Name"].Text);
                     return;
             }
         }
@@ -874,7 +874,7 @@ namespace Telerik.FileManager
                     foreach (GridItem item in grid.SelectedItems)
                     {
                         FileSystemInfo fsInfo = null;
-                        string itemPath = SelectedFolder + "\\" + (item as GridDataItem)["Name"].Text;
+                        string itemPath = Path.Combine(SelectedFolder.FullName, (item as GridDataItem)["Name"].Text);
                         if ((item as GridDataItem)["Icon"].Text.Equals("folder"))
                             fsInfo = this.FileManager.GetFolder(itemPath);
                         else fsInfo = this.FileManager.GetFile(itemPath);
@@ -1416,7 +1416,7 @@ namespace Telerik.FileManager
         private void FillTreeView(DirectoryInfo folder)
         {
             RadTreeNode root = new RadTreeNode();
-            root.Text = Path.GetFileName(folder.FullName.TrimEnd(new char[]{'\\'}));
+            root.Text = Path.GetFileName(folder.FullName.TrimEnd(new char[]{'\\', '/'}));
             root.Expanded = true;
             root.ImageUrl = "FolderClosed.gif";
             root.Category = "Folder";
@@ -1433,7 +1433,7 @@ namespace Telerik.FileManager
             string[] children = Directory.GetDirectories(root.FullName);
             foreach (string childFolder0 in children)
             {
-                string childFolder1 = childFolder0.TrimEnd(new char[]{'\\'});
+                string childFolder1 = childFolder0.TrimEnd(new char[]{'\\', '/'});
                 RadTreeNode child = new RadTreeNode(Path.GetFileName(childFolder1));
                 child.Value = Path.GetFullPath(childFolder1);
                 child.Category = "Folder";
