@@ -2,10 +2,12 @@
 # Starts the site: builds it, fills site/bin, starts PostgreSQL, fastcgi-mono-server4 and nginx.
 #   ./start.sh [port]   serves http://127.0.0.1:<port>/ (8080 unless given)
 #   ./start.sh stop     stops the fastcgi server and nginx that it started
+# SITE and RUN (environment) name another site folder and state folder than site/ and .run/.
 set -e
 cd "$(dirname "$0")"
 ROOT=$(pwd)
-RUN="$ROOT/.run"
+SITE=${SITE:-$ROOT/site}
+RUN=${RUN:-$ROOT/.run}
 SUDO=""
 [ "$(id -u)" -ne 0 ] && SUDO=sudo
 
@@ -26,11 +28,11 @@ FCGI_PORT=$((PORT + 1000))
 start_database
 
 dotnet build Telerik.Cms.csproj
-mkdir -p site/bin "$RUN/logs"
-cp bin/Debug/net48/*.dll site/bin/
+mkdir -p "$SITE/bin" "$RUN/logs"
+cp bin/Debug/net48/*.dll "$SITE/bin/"
 
 stop
-fastcgi-mono-server4 /applications=/:"$ROOT/site" /socket=tcp:127.0.0.1:$FCGI_PORT \
+fastcgi-mono-server4 /applications=/:"$SITE" /socket=tcp:127.0.0.1:$FCGI_PORT \
 	/printlog=True /loglevels=Standard > "$RUN/logs/fastcgi.log" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 
@@ -47,12 +49,13 @@ http {
 	scgi_temp_path $RUN/scgi;
 	server {
 		listen 127.0.0.1:$PORT;
-		root $ROOT/site;
+		root $SITE;
 		location / {
 			include /etc/nginx/fastcgi_params;
 			fastcgi_param PATH_INFO "";
 			fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
 			fastcgi_pass 127.0.0.1:$FCGI_PORT;
+			fastcgi_read_timeout 300;
 		}
 	}
 }

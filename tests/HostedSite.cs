@@ -23,13 +23,26 @@ namespace Tests
 			Instance.Invoke(code);
 		}
 
+		/// <summary>
+		/// Runs a static method with an argument in the hosted application and returns its result.
+		/// </summary>
+		public static string Call(Func<string, string> code, string argument)
+		{
+			return Instance.Invoke(code, argument);
+		}
+
 		public void Invoke(Action code)
+		{
+			Invoke(delegate(string argument) { code(); return null; }, null);
+		}
+
+		public string Invoke(Func<string, string> code, string argument)
 		{
 			// The principal the code logs in with stays in the application
 			System.Security.Principal.IPrincipal principal = System.Threading.Thread.CurrentPrincipal;
 			try
 			{
-				code();
+				return code(argument);
 			}
 			catch (Exception e) when (!(e is Xunit.Sdk.XunitException))
 			{

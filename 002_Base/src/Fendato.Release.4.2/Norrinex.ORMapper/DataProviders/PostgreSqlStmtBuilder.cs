@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Norrinex.ORMapper.Base;
+using Norrinex.ORMapper.Base.Special;
 
 namespace Norrinex.ORMapper.DataProviders
 {
@@ -141,7 +142,7 @@ namespace Norrinex.ORMapper.DataProviders
 			OdbClassManager.OdbQueryInfo dbqueryInfo, DataRow queryData, int parCount)
 		{
 			conditionColumn = condition.ConditionFieldInfo(dbqueryInfo.ClassInfo);
-			if (field != null && queryData != null && !condition.Optional && condition.Condition == QueryCondition.EQ &&
+			if (field != null && !(field is NullValueAttribute) && queryData != null && !condition.Optional && condition.Condition == QueryCondition.EQ &&
 				queryData[field.EffectiveFieldName] == DBNull.Value)
 			{
 				// an empty link (Guid.Empty) is stored as NULL: "= NULL" would find nothing
