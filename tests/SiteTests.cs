@@ -11,6 +11,7 @@ using System.Web;
 using System.Web.UI.WebControls;
 using Norrinex.ORMapper.Base;
 using Telerik.Cms;
+using Telerik.Workflow;
 using Xunit;
 
 namespace Tests
@@ -45,7 +46,12 @@ namespace Tests
 			StartSh(Port.ToString());
 
 			Browser browser = new Browser();
-			FirstAnswer = browser.Get("/default.aspx");
+			// the fastcgi server listens a moment after start.sh has started it
+			for (int i = 0; i < 60 && (FirstAnswer == null || FirstAnswer.Status == HttpStatusCode.BadGateway); i++)
+			{
+				Thread.Sleep(1000);
+				FirstAnswer = browser.Get("/default.aspx");
+			}
 			Answer wizard = browser.Get("/cmsstartup.aspx");
 			wizard = browser.Submit(wizard, "Save the connection", "connection", PostgreSqlDatabase.ConnectionString);
 			// the application restarts on the changed web.config: a request that comes while it unloads is lost
@@ -251,6 +257,49 @@ namespace Tests
 			return staged.CheckOut();
 		}
 
+		/// <summary>
+		/// In the hosted application: a new page goes through PageWorkflow as the editor's "Done" (ToolBar) and the
+		/// pages grid (ManagePagesGrid) run it: sent for approval, approved, published by CmsWorkflowService.
+		/// </summary>
+		public static string ApprovePage(string suffix)
+		{
+			HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
+			HttpContext.Current.User = new GenericPrincipal(new GenericIdentity("editor"), new string[0]);
+			CmsWorkflowService.Initialize();
+			CmsManager manager = new CmsManager();
+			CmsPage page = MakePage(manager, manager.GetTemplate("Plain " + suffix), "approval-" + suffix, "Approved " + suffix, false, true);
+			manager.Transaction.Commit();
+
+			StagedPage staged = CheckOut(page.ID, out manager);
+			staged.CheckIn();
+			Dictionary<string, object> parameters = new Dictionary<string, object>();
+			parameters.Add("ItemId", page.ID);
+			WorkflowRuntime.Instance.CreateWorkflow(typeof(PageWorkflow), parameters, page.ID).Start();
+			manager.Transaction.Commit();
+
+			PageWorkflow workflow = null;
+			foreach (string command in new string[] { "SendForApproval", "Approve", "Publish" })
+			{
+				workflow = (PageWorkflow)WorkflowRuntime.Instance.GetWorkflow(page.ID).Activity;
+				FindEvent(workflow, command).Execute(WorkflowRuntime.Instance);
+			}
+			HttpContext.Current = null;
+			return workflow.ApprovalStatus.ToString();
+		}
+
+		private static EventActivity FindEvent(Activity activity, string command)
+		{
+			if (activity is EventActivity && ((EventActivity)activity).CommandName == command && ((EventActivity)activity).IsWaiting)
+				return (EventActivity)activity;
+			foreach (Activity child in activity.Activities)
+			{
+				EventActivity found = FindEvent(child, command);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
 		[Fact]
 		public void StartUpWizardMakesTheSiteUsable()
 		{
@@ -333,6 +382,13 @@ namespace Tests
 			Browser browser = new Browser();
 			browser.LogIn(site.Administrator, site.Password);
 			Assert.Contains("Staged " + site.Suffix, browser.Get("/plain-" + site.Suffix + ".aspx?cmspagemode=preview").Body);
+		}
+
+		[Fact]
+		public void PageApprovedThroughItsWorkflowIsPublishedAndServed()
+		{
+			Assert.Equal("Published", HostedSite.Call(ApprovePage, site.Suffix));
+			Assert.Contains("Approved " + site.Suffix, new Browser().Get("/approval-" + site.Suffix + ".aspx").Body);
 		}
 	}
 }

@@ -57,6 +57,7 @@ namespace Telerik.Cms.Web
             }
             else
             {
+                CmsWorkflowService.Initialize();
                 context.BeginRequest += new EventHandler(BeginRequest);
                 context.PostAuthenticateRequest += new EventHandler(context_PostAuthenticateRequest);
                 context.PreRequestHandlerExecute += new EventHandler(context_PreRequestHandlerExecute);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Web;
 
@@ -225,15 +226,15 @@ namespace Telerik.Cms.Web
 		}
 
 		/// <summary>
-		/// The default URL of a page, or null when it has none.
+		/// The default URL of a page (its URLs in the order of Ordinal, at DefaultUrlIndex), or null when it has none.
 		/// </summary>
 		private static CmsUrl GetDefaultUrl(CmsPage page)
 		{
 			if (page.Urls.Count == 0)
 				return null;
-			if (page.DefaultUrlIndex < 0)
-				return page.Urls_static[0];
-			return page.DefaultUrl;
+			CmsUrl[] urls = page.Urls_static.AsOrderedArray("Ordinal", ListSortDirection.Ascending);
+			int index = page.DefaultUrlIndex;
+			return urls[index >= 0 && index < urls.Length ? index : 0];
 		}
 
 		/// <summary>
