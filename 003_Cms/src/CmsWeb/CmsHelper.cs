@@ -165,8 +165,8 @@ namespace Telerik.Cms.Web
                     for (int i = 0; i < cmsControl.PageLinks.Count; i++)
                     {
                         CmsWebControlLink link = cmsControl.PageLinks_static[i];
-                        CmsPage p = (CmsPage)link.Page;
-                        if (p.Status == PageStatus.Published && manager.Provider.Application == p.Application)
+                        CmsPage p = link.Page as CmsPage;
+                        if (p != null && p.Status == PageStatus.Published && manager.Provider.Application == p.Application)
                             cpis.Add(new PageInfo(link.Page.MenuName, p.DefaultUrl.Url));
                     }
                 }
