@@ -221,7 +221,7 @@ namespace Telerik.Versioning
             if (query.Count == 1)
             {
                 VersionItem vi = query[0];
-                if (vi.CurrentTransaction == null) 
+                if (((IOdbClass)vi).CurrentTransaction == null) 
                     new Transaction().Join(vi);
                 
                 return vi;
