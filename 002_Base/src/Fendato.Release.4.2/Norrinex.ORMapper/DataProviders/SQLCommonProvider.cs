@@ -124,6 +124,46 @@ namespace Norrinex.ORMapper.DataProviders
             return new Connection(this, con);
         }
 
+        /// <summary>
+        /// Reserves cacheSize values of a counter of the NN_Counters table (the one that AutoGenID keys use);
+        /// the VERSION counter comes from the clock, as in the base provider. 0 for an unknown counter.
+        /// </summary>
+        public override void GetCounterValues(string counter, int cacheSize, out long currentValue, out long maxValue)
+        {
+            if (String.Compare(counter, "VERSION", true) == 0)
+            {
+                base.GetCounterValues(counter, cacheSize, out currentValue, out maxValue);
+                return;
+            }
+            currentValue = 0;
+            maxValue = 0;
+            Connection con = GetConnection();
+            try
+            {
+                con.BeginTransaction();
+                IDbCommand cmd = con.CreateCommand();
+                IDbDataParameter id = cmd.CreateParameter();
+                id.ParameterName = string.Format(paramNameFormat, "id");
+                id.DbType = DbType.String;
+                id.Value = counter;
+                cmd.Parameters.Add(id);
+                cmd.CommandText = "UPDATE " + SQLBlockBuilder.NNCounterTable + " SET CounterValue = CounterValue + " + cacheSize +
+                    " WHERE CounterID = " + id.ParameterName;
+                if (cmd.ExecuteNonQuery() == 1)
+                {
+                    cmd.CommandText = "SELECT CounterValue FROM " + SQLBlockBuilder.NNCounterTable + " WHERE CounterID = " + id.ParameterName;
+                    maxValue = Convert.ToInt64(cmd.ExecuteScalar()) - 1;
+                    currentValue = maxValue - cacheSize + 1;
+                }
+                con.Commit();
+            }
+            finally
+            {
+                con.EndTransaction();
+                ReleaseConnection(con);
+            }
+        }
+
         protected override long BeginUpdate(Connection con)
         {
             {
