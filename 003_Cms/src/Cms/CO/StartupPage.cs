@@ -117,7 +117,7 @@ namespace Telerik.Cms.Web
             XmlElement add = (XmlElement)config.SelectSingleNode("/configuration/connectionStrings/add[@name='" + ConnectionName + "']");
             add.SetAttribute("connectionString", connection.Text);
             config.Save(Server.MapPath("~/web.config"));
-            Response.Redirect(Request.RawUrl, true);
+            Restarting(Request.RawUrl);
         }
 
         /// <summary>
@@ -139,7 +139,19 @@ namespace Telerik.Cms.Web
             XmlDocument config = LoadConfig();
             ((XmlElement)config.SelectSingleNode("/configuration/telerik/cms")).SetAttribute("disabled", "false");
             config.Save(Server.MapPath("~/web.config"));
-            Response.Redirect("~/Login.aspx", true);
+            Restarting(ResolveUrl("~/Login.aspx"));
+        }
+
+        /// <summary>
+        /// Goes on to a URL once the application has restarted on the changed web.config
+        /// (a request that comes while the application unloads is lost).
+        /// </summary>
+        private void Restarting(string url)
+        {
+            Response.Clear();
+            Response.Write("<html><head><meta http-equiv=\"refresh\" content=\"5;url=" + Server.HtmlEncode(url) +
+                "\" /><title>Sitefinity start-up</title></head><body><p>The site restarts with the new settings.</p></body></html>");
+            Response.End();
         }
 
         private XmlDocument LoadConfig()
