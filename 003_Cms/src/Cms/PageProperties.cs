@@ -504,7 +504,7 @@ namespace Telerik.Cms.Web.UI
 
 		#region Form helpers
 
-		private TextBox AddTextBox(Control list, string id, string label, bool multiLine)
+		internal static TextBox AddTextBox(Control list, string id, string label, bool multiLine)
 		{
 			TextBox box = new TextBox();
 			box.ID = id;
@@ -529,7 +529,7 @@ namespace Telerik.Cms.Web.UI
 			return box;
 		}
 
-		private static void AddField(Control list, string label, Control field)
+		internal static void AddField(Control list, string label, Control field)
 		{
 			HtmlGenericControl item = new HtmlGenericControl("li");
 			list.Controls.Add(item);

@@ -153,7 +153,7 @@ namespace Telerik.Cms.Web.UI
 			HtmlGenericControl list = new HtmlGenericControl("ol");
 			fieldset.Controls.Add(list);
 
-			nameBox = AddTextBox(list, "name", Messages.TemplateName, false);
+			nameBox = PageProperties.AddTextBox(list, "name", Messages.TemplateName, false);
 			RequiredFieldValidator nameRequired = Util.CreateRequiredFieldValidator("nameRequired", ValidationGroupName, nameBox, "The template must have a name.");
 			nameBox.Parent.Controls.Add(nameRequired);
 
@@ -168,13 +168,13 @@ namespace Telerik.Cms.Web.UI
 			masterPageControl.Attributes.Add("class", "masterPage");
 			masterItem.Controls.Add(masterPageControl);
 
-			titleBox = AddTextBox(list, "title", "Title", false);
-			descriptionBox = AddTextBox(list, "description", "Description", true);
-			keywordsBox = AddTextBox(list, "keywords", "Keywords", true);
+			titleBox = PageProperties.AddTextBox(list, "title", "Title", false);
+			descriptionBox = PageProperties.AddTextBox(list, "description", "Description", true);
+			keywordsBox = PageProperties.AddTextBox(list, "keywords", "Keywords", true);
 
 			themeList = new DropDownList();
 			themeList.ID = "theme";
-			AddField(list, Messages.Theme, themeList);
+			PageProperties.AddField(list, Messages.Theme, themeList);
 
 			HtmlGenericControl tagsSet = new HtmlGenericControl("fieldset");
 			tagsSet.Attributes.Add("class", "headerTags");
@@ -378,34 +378,6 @@ namespace Telerik.Cms.Web.UI
 			}
 
 			tran.Commit();
-		}
-
-		#endregion
-
-		#region Form helpers
-
-		private TextBox AddTextBox(Control list, string id, string label, bool multiLine)
-		{
-			TextBox box = new TextBox();
-			box.ID = id;
-			if (multiLine)
-			{
-				box.TextMode = TextBoxMode.MultiLine;
-				box.Rows = 3;
-			}
-			AddField(list, label, box);
-			return box;
-		}
-
-		private static void AddField(Control list, string label, Control field)
-		{
-			HtmlGenericControl item = new HtmlGenericControl("li");
-			list.Controls.Add(item);
-			FieldLabel fieldLabel = new FieldLabel();
-			fieldLabel.Text = label;
-			fieldLabel.TargetID = field.ID;
-			item.Controls.Add(fieldLabel);
-			item.Controls.Add(field);
 		}
 
 		#endregion
