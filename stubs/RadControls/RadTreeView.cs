@@ -3,10 +3,12 @@
 // links post back to expand (raising NodeExpand for server-side nodes) and collapse, node texts post
 // back as NodeClick when AutoPostBack is on, the selected node is an editable text box when
 // AllowNodeEditing is on (a changed text raises NodeEdit), and a page script may post
-// "Drop:<source path>:<target path>" to raise NodeDrop. The Before* client hooks are kept, not called.
+// "Drop:<source path>:<target path>" to raise NodeDrop. A node's text calls the BeforeClientClick hook,
+// when there is one, with the node's Value and Text; the other Before* client hooks are kept, not called.
 using System;
 using System.Collections.Specialized;
 using System.Text;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Telerik.WebControls.RadTreeViewContextMenu;
@@ -229,6 +231,9 @@ namespace Telerik.WebControls
 				string tip = string.IsNullOrEmpty(node.ToolTip) ? string.Empty : " title=\"" + RadHelper.Encode(node.ToolTip) + "\"";
 				if (node.Selected && AllowNodeEditing)
 					html.AppendFormat("<input type=\"text\" class=\"{0}\" name=\"{1}$edit${2}\" value=\"{3}\"{4} />", RadHelper.Encode(css), UniqueID, nodePath, RadHelper.Encode(node.Text), tip);
+				else if (BeforeClientClick.Length > 0)
+					html.AppendFormat("<a class=\"{0}\" href=\"#\" onclick=\"{1}\"{2}>{3}</a>", RadHelper.Encode(css), RadHelper.Encode("return " + BeforeClientClick + "({Value:'"
+						+ HttpUtility.JavaScriptStringEncode(node.Value) + "',Text:'" + HttpUtility.JavaScriptStringEncode(node.Text) + "'});"), tip, RadHelper.Encode(node.Text));
 				else if (AutoPostBack)
 					html.AppendFormat("<a class=\"{0}\" href=\"{1}\"{2}>{3}</a>", RadHelper.Encode(css), RadHelper.Encode(RadHelper.PostBackHref(this, "Click:" + nodePath)), tip, RadHelper.Encode(node.Text));
 				else

@@ -116,7 +116,7 @@ namespace Telerik.Cms
     public void SortStaticUrls()
     {
       //sort the static collection and set loaded to true
-      if ((!Urls_static.Loaded || !sorted) && Urls.Count > 1)
+      if (Urls.Count > 1)
       {
         Urls_static.Sort("Ordinal", ListSortDirection.Ascending);
         sorted = true;

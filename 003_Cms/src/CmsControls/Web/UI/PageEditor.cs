@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -35,6 +36,7 @@ namespace Telerik.Cms.Web.UI
 		private string errorMessage;
 		private HtmlGenericControl messageControl;
 		private SitefinityManager manager;
+		private List<Control> removedControls = new List<Control>();
 
 		#region Properties
 
@@ -110,7 +112,10 @@ namespace Telerik.Cms.Web.UI
 		{
 			base.OnInit(e);
 			if (Page != null)
+			{
 				Page.RegisterRequiresControlState(this);
+				Page.PreRenderComplete += new EventHandler(Page_PreRenderComplete);
+			}
 		}
 
 		protected override object SaveControlState()
@@ -357,8 +362,33 @@ namespace Telerik.Cms.Web.UI
 
 		#endregion
 
+		/// <summary>
+		/// Mono keeps the control state of a page by the order in which its controls register for it: the
+		/// controls of the view shown before give up their places once this request's controls have
+		/// registered (a control that registers in a freed place would get the state saved there), or the
+		/// controls of the next view get their state on the next postback.
+		/// </summary>
+		private void FindControlState(ControlCollection controls)
+		{
+			foreach (Control control in controls)
+			{
+				if (Page.RequiresControlState(control))
+					removedControls.Add(control);
+				if (control.HasControls())
+					FindControlState(control.Controls);
+			}
+		}
+
+		private void Page_PreRenderComplete(object sender, EventArgs e)
+		{
+			foreach (Control control in removedControls)
+				Page.UnregisterRequiresControlState(control);
+		}
+
 		private void Recreate()
 		{
+			if (Page != null && HasControls())
+				FindControlState(Controls);
 			rebind = true;
 			ChildControlsCreated = false;
 		}

@@ -106,6 +106,8 @@ namespace Telerik.Cms.Web.UI
             Controls.Add(dataSource);
 
             listCnt = new ListContainer(this);
+            // under Mono a loaded template is a user control that makes its controls when it joins the page
+            Controls.Add(listCnt);
             if (listTemplate == null)
             {
                 if (Page != null)
@@ -139,8 +141,6 @@ namespace Telerik.Cms.Web.UI
                 //no worflow components, hide select column
                 grid.Columns[0].Visible = false;
             }
-
-            Controls.Add(listCnt);
         }
 
         protected override void OnPreRender(EventArgs e)

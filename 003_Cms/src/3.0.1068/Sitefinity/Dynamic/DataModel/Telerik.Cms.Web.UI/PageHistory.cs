@@ -128,6 +128,8 @@ namespace Telerik.Cms.Web.UI
 			this.Controls.Add(this.dataSource);
 			
             this.listCnt = new ListContainer(this);
+            // under Mono a loaded template is a user control that makes its controls when it joins the page
+            this.Controls.Add(listCnt);
             // Create grid                  
 			if (this.listTemplate == null)
 			{
@@ -150,7 +152,6 @@ namespace Telerik.Cms.Web.UI
 			grid.RowCommand += new GridViewCommandEventHandler(this.grid_RowCommand);
 			
 			
-			this.Controls.Add(listCnt);
 			           
 
             if (dataBinding && this.sourcePage != null)

@@ -44,6 +44,14 @@ namespace Telerik.Cms.Web.UI
 			}
 		}
 
+        public override bool CanRetrieveTotalRowCount
+        {
+            get
+            {
+                return true;
+            }
+        }
+
         public PageHistoryDataSourceView(PageHistoryDataSource owner, string name)
             : base(owner, name)
         {
