@@ -139,6 +139,8 @@ namespace Telerik.Cms.Web
 
         private void BeginRequest(object sender, EventArgs e)
         {
+            // the object cache of this thread holds the objects of the request it served before
+            Norrinex.ORMapper.Base.DataConnection.InitWebRequest();
             HttpContext context = HttpContext.Current;
             string url = GetUrl(context);
             string[] parts = url.Split('?');

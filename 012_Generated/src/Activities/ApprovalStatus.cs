@@ -5,12 +5,12 @@ namespace Telerik.Workflow
 	/// </summary>
 	public enum ApprovalStatus
 	{
-		Draft = 0,
-		WaitingForApproval = 1,
-		Approved = 2,
-		Declined = 3,
-		Published = 4,
-		// The name the pages grid uses for WaitingForApproval
-		Approval = WaitingForApproval
+		// no approval status: the pages grid offers every status but this one as a filter
+		None = 0,
+		Draft = 1,
+		WaitingForApproval = 2,
+		Approved = 3,
+		Declined = 4,
+		Published = 5
 	}
 }

@@ -78,6 +78,16 @@ namespace Telerik.Workflow.WebControls
 				AddWaitingEvents(child);
 		}
 
+		/// <summary>
+		/// The buttons are made again from the commands of the view state: a container may have asked for
+		/// CommandsCount before the view state came.
+		/// </summary>
+		protected override void LoadViewState(object savedState)
+		{
+			base.LoadViewState(savedState);
+			ChildControlsCreated = false;
+		}
+
 		protected override void CreateChildControls()
 		{
 			Controls.Clear();

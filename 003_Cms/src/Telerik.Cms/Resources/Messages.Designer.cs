@@ -735,15 +735,6 @@ namespace Telerik.Cms.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Waiting for approval.
-        /// </summary>
-        internal static string PageStatus_Approval {
-            get {
-                return ResourceManager.GetString("PageStatus_Approval", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Approved.
         /// </summary>
         internal static string PageStatus_Approved {

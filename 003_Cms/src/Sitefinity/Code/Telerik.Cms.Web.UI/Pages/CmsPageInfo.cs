@@ -58,7 +58,8 @@ namespace Telerik.Cms.Web.UI
 			if (this.lockedBy == null)
 				this.lockedBy = string.Empty;
 
-			this.workflowStatus = page.Status == PageStatus.Published ? ApprovalStatus.Published : ApprovalStatus.Draft;
+			// a page that no workflow runs for has no approval status
+			this.workflowStatus = ApprovalStatus.None;
 			CmsSectionHandler settings = ConfigHelper.CmsHandler;
 			if (settings != null && settings.AllowPageWorkflow)
 			{
@@ -146,7 +147,7 @@ namespace Telerik.Cms.Web.UI
 
 		/// <summary>
 		/// Gets the approval status of the page: the status of its page workflow when workflow is on and the
-		/// page has one; otherwise Published for a published page and Draft for any other.
+		/// page has one; otherwise None.
 		/// </summary>
 		public ApprovalStatus WorkflowStatus
 		{

@@ -297,7 +297,7 @@ namespace Telerik.Cms.Web.UI
                         switch (pageWorkflow.ApprovalStatus)
                         {
                             case ApprovalStatus.Draft: hasPermission = permission.CheckDemand(PageRights.Modify); break;
-                            case ApprovalStatus.Approval: hasPermission = permission.CheckDemand(PageRights.Approve); break;
+                            case ApprovalStatus.WaitingForApproval: hasPermission = permission.CheckDemand(PageRights.Approve); break;
                             case ApprovalStatus.Published: hasPermission = permission.CheckDemand(PageRights.Publish); break;
                         }
 
