@@ -133,6 +133,48 @@ namespace Tests
 			return Send(new Uri(page.Url, action).PathAndQuery, data.ToString());
 		}
 
+		/// <summary>
+		/// Posts the form back as its script's __doPostBack does: every field as the browser sends it (text and hidden
+		/// inputs, checked boxes, selected options, text areas), __EVENTTARGET and __EVENTARGUMENT, then the given
+		/// fields (name, value, ...; a null value leaves the field out).
+		/// </summary>
+		public Answer PostBack(Answer page, string target, string argument, params string[] fields)
+		{
+			Dictionary<string, string> form = new Dictionary<string, string>();
+			string body = Regex.Match(page.Body, "<form.*</form>", RegexOptions.Singleline).Value;
+			foreach (Match input in Regex.Matches(body, "<input[^>]*>"))
+			{
+				string type = Attribute(input.Value, "type") ?? "text", name = Attribute(input.Value, "name");
+				bool on = input.Value.Contains(" checked=");
+				if (name != null && (type == "text" || type == "hidden" || type == "password" || ((type == "checkbox" || type == "radio") && on)))
+					form[name] = WebUtility.HtmlDecode(Attribute(input.Value, "value") ?? (type == "checkbox" ? "on" : ""));
+			}
+			foreach (Match select in Regex.Matches(body, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
+			{
+				Match option = Regex.Match(select.Groups[2].Value, "<option selected=\"selected\" value=\"([^\"]*)\"");
+				if (!option.Success)
+					option = Regex.Match(select.Groups[2].Value, "<option[^>]* value=\"([^\"]*)\"");
+				if (option.Success)
+					form[WebUtility.HtmlDecode(select.Groups[1].Value)] = WebUtility.HtmlDecode(option.Groups[1].Value);
+			}
+			foreach (Match area in Regex.Matches(body, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</textarea>", RegexOptions.Singleline))
+				form[WebUtility.HtmlDecode(area.Groups[1].Value)] = WebUtility.HtmlDecode(area.Groups[2].Value.TrimStart('\r', '\n'));
+			form["__EVENTTARGET"] = target;
+			form["__EVENTARGUMENT"] = argument;
+			for (int i = 0; i < fields.Length; i += 2)
+			{
+				if (fields[i + 1] == null)
+					form.Remove(fields[i]);
+				else
+					form[fields[i]] = fields[i + 1];
+			}
+			StringBuilder data = new StringBuilder();
+			foreach (KeyValuePair<string, string> field in form)
+				Append(data, field.Key, field.Value);
+			string action = WebUtility.HtmlDecode(Attribute(Regex.Match(page.Body, "<form[^>]*>").Value, "action"));
+			return Send(new Uri(page.Url, action).PathAndQuery, data.ToString());
+		}
+
 		public Answer LogIn(string user, string password)
 		{
 			Answer login = Get("/Login.aspx");
@@ -172,7 +214,7 @@ namespace Tests
 		{
 			if (data.Length > 0)
 				data.Append('&');
-			data.Append(Uri.EscapeDataString(name)).Append('=').Append(Uri.EscapeDataString(value));
+			data.Append(WebUtility.UrlEncode(name)).Append('=').Append(WebUtility.UrlEncode(value));
 		}
 
 		private static string Attribute(string tag, string name)
@@ -186,7 +228,7 @@ namespace Tests
 	/// The site's jobs, through the site as ./start.sh serves it.
 	/// </summary>
 	[Collection("PostgreSQL")]
-	public class SiteTests : IClassFixture<ServedSite>
+	public partial class SiteTests : IClassFixture<ServedSite>
 	{
 		private readonly ServedSite site;
 

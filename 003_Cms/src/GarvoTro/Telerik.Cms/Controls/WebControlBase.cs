@@ -601,6 +601,8 @@ namespace Telerik.Cms
         }
         public virtual void Delete()
         {
+            // the links to the pages and versions go first: the check below refuses a control that still has them
+            DeleteObject();
             nn_DeleteObject();
             OdbClassHelper.DeleteClass(this, ref nn_state);
         }

@@ -1244,6 +1244,8 @@ namespace Telerik.Cms
 
 		public virtual void Delete()
 		{
+			// the links to the controls go first: the check below refuses a version that still has them
+			DeleteObject();
 			nn_DeleteObject();
 			OdbClassHelper.DeleteClass(this, ref nn_state);
 		}
