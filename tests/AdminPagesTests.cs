@@ -323,7 +323,10 @@ namespace Tests
 		{
 			string config = Path.Combine(site.Folder, "web.config");
 			string settings = File.ReadAllText(config);
-			File.WriteAllText(config, settings.Replace("allowPageWorkflow=\"false\"", "allowPageWorkflow=\"true\""));
+			System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
+			xml.LoadXml(settings);
+			((System.Xml.XmlElement)xml.SelectSingleNode("/configuration/telerik/cms")).SetAttribute("allowPageWorkflow", "true");
+			xml.Save(config);
 			Thread.Sleep(5000);
 			try
 			{

@@ -140,6 +140,30 @@ namespace Tests
 		/// </summary>
 		public Answer PostBack(Answer page, string target, string argument, params string[] fields)
 		{
+			StringBuilder data = new StringBuilder();
+			foreach (KeyValuePair<string, string> field in Form(page, "__EVENTTARGET", target, "__EVENTARGUMENT", argument, fields))
+				Append(data, field.Key, field.Value);
+			return Send(Action(page), data.ToString(), "application/x-www-form-urlencoded");
+		}
+
+		/// <summary>
+		/// Posts the form as a multipart form with a file: the fields as PostBack sends them, the submit button
+		/// (name, value) and the file (input name, file name, content).
+		/// </summary>
+		public Answer Upload(Answer page, string[] button, string[] file, params string[] fields)
+		{
+			string boundary = "----" + Guid.NewGuid().ToString("N");
+			StringBuilder data = new StringBuilder();
+			Dictionary<string, string> form = Form(page, button[0], button[1], "__EVENTTARGET", "", fields);
+			foreach (KeyValuePair<string, string> field in form)
+				data.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
+			data.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + file[0] + "\"; filename=\"" + file[1]
+				+ "\"\r\nContent-Type: application/octet-stream\r\n\r\n" + file[2] + "\r\n--" + boundary + "--\r\n");
+			return Send(Action(page), data.ToString(), "multipart/form-data; boundary=" + boundary);
+		}
+
+		private static Dictionary<string, string> Form(Answer page, string name1, string value1, string name2, string value2, string[] fields)
+		{
 			Dictionary<string, string> form = new Dictionary<string, string>();
 			string body = Regex.Match(page.Body, "<form.*</form>", RegexOptions.Singleline).Value;
 			foreach (Match input in Regex.Matches(body, "<input[^>]*>"))
@@ -159,8 +183,8 @@ namespace Tests
 			}
 			foreach (Match area in Regex.Matches(body, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</textarea>", RegexOptions.Singleline))
 				form[WebUtility.HtmlDecode(area.Groups[1].Value)] = WebUtility.HtmlDecode(area.Groups[2].Value.TrimStart('\r', '\n'));
-			form["__EVENTTARGET"] = target;
-			form["__EVENTARGUMENT"] = argument;
+			form[name1] = value1;
+			form[name2] = value2;
 			for (int i = 0; i < fields.Length; i += 2)
 			{
 				if (fields[i + 1] == null)
@@ -168,11 +192,13 @@ namespace Tests
 				else
 					form[fields[i]] = fields[i + 1];
 			}
-			StringBuilder data = new StringBuilder();
-			foreach (KeyValuePair<string, string> field in form)
-				Append(data, field.Key, field.Value);
+			return form;
+		}
+
+		private static string Action(Answer page)
+		{
 			string action = WebUtility.HtmlDecode(Attribute(Regex.Match(page.Body, "<form[^>]*>").Value, "action"));
-			return Send(new Uri(page.Url, action).PathAndQuery, data.ToString());
+			return new Uri(page.Url, action).PathAndQuery;
 		}
 
 		public Answer LogIn(string user, string password)
@@ -183,6 +209,11 @@ namespace Tests
 
 		private Answer Send(string path, string form)
 		{
+			return Send(path, form, "application/x-www-form-urlencoded");
+		}
+
+		private Answer Send(string path, string form, string contentType)
+		{
 			Uri url = new Uri("http://127.0.0.1:" + ServedSite.Port + path);
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 			request.AllowAutoRedirect = false;
@@ -191,7 +222,7 @@ namespace Tests
 			if (form != null)
 			{
 				request.Method = "POST";
-				request.ContentType = "application/x-www-form-urlencoded";
+				request.ContentType = contentType;
 				byte[] bytes = Encoding.UTF8.GetBytes(form);
 				using (Stream stream = request.GetRequestStream())
 					stream.Write(bytes, 0, bytes.Length);

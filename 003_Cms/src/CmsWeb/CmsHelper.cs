@@ -59,6 +59,9 @@ namespace Telerik.Cms.Web
                                             toolboxItem = (ToolboxItem)Activator.CreateInstance(attr.ToolboxItemType);
                                         else
                                             toolboxItem = (ToolboxItem)Activator.CreateInstance(attr.ToolboxItemType, new object[] { t });
+                                        // Mono's WebControlToolboxItem (of every WebControl) leaves the item empty
+                                        if (string.IsNullOrEmpty(toolboxItem.TypeName))
+                                            toolboxItem = null;
                                     }
 
                                     if (toolboxItem == null)

@@ -330,6 +330,9 @@ namespace Telerik.Cms.Web.UI
                                     ti = (ToolboxItem)Activator.CreateInstance(ta.ToolboxItemType, control.ControlType);
                                 title = ti.DisplayName;
                                 description = ti.Description;
+                                // Mono's WebControlToolboxItem (of every WebControl) leaves the item empty
+                                if (string.IsNullOrEmpty(title))
+                                    title = control.ControlType.Name;
                             }
                             else
                             {

@@ -521,6 +521,13 @@ namespace Telerik.Cms.Web.UI
 				if (config != null)
 				{
 					config.Save();
+					// Mono keeps the application (and the configuration it read) when it saves web.config itself:
+					// it restarts once this response is on its way
+					System.Threading.ThreadPool.QueueUserWorkItem(delegate
+					{
+						System.Threading.Thread.Sleep(1000);
+						System.Web.HttpRuntime.UnloadAppDomain();
+					});
 				}
 			}
 		}

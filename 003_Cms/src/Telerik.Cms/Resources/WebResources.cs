@@ -4,3 +4,6 @@ using System.Web.UI;
 [assembly: WebResource("Telerik.Cms.Resources.SiteMapPanel.js", "text/javascript")]
 [assembly: WebResource("Telerik.Cms.Resources.managePagesGrid.js", "text/javascript")]
 [assembly: WebResource("Telerik.Cms.Resources.pagehistory.js", "text/javascript")]
+[assembly: WebResource("Telerik.Cms.Resources.toolbox.js", "text/javascript")]
+[assembly: WebResource("Telerik.Cms.Resources.controldesigner.js", "text/javascript")]
+[assembly: WebResource("Telerik.Cms.Resources.ctrlUpl.js", "text/javascript")]

@@ -1,0 +1,173 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// The page editor (&lt;url&gt;?cmspagemode=edit) as a browser drives it: toolbox.js puts the chosen control ("sel"),
+	/// the zone and the place ("tIdx") into the toolbox's fields and clicks Add or the hidden "moveCtrl";
+	/// controldesigner.js opens the control editor (~/Admin/ControlEditor.aspx) in the properties window.
+	/// </summary>
+	public class PageEditorSession
+	{
+		public readonly Browser Browser;
+		public readonly string Url;
+		public Answer Page;
+
+		public PageEditorSession(Browser browser, string url)
+		{
+			Browser = browser;
+			Url = url;
+			Page = browser.Get(url + "?cmspagemode=edit");
+			Assert.Equal(HttpStatusCode.OK, Page.Status);
+		}
+
+		private string Toolbox
+		{
+			get { return Regex.Match(Page.Body, "ToolBox.Create\\(\"([^\"]*)\"").Groups[1].Value.Replace('_', '$') + "$"; }
+		}
+
+		public string[] Controls
+		{
+			get
+			{
+				MatchCollection names = Regex.Matches(Page.Body, "class=\"controlName\"[^>]*>([^<]*)<");
+				string[] list = new string[names.Count];
+				for (int i = 0; i < list.Length; i++)
+					list[i] = names[i].Groups[1].Value;
+				return list;
+			}
+		}
+
+		public void Add(string toolboxName, string zone)
+		{
+			string id = Regex.Match(Page.Body, "controlId=\"([^\"]*)\"[^>]*>" + Regex.Escape(toolboxName) + "<").Groups[1].Value;
+			Assert.NotEqual("", id);
+			Page = Browser.PostBack(Page, "", "", Toolbox + "sel", id, Toolbox + "addCtrl_zns", zone, Toolbox + "addCtrl", "Add");
+		}
+
+		public void Move(int control, string zone, int index)
+		{
+			Page = Browser.PostBack(Page, "", "", Toolbox + "sel", ControlId(control), Toolbox + "tIdx", index.ToString(),
+				Toolbox + "addCtrl_zns", zone, Toolbox + "moveCtrl", "");
+		}
+
+		public void Delete(int control)
+		{
+			MatchCollection deletes = Regex.Matches(Page.Body, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\"><strong>Delete<");
+			Page = Browser.PostBack(Page, deletes[control].Groups[1].Value, "");
+		}
+
+		private string ControlId(int control)
+		{
+			return Regex.Matches(Page.Body, "controlManager.EditControl\\(&#39;([^&]*)&#39;")[control].Groups[1].Value;
+		}
+
+		/// <summary>
+		/// Edit on a control, a property set in the control editor and Done; the editor's script then refreshes the page.
+		/// </summary>
+		public void SetProperty(int control, string property, string value)
+		{
+			Match edit = Regex.Matches(Page.Body, "controlManager.EditControl\\(&#39;([^&]*)&#39;,&#39;([^&]*)&#39;\\)")[control];
+			Answer editor = Browser.Get("/Admin/ControlEditor.aspx?ControlID=" + edit.Groups[1].Value + "&ClientID=" + edit.Groups[2].Value);
+			string field = Regex.Match(editor.Body, "name=\"([^\"]*\\$p_" + property + ")\"").Groups[1].Value;
+			Answer done = Browser.PostBack(editor, PagesAdmin.Target(editor.Body, "Done"), "", field, value);
+			Assert.Contains("parent.controlManager.Refresh();", done.Body);
+			Page = Browser.Get(Url + "?cmspagemode=edit");
+		}
+
+		/// <summary>
+		/// Publish or Cancel editing: back to the pages admin.
+		/// </summary>
+		public Answer Finish(string command)
+		{
+			Answer back = Browser.PostBack(Page, PagesAdmin.Target(Page.Body, command), "");
+			Assert.Equal(HttpStatusCode.Found, back.Status);
+			Assert.Contains("/Admin/Pages.aspx?select=", back.Location);
+			return back;
+		}
+	}
+
+	public partial class SiteTests
+	{
+		private static string Content(Answer page)
+		{
+			return Regex.Match(page.Body, "<div class=\"content\">(.*?)</div>", RegexOptions.Singleline).Groups[1].Value;
+		}
+
+		[Fact]
+		public void EditorAddsSetsMovesAndDeletesControlsAndPublishesThem()
+		{
+			PagesAdmin admin = new PagesAdmin(site);
+			admin.Create(PagesAdmin.Root, "edited-" + site.Suffix, Template);
+			PageEditorSession editor = new PageEditorSession(admin.Browser, "/edited-" + site.Suffix + ".aspx");
+			editor.Add("Text", "Content");
+			editor.Add("Link", "Content");
+			editor.Add("Image", "Content");
+			Assert.Equal(new string[] { "Label", "HyperLink", "Image" }, editor.Controls);
+			editor.SetProperty(0, "Text", "Hello " + site.Suffix);
+			editor.Move(0, "Content", 3);
+			Assert.Equal(new string[] { "HyperLink", "Image", "Label" }, editor.Controls);
+			editor.Delete(1);
+			Assert.Equal(new string[] { "HyperLink", "Label" }, editor.Controls);
+			editor.Finish("Publish");
+
+			string content = Content(new Browser().Get("/edited-" + site.Suffix + ".aspx"));
+			Assert.Matches("^\\s*<a[^>]*></a>\\s*<span[^>]*>Hello " + site.Suffix + "</span>", content);
+			Assert.DoesNotContain("<img", content);
+		}
+
+		[Fact]
+		public void CanceledEditingLeavesThePublishedPage()
+		{
+			PagesAdmin admin = new PagesAdmin(site);
+			admin.Create(PagesAdmin.Root, "canceled-" + site.Suffix, Template);
+			admin.Publish("/canceled-" + site.Suffix + ".aspx");
+			PageEditorSession editor = new PageEditorSession(admin.Browser, "/canceled-" + site.Suffix + ".aspx");
+			editor.Add("Text", "Content");
+			editor.SetProperty(0, "Text", "Draft " + site.Suffix);
+			editor.Finish("Cancel editing");
+			Assert.DoesNotContain("Draft " + site.Suffix, new Browser().Get("/canceled-" + site.Suffix + ".aspx").Body);
+			Assert.Empty(new PageEditorSession(admin.Browser, "/canceled-" + site.Suffix + ".aspx").Controls);
+		}
+
+		[Fact]
+		public void PageLockedByAnotherUserOpensInPreview()
+		{
+			// plain-{suffix} has a version checked out by "editor" (MakePages)
+			Browser browser = new Browser();
+			browser.LogIn(site.Administrator, site.Password);
+			Answer answer = browser.Get("/plain-" + site.Suffix + ".aspx?cmspagemode=edit");
+			Assert.Equal(HttpStatusCode.Found, answer.Status);
+			Assert.EndsWith("/plain-" + site.Suffix + ".aspx?cmspagemode=preview", answer.Location);
+		}
+
+		[Fact]
+		public void UploadedUserControlIsOfferedByTheToolboxAndShownOnAPage()
+		{
+			PagesAdmin admin = new PagesAdmin(site);
+			Answer uploader = admin.Browser.Get("/Admin/ControlUploader.aspx");
+			string[] upload = new string[] { Regex.Match(uploader.Body, "<input type=\"submit\" name=\"([^\"]*)\" value=\"Upload\"").Groups[1].Value, "Upload" };
+			string[] file = new string[] { "uploader$UploadASCX$file0", "Greeting" + site.Suffix + ".ascx",
+				"<%@ Control Language=\"C#\" %><p>Hello from a user control " + site.Suffix + "</p>" };
+
+			Assert.Contains("Control name is required.", admin.Browser.Upload(uploader, upload, file).Body);
+			Assert.Contains("An .ASCX file is required.", admin.Browser.Upload(uploader, upload,
+				new string[] { file[0], "notes.txt", "text" }, "uploader$ControlName", "Greeting").Body);
+			Answer done = admin.Browser.Upload(uploader, upload, file, "uploader$ControlName", "Greeting " + site.Suffix, "uploader$CategoryName", "Custom " + site.Suffix);
+			Assert.Contains("parent.toolbox.RefreshNeeded = true;", done.Body);
+			// the application restarts on its changed web.config
+			Thread.Sleep(6000);
+
+			admin = new PagesAdmin(site);
+			admin.Create(PagesAdmin.Root, "greeting-" + site.Suffix, Template);
+			PageEditorSession editor = new PageEditorSession(admin.Browser, "/greeting-" + site.Suffix + ".aspx");
+			Assert.Contains(">Custom " + site.Suffix + "</a>", editor.Page.Body);
+			editor.Add("Greeting " + site.Suffix, "Content");
+			editor.Finish("Publish");
+			Assert.Contains("<p>Hello from a user control " + site.Suffix + "</p>", new Browser().Get("/greeting-" + site.Suffix + ".aspx").Body);
+		}
+	}
+}
