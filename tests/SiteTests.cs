@@ -148,13 +148,13 @@ namespace Tests
 
 		/// <summary>
 		/// Posts the form as a multipart form with a file: the fields as PostBack sends them, the submit button
-		/// (name, value) and the file (input name, file name, content).
+		/// (name, value; a link button: "__EVENTTARGET" and its name) and the file (input name, file name, content).
 		/// </summary>
 		public Answer Upload(Answer page, string[] button, string[] file, params string[] fields)
 		{
 			string boundary = "----" + Guid.NewGuid().ToString("N");
 			StringBuilder data = new StringBuilder();
-			Dictionary<string, string> form = Form(page, button[0], button[1], "__EVENTTARGET", "", fields);
+			Dictionary<string, string> form = Form(page, button[0], button[1], "__EVENTARGUMENT", "", fields);
 			foreach (KeyValuePair<string, string> field in form)
 				data.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
 			data.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + file[0] + "\"; filename=\"" + file[1]

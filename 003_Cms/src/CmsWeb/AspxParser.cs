@@ -73,6 +73,10 @@ namespace Telerik.Cms.Web
         {
             System.Web.UI.Control c = page.LoadControl(masterPath);
             IList<System.Web.UI.Control> elements = ControlHelper.GetChildControls(c, typeof(System.Web.UI.WebControls.ContentPlaceHolder));
+            // the default content of the holders goes into the template's first version, in one transaction
+            Norrinex.ORMapper.Base.Transaction tran = new Norrinex.ORMapper.Base.Transaction();
+            tran.Join(template);
+            StagedPage staged = template.Staged;
             foreach (System.Web.UI.Control e in elements)
             {
                 foreach (System.Web.UI.Control element in e.Controls)
@@ -83,9 +87,10 @@ namespace Telerik.Cms.Web
                         if (string.IsNullOrEmpty(t.Trim()))
                             continue;
                     }
-                    template.Staged.AddControl(e.ID, element);
+                    staged.AddControl(e.ID, element);
                 }
             }
+            tran.Commit();
         }
     }
 }

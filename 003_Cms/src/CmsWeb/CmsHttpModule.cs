@@ -158,7 +158,8 @@ namespace Telerik.Cms.Web
             if (Path.GetExtension(file).Equals(".template", StringComparison.OrdinalIgnoreCase))
             {
                 CmsManager manager = new CmsManager();
-                PageTemplate template = manager.GetTemplate(Path.GetFileNameWithoutExtension(file));
+                // the name as the template has it: the database compares names case by case
+                PageTemplate template = manager.GetTemplate(HttpUtility.UrlDecode(Path.GetFileNameWithoutExtension(parts[0])));
                 if (template != null)
                 {
                     context.Items["cmspageid"] = template.ID;

@@ -9,7 +9,7 @@ using System.Runtime.CompilerServices;
 
 namespace Telerik.Cms.Web.UI
 {
-    internal class TemplatesSummary : CompositeControl
+    public class TemplatesSummary : CompositeControl
     {
         private TemplatesSummaryCommandEventHandler m_delete;
         private TemplatesSummaryCommandEventHandler m_select;

@@ -149,7 +149,7 @@ namespace Telerik.Cms.Web.UI
                             ThumbData th = new ThumbData();
                             th.file = template;
 
-                            th.url = "http://" + this.Page.Request.Url.Authority + this.Page.ResolveUrl(string.Format("~/Common/PreviewMaster.aspx?masterPageFile={0}", HttpUtility.UrlEncode(template.Name)));
+                            th.url = "http://" + this.Page.Request.Url.Authority + this.Page.ResolveUrl(string.Format("~/Admin/PreviewMaster.aspx?masterPageFile={0}", HttpUtility.UrlEncode(template.Name)));
                             th.cookies = this.Page.Request.Cookies;
 
                             Thread t = new Thread(new ParameterizedThreadStart(doTemplateThumbnail));
