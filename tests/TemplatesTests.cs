@@ -59,8 +59,15 @@ namespace Tests
 			Assert.NotNull(TemplateRow(admin.Browser.Get("/Admin/Templates.aspx"), "Uploaded " + site.Suffix));
 
 			admin.Page = admin.Browser.Get("/Admin/Pages.aspx");
-			admin.Create(PagesAdmin.Root, "uploaded-" + site.Suffix, "Uploaded " + site.Suffix);
-			admin.Publish("/uploaded-" + site.Suffix + ".aspx");
+			admin.Create(PagesAdmin.Root, "uploaded-" + site.Suffix, Template);
+			// the editor's template list: toolbox.SetTheme() opens the editor again with cmstheme and cmstemplate
+			PageEditorSession editor = new PageEditorSession(admin.Browser, "/uploaded-" + site.Suffix + ".aspx");
+			string id = Regex.Match(editor.Page.Body, "<option value=\"([^\"]*)\">Uploaded " + site.Suffix + "<").Groups[1].Value;
+			Answer switched = admin.Browser.Get("/uploaded-" + site.Suffix + ".aspx?cmspagemode=edit&cmstheme=&cmstemplate=" + id);
+			Assert.EndsWith("/uploaded-" + site.Suffix + ".aspx?cmspagemode=edit", switched.Location);
+			editor = new PageEditorSession(admin.Browser, "/uploaded-" + site.Suffix + ".aspx");
+			Assert.Contains("<h1>Uploaded master " + site.Suffix + "</h1>", editor.Page.Body);
+			editor.Finish("Publish");
 			Assert.Contains("<h1>Uploaded master " + site.Suffix + "</h1>", new Browser().Get("/uploaded-" + site.Suffix + ".aspx").Body);
 		}
 
