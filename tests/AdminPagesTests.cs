@@ -165,26 +165,49 @@ namespace Tests
 			Assert.Contains("<iframe src='/default.aspx'", admin.Browser.Get("/Admin/Live.aspx").Body);
 		}
 
-		[Fact]
-		public void UserWithoutRightsSeesNeitherFilesNorAdministration()
+		/// <summary>
+		/// A user of the served site (application "/", password "secret1") made through its membership provider, and
+		/// put into a role (made when missing) when one is given.
+		/// </summary>
+		public static void MakeUser(string name, string role)
 		{
-			TelerikMembershipProvider membership = new TelerikMembershipProvider();
 			NameValueCollection config = new NameValueCollection();
 			config.Add("connectionStringName", "Sitefinity");
 			config.Add("applicationName", "/");
 			config.Add("requiresQuestionAndAnswer", "false");
 			config.Add("minRequiredNonalphanumericCharacters", "0");
+			TelerikMembershipProvider membership = new TelerikMembershipProvider();
 			membership.Initialize("Sitefinity", config);
 			MembershipCreateStatus status;
-			membership.CreateUser("editor" + site.Suffix, "secret1", "editor" + site.Suffix + "@example.com", null, null, true, null, out status);
+			membership.CreateUser(name, "secret1", name + "@example.com", null, null, true, null, out status);
 			Assert.Equal(MembershipCreateStatus.Success, status);
+			if (role == null)
+				return;
+			// the providers take their settings out of the collection
+			config = new NameValueCollection();
+			config.Add("connectionStringName", "Sitefinity");
+			config.Add("applicationName", "/");
+			TelerikRoleProvider roles = new TelerikRoleProvider();
+			roles.Initialize("Sitefinity", config);
+			if (!roles.RoleExists(role))
+				roles.CreateRole(role);
+			roles.AddUsersToRoles(new string[] { name }, new string[] { role });
+		}
 
+		[Fact]
+		public void UserWithoutRightsSeesNeitherFilesNorAdministrationAndGetsTheErrorPage()
+		{
+			MakeUser("editor" + site.Suffix, null);
 			Browser browser = new Browser();
 			browser.LogIn("editor" + site.Suffix, "secret1");
 			Answer dashboard = browser.Get("/Admin/Default.aspx");
 			Assert.Contains("Pages.aspx\">Site Map", dashboard.Body);
 			Assert.DoesNotContain("Files.aspx", dashboard.Body);
 			Assert.DoesNotContain("CmsAdmin/Users.aspx", dashboard.Body);
+			// AdminPage.RightsRequired: the administration page needs the right to manage permissions
+			Answer administration = browser.Get("/Admin/CmsAdmin/Default.aspx");
+			Assert.Contains("An error occurred while the page was processed.", administration.Body);
+			Assert.DoesNotContain("Page approval", administration.Body);
 		}
 
 		[Fact]

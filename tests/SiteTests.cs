@@ -170,7 +170,8 @@ namespace Tests
 			{
 				string type = Attribute(input.Value, "type") ?? "text", name = Attribute(input.Value, "name");
 				bool on = input.Value.Contains(" checked=");
-				if (name != null && (type == "text" || type == "hidden" || type == "password" || ((type == "checkbox" || type == "radio") && on)))
+				// a browser sends no disabled field
+				if (name != null && !input.Value.Contains(" disabled=") && (type == "text" || type == "hidden" || type == "password" || ((type == "checkbox" || type == "radio") && on)))
 					form[name] = WebUtility.HtmlDecode(Attribute(input.Value, "value") ?? (type == "checkbox" ? "on" : ""));
 			}
 			foreach (Match select in Regex.Matches(body, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))

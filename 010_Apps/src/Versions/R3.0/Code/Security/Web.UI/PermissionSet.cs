@@ -193,10 +193,10 @@ namespace Telerik.Security.Web.UI
 				{
 					inheritanceDiv.Visible = false;
 				}
-			}
 
-			// Keep it in sync
-			inheritanceDivBottom.Visible = inheritanceDiv.Visible;
+				// Keep it in sync
+				inheritanceDivBottom.Visible = inheritanceDiv.Visible;
+			}
 		}
 
 		protected override int CreateChildControls(IEnumerable dataSource, bool dataBinding)
