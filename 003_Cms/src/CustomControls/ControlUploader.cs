@@ -392,7 +392,8 @@ namespace Telerik.Cms.Web.UI
 				{
 					ToolboxItem tbi = null;
 					ToolboxItemAttribute tbia = (ToolboxItemAttribute)TypeDescriptor.GetAttributes(type)[typeof(ToolboxItemAttribute)];
-					if (tbia != null && tbia.ToolboxItemType != null)
+					// Mono's WebControlToolboxItem (of every WebControl) cannot initialize itself
+					if (tbia != null && tbia.ToolboxItemType != null && tbia.ToolboxItemType.FullName != "System.Web.UI.Design.WebControlToolboxItem")
 					{
 						tbi = (ToolboxItem)Activator.CreateInstance(tbia.ToolboxItemType);
 						tbi.Initialize(type);
