@@ -167,14 +167,14 @@ namespace Telerik.FileManager
 		}
 
 		/// <summary>
-		/// Renames a folder.
+		/// Renames a folder, or a file: the file manager's list renames both through it.
 		/// </summary>
-		/// <param name="parent">The folder that holds the folder.</param>
-		/// <param name="oldName">The name of the folder.</param>
+		/// <param name="parent">The folder that holds the folder or file.</param>
+		/// <param name="oldName">The name of the folder or file.</param>
 		/// <param name="newName">The new name.</param>
 		/// <returns>True when the folder was renamed; false when the names are the same.</returns>
 		/// <exception cref="ArgumentException">The new name is not a valid folder name.</exception>
-		/// <exception cref="DirectoryNotFoundException">The folder does not exist.</exception>
+		/// <exception cref="DirectoryNotFoundException">The folder or file does not exist.</exception>
 		/// <exception cref="IOException">A file or folder with the new name exists.</exception>
 		public bool RenameFolder(DirectoryInfo parent, string oldName, string newName)
 		{
@@ -186,12 +186,16 @@ namespace Telerik.FileManager
 
 			string source = Path.Combine(parent.FullName, oldName);
 			string target = Path.Combine(parent.FullName, newName);
-			if (!Directory.Exists(source))
+			bool file = File.Exists(source);
+			if (!file && !Directory.Exists(source))
 				throw new DirectoryNotFoundException(string.Format(CultureInfo.CurrentCulture, "The folder '{0}' does not exist.", oldName));
 			if (Directory.Exists(target) || File.Exists(target))
 				throw new IOException(string.Format(CultureInfo.CurrentCulture, "There is already a file or folder named '{0}'.", newName));
 
-			Directory.Move(source, target);
+			if (file)
+				File.Move(source, target);
+			else
+				Directory.Move(source, target);
 			return true;
 		}
 

@@ -968,7 +968,9 @@ namespace Telerik.FileManager
             switch (e.Item.Value)
             {
                 case "Delete":
-                    this.DeleteFolder(targetFoldTreeNode.Value);
+                    // not the root: the site's own folder
+                    if (targetFoldTreeNode.Parent != null)
+                        this.DeleteFolder(targetFoldTreeNode.Value);
                     break;
                 case "Copy":
                     this.CopyToClipboard(new string[] { Directory.GetParent(targetFoldTreeNode.Value).FullName, targetFoldTreeNode.Text });
@@ -1183,11 +1185,11 @@ namespace Telerik.FileManager
                 {
                     if (gItem["Icon"].Text.Equals("folder"))
                     {
-                        return Path.Combine(selectedFolderName, gItem["Name"].Text);
+                        return Path.Combine(SelectedFolderName, gItem["Name"].Text);
                     }
                 }
             }
-            return selectedFolderName;
+            return SelectedFolderName;
         }
 
         #endregion
@@ -1396,7 +1398,7 @@ namespace Telerik.FileManager
                     {
                         this.SelectedFolderName = Path.Combine(foldernode.Value, itemnode.Text);
                     }
-                    else if (this.selectedFolderName.StartsWith(itemnode.Value))
+                    else if (this.SelectedFolderName.StartsWith(itemnode.Value))
                     {
                         this.SelectedFolderName = Path.Combine(foldernode.Value, itemnode.Text) + selectedFolderName.Substring(itemnode.Value.Length);
                     }
