@@ -12,7 +12,7 @@ var TelerikFileManager = {
 			menu.style.display = "none";
 			menu.style.position = "absolute";
 			document.onclick = function () { menu.style.display = "none"; };
-			var rows = document.getElementById(id).getElementsByTagName("tr");
+			var rows = document.getElementById(id + "_FilesList").getElementsByTagName("tr");
 			for (var i = 0; i < rows.length; i++) {
 				var box = rows[i].getElementsByTagName("input")[0];
 				if (!box || box.type != "checkbox")
