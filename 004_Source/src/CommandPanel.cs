@@ -93,12 +93,12 @@ namespace Telerik.Cms.Engine.WebControls.Admin
             if (String.IsNullOrEmpty(providerName))
             {
                 // get the global permissions
-                Telerik.Cms.Engine.Security.GlobalPermissions globalPermissions = (Telerik.Cms.Engine.Security.GlobalPermissions)ContentManager.SecurityRoots[ConfigHelper.Handler.DefaultProvider];
+                Telerik.Cms.Engine.Security.GlobalPermissions globalPermissions = (Telerik.Cms.Engine.Security.GlobalPermissions)ContentManager.SecurityRoots[Telerik.Cms.Engine.Configuration.ConfigHelper.Handler.DefaultProvider];
                 // create a GlobalPermission that demands access to view the control panel
                 GlobalPermission globalPermission = new GlobalPermission(globalPermissions, CrudRights.View);
                 // if current user has permissions to view the control panel select default provider
                 if (globalPermission.CheckDemand())
-                    providerName = ConfigHelper.Handler.DefaultProvider;
+                    providerName = Telerik.Cms.Engine.Configuration.ConfigHelper.Handler.DefaultProvider;
             }
 
             string[] authorizedProviders = null;

@@ -58,7 +58,7 @@ namespace Telerik.Cms.Engine
 		///<inheritdoc/>
 		public ISecured SecurityRoot
 		{
-			get { return this.SecurityRoots[ConfigHelper.Handler.DefaultProvider]; }
+			get { return this.SecurityRoots[Telerik.Cms.Engine.Configuration.ConfigHelper.Handler.DefaultProvider]; }
 		}
 
 		/// <summary>

@@ -6,7 +6,7 @@ using Telerik.Security.Permissions;
 
 namespace Telerik.Cms.Engine.Security
 {
-    public class GlobalPermissions : ISecured
+    public class GlobalPermissions : Telerik.Security.Permissions.ISecured
     {
         public GlobalPermissions(string providerName)
         {
@@ -86,7 +86,7 @@ namespace Telerik.Cms.Engine.Security
                 return permissions;
             }
         }
-        public ISecured Parent
+        public Telerik.Security.Permissions.ISecured Parent
         {
             get
             {

@@ -24,11 +24,11 @@ namespace Telerik.Cms.Engine
 		public override void SetVariable(string name, string value)
 		{
 			Transaction t = new Transaction();
-			Variable v = new Variable();
+			PersistentObjects.Variable v = new PersistentObjects.Variable();
 			v.Application = app;
 			v.Name = name;
 
-			Variable current = (Variable)OdbClass.LoadByPrimaryKey(v, odbProvider, ObDataCache.Current);
+			PersistentObjects.Variable current = (PersistentObjects.Variable)OdbClass.LoadByPrimaryKey(v, odbProvider, ObDataCache.Current);
 			if (current == null)
 				t.Create((current = v), OdbProvider);
 			else
@@ -40,7 +40,7 @@ namespace Telerik.Cms.Engine
 		///<inheritdoc/>
 		public override string GetVariable(string name)
 		{
-			Variable v = (Variable)OdbClass.LoadByPrimaryKey(new Variable() { Application = app, Name = name }, odbProvider, ObDataCache.Current);
+			PersistentObjects.Variable v = (PersistentObjects.Variable)OdbClass.LoadByPrimaryKey(new PersistentObjects.Variable() { Application = app, Name = name }, odbProvider, ObDataCache.Current);
 			if (v != null)
 				return v.Value;
 			return string.Empty;
@@ -208,7 +208,7 @@ namespace Telerik.Cms.Engine
 				MetaDataQuery q = new MetaDataQuery();
 				q.Provider = odbProvider;
 				q.AndCondition("Application", QueryCondition.EqualTo, Application);
-				QueryCondition condition = info.Condition;
+				QueryCondition condition = (QueryCondition)info.Condition;
 				q.AndCondition("Key", QueryCondition.EqualTo, info.Key);
 				if (info.To == null)
 				{
@@ -347,7 +347,7 @@ namespace Telerik.Cms.Engine
 			{
 				IMetaSearchInfo info = filter[0];
 				query.AndCondition("Application", QueryCondition.EqualTo, Application);
-				QueryCondition condition = info.Condition;
+				QueryCondition condition = (QueryCondition)info.Condition;
 				query.AndCondition("Key", QueryCondition.EqualTo, info.Key);
 				if (info.To == null)
 				{

@@ -9,7 +9,7 @@ namespace Telerik.Cms.Engine.WebControls
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
 
-    using Telerik.Net;
+    using Telerik.Web.UI;
     using Telerik.Cms.Engine.Resources;
     using Telerik.WebControls;
 

@@ -276,6 +276,8 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 				}
 			}
 			this.listTemplate.InstantiateIn(this.listCnt);
+			// under Mono a loaded template builds its controls when it joins the page: add the container first
+			this.Controls.Add(this.listCnt);
 
 			if (this.listCnt.CanSearch)
 			{
@@ -346,8 +348,6 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 
 			if (!hasDeleteContent)
 				this.listCnt.Grid.Columns[1].Visible = false;
-
-			this.Controls.Add(this.listCnt);
 		}
 		protected void CreateEditView()
 		{
@@ -490,7 +490,7 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 			this.permCnt.PermSet.Updating += new CancelEventHandler(this.PermSet_Updating);
 			this.Controls.Add(this.permCnt);
 
-			this.permCnt.PermSet.Item = (ISecured)this.manager.Permissions;
+			this.permCnt.PermSet.Item = (Telerik.Security.Permissions.ISecured)this.manager.Permissions;
 			this.permCnt.PermSet.Enabled = allowUpdate;
 		}
 		#endregion
@@ -645,7 +645,7 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 			get
 			{
 				string name = string.IsNullOrEmpty(this.providerName) ?
-						ConfigHelper.Handler.DefaultProvider :
+						Telerik.Cms.Engine.Configuration.ConfigHelper.Handler.DefaultProvider :
 						this.providerName;
 				return name.Replace('_', ' ');
 			}

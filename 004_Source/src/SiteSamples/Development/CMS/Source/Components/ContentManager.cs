@@ -595,7 +595,7 @@ namespace Telerik.Cms.Engine
 		{
 			get
 			{
-				return ConfigHelper.Handler.DefaultProvider;
+				return Telerik.Cms.Engine.Configuration.ConfigHelper.Handler.DefaultProvider;
 			}
 		}
 
@@ -606,7 +606,7 @@ namespace Telerik.Cms.Engine
 		{
 			get
 			{
-				return ConfigHelper.Handler.Providers;
+				return Telerik.Cms.Engine.Configuration.ConfigHelper.Handler.Providers;
 			}
 		}
 
@@ -630,7 +630,7 @@ namespace Telerik.Cms.Engine
 			Int32 i;
 
 			// отваря се конфигурацията 
-			foreach (MetaFieldElement info in ConfigHelper.Handler.MetaFields)
+			foreach (MetaFieldElement info in Telerik.Cms.Engine.Configuration.ConfigHelper.Handler.MetaFields)
 			{
 				String providerName = null;
 
