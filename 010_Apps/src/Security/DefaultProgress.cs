@@ -1049,6 +1049,8 @@ namespace Telerik.Security.WebControls
         private void CreateListView()
         {
             listCnt = new ListContainer(this);
+            // under Mono a loaded template is a user control that makes its controls when it joins the page
+            Controls.Add(listCnt);
             ///
             /// Load list template
             ///
@@ -1144,12 +1146,13 @@ namespace Telerik.Security.WebControls
             {
                 usersGrid.Sort("CreationDate", WC.SortDirection.Descending);
             }
-            Controls.Add(listCnt);
         }
 
         private void CreateRolesView()
         {
             rolesCnt = new RolesContainer(this);
+            // under Mono a loaded template is a user control that makes its controls when it joins the page
+            Controls.Add(rolesCnt);
 
             if (rolesTemplate == null && this.Page != null)
             {
@@ -1175,8 +1178,6 @@ namespace Telerik.Security.WebControls
                 rolesGrid.DataSourceID = roleDataSource.ID;
                 rolesGrid.SelectedIndexChanged += new EventHandler(rolesGrid_SelectedIndexChanged);
             }
-
-            Controls.Add(rolesCnt);
         }
 
         private void CreateEditView()

@@ -63,7 +63,11 @@ namespace Telerik.Security {
 
         public MembershipUser CreateUser(string username, string password, string email) {
             MembershipCreateStatus status;
-            return CreateUser(username, password, email, null, null, true, out status);
+            MembershipUser user = CreateUser(username, password, email, null, null, true, out status);
+            if (user == null) {
+                throw new MembershipCreateUserException(status);
+            }
+            return user;
         }
 
         public MembershipUser CreateUser(string username, string password, string email, string passwordQuestion, string passwordAnswer, bool isApproved, out MembershipCreateStatus status) {
@@ -75,8 +79,9 @@ namespace Telerik.Security {
                 password, email, passwordQuestion,
                 passwordAnswer, isApproved, providerUserKey, out status);
 
+            // as MembershipProvider.CreateUser, the overloads with a status give it instead of throwing
             if (user == null) {
-                throw new MembershipCreateUserException(status);
+                return null;
             }
 
             usersCount++;
