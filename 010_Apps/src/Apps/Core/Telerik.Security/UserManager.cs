@@ -23,6 +23,8 @@ namespace Telerik.Security {
 
         private RoleProvider roleProvider;
 
+        // Mono's RolePrincipal is no ClaimsPrincipal (as .NET 4.5's is): its Identity and IsInRole are called
+        // through IPrincipal, where the calls compiled against ClaimsPrincipal's would crash the runtime
         public UserManager()
             : this(string.Empty) {
         }
@@ -250,7 +252,7 @@ namespace Telerik.Security {
                 RolePrincipal cachedUser = (GetCurrentUser() as RolePrincipal);
                 if (cachedUser != null && cachedUser.ProviderName == RoleProvider.Name && cachedUser.IsRoleListCached) {
                     foreach (string username in usernames) {
-                        if (cachedUser.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
+                        if (((IPrincipal)cachedUser).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
                             cachedUser.SetDirty();
                             break;
                         }
@@ -272,7 +274,7 @@ namespace Telerik.Security {
                 RolePrincipal cachedUser = (GetCurrentUser() as RolePrincipal);
                 if (cachedUser != null && cachedUser.ProviderName == RoleProvider.Name && cachedUser.IsRoleListCached) {
                     foreach (string username in usernames) {
-                        if (cachedUser.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
+                        if (((IPrincipal)cachedUser).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
                             cachedUser.SetDirty();
                             break;
                         }
@@ -302,7 +304,7 @@ namespace Telerik.Security {
             try {
                 RolePrincipal cachedUser = (GetCurrentUser() as RolePrincipal);
                 if (cachedUser != null && cachedUser.ProviderName == RoleProvider.Name) {
-                    if (cachedUser.IsRoleListCached && cachedUser.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
+                    if (cachedUser.IsRoleListCached && ((IPrincipal)cachedUser).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
                         cachedUser.SetDirty();
                     }
                 }
@@ -321,7 +323,7 @@ namespace Telerik.Security {
             try {
                 RolePrincipal cachedUser = (GetCurrentUser() as RolePrincipal);
                 if (cachedUser != null && cachedUser.ProviderName == RoleProvider.Name) {
-                    if (cachedUser.IsRoleListCached && cachedUser.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
+                    if (cachedUser.IsRoleListCached && ((IPrincipal)cachedUser).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
                         cachedUser.SetDirty();
                     }
                 }
@@ -354,7 +356,7 @@ namespace Telerik.Security {
                 // the role cache set by the RolePrincipal
                 RolePrincipal cachedUser = (GetCurrentUser() as RolePrincipal);
                 if (cachedUser != null && cachedUser.ProviderName == RoleProvider.Name) {
-                    if (cachedUser.IsRoleListCached && cachedUser.IsInRole(roleName)) {
+                    if (cachedUser.IsRoleListCached && ((IPrincipal)cachedUser).IsInRole(roleName)) {
                         cachedUser.SetDirty();
                     }
                 }
@@ -434,8 +436,8 @@ namespace Telerik.Security {
                 return false;
             } else {
                 RolePrincipal user = (GetCurrentUser() as RolePrincipal);
-                if (user != null && ((user.ProviderName == RoleProvider.Name) && username.Equals(user.Identity.Name, StringComparison.OrdinalIgnoreCase))) {
-                    inRole = user.IsInRole(roleName);
+                if (user != null && ((user.ProviderName == RoleProvider.Name) && username.Equals(((IPrincipal)user).Identity.Name, StringComparison.OrdinalIgnoreCase))) {
+                    inRole = ((IPrincipal)user).IsInRole(roleName);
                 } else {
                     inRole = RoleProvider.IsUserInRole(username, roleName);
                 }
@@ -453,7 +455,7 @@ namespace Telerik.Security {
             try {
                 RolePrincipal cachedUser = (GetCurrentUser() as RolePrincipal);
                 if (cachedUser != null && cachedUser.ProviderName == RoleProvider.Name) {
-                    if (cachedUser.IsRoleListCached && cachedUser.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
+                    if (cachedUser.IsRoleListCached && ((IPrincipal)cachedUser).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
                         cachedUser.SetDirty();
                     }
                 }
@@ -566,7 +568,7 @@ namespace Telerik.Security {
         public static bool IsCurrentUserInRole(string roleName, string providerName) {
             RolePrincipal user = (GetCurrentUser() as RolePrincipal);
             if ((user != null) && (user.ProviderName.Equals(providerName))) {
-                return user.IsInRole(roleName);
+                return ((IPrincipal)user).IsInRole(roleName);
             } else
                 return false;
         }
