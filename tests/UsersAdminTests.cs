@@ -126,7 +126,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void UsersAdminCreatesUsersByThePasswordRulesAndRefusesADuplicateName()
+		public void UsersAdminCreatesUsersByThePasswordRulesAndRefusesADuplicateNameOrEmail()
 		{
 			UsersAdmin admin = Users();
 			string first = "first" + site.Suffix, second = "second" + site.Suffix;
@@ -137,9 +137,12 @@ namespace Tests
 
 			admin.CreateUser(first, "secret3", "other" + site.Suffix + "@example.com");
 			Assert.Contains("The user name is already in use. Please enter another user name.", admin.Page.Body);
+			admin.CreateUser("mail" + site.Suffix, "secret4", second + "@example.com");
+			Assert.Contains("The e-mail address is already in use. Please enter another e-mail address.", admin.Page.Body);
 			admin.CreateUser("short" + site.Suffix, "abc12", "short" + site.Suffix + "@example.com");
 			Assert.Contains("The password is not valid. Please enter another password.", admin.Page.Body);
 			Assert.Null(admin.Row("short" + site.Suffix));
+			Assert.Null(admin.Row("mail" + site.Suffix));
 			Assert.DoesNotContain("other" + site.Suffix, admin.Page.Body);
 		}
 
