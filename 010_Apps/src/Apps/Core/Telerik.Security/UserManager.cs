@@ -23,6 +23,8 @@ namespace Telerik.Security {
 
         private RoleProvider roleProvider;
 
+        // Mono's RolePrincipal is no ClaimsPrincipal (as .NET 4.5's is): its Identity and IsInRole are called
+        // through IPrincipal, where the calls compiled against ClaimsPrincipal's would crash the runtime
         public UserManager()
             : this(string.Empty) {
         }
@@ -63,7 +65,11 @@ namespace Telerik.Security {
 
         public MembershipUser CreateUser(string username, string password, string email) {
             MembershipCreateStatus status;
-            return CreateUser(username, password, email, null, null, true, out status);
+            MembershipUser user = CreateUser(username, password, email, null, null, true, out status);
+            if (user == null) {
+                throw new MembershipCreateUserException(status);
+            }
+            return user;
         }
 
         public MembershipUser CreateUser(string username, string password, string email, string passwordQuestion, string passwordAnswer, bool isApproved, out MembershipCreateStatus status) {
@@ -75,8 +81,9 @@ namespace Telerik.Security {
                 password, email, passwordQuestion,
                 passwordAnswer, isApproved, providerUserKey, out status);
 
+            // as MembershipProvider.CreateUser, the overloads with a status give it instead of throwing
             if (user == null) {
-                throw new MembershipCreateUserException(status);
+                return null;
             }
 
             usersCount++;
@@ -245,7 +252,7 @@ namespace Telerik.Security {
                 RolePrincipal cachedUser = (GetCurrentUser() as RolePrincipal);
                 if (cachedUser != null && cachedUser.ProviderName == RoleProvider.Name && cachedUser.IsRoleListCached) {
                     foreach (string username in usernames) {
-                        if (cachedUser.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
+                        if (((IPrincipal)cachedUser).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
                             cachedUser.SetDirty();
                             break;
                         }
@@ -267,7 +274,7 @@ namespace Telerik.Security {
                 RolePrincipal cachedUser = (GetCurrentUser() as RolePrincipal);
                 if (cachedUser != null && cachedUser.ProviderName == RoleProvider.Name && cachedUser.IsRoleListCached) {
                     foreach (string username in usernames) {
-                        if (cachedUser.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
+                        if (((IPrincipal)cachedUser).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
                             cachedUser.SetDirty();
                             break;
                         }
@@ -297,7 +304,7 @@ namespace Telerik.Security {
             try {
                 RolePrincipal cachedUser = (GetCurrentUser() as RolePrincipal);
                 if (cachedUser != null && cachedUser.ProviderName == RoleProvider.Name) {
-                    if (cachedUser.IsRoleListCached && cachedUser.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
+                    if (cachedUser.IsRoleListCached && ((IPrincipal)cachedUser).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
                         cachedUser.SetDirty();
                     }
                 }
@@ -316,7 +323,7 @@ namespace Telerik.Security {
             try {
                 RolePrincipal cachedUser = (GetCurrentUser() as RolePrincipal);
                 if (cachedUser != null && cachedUser.ProviderName == RoleProvider.Name) {
-                    if (cachedUser.IsRoleListCached && cachedUser.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
+                    if (cachedUser.IsRoleListCached && ((IPrincipal)cachedUser).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
                         cachedUser.SetDirty();
                     }
                 }
@@ -349,7 +356,7 @@ namespace Telerik.Security {
                 // the role cache set by the RolePrincipal
                 RolePrincipal cachedUser = (GetCurrentUser() as RolePrincipal);
                 if (cachedUser != null && cachedUser.ProviderName == RoleProvider.Name) {
-                    if (cachedUser.IsRoleListCached && cachedUser.IsInRole(roleName)) {
+                    if (cachedUser.IsRoleListCached && ((IPrincipal)cachedUser).IsInRole(roleName)) {
                         cachedUser.SetDirty();
                     }
                 }
@@ -429,8 +436,8 @@ namespace Telerik.Security {
                 return false;
             } else {
                 RolePrincipal user = (GetCurrentUser() as RolePrincipal);
-                if (user != null && ((user.ProviderName == RoleProvider.Name) && username.Equals(user.Identity.Name, StringComparison.OrdinalIgnoreCase))) {
-                    inRole = user.IsInRole(roleName);
+                if (user != null && ((user.ProviderName == RoleProvider.Name) && username.Equals(((IPrincipal)user).Identity.Name, StringComparison.OrdinalIgnoreCase))) {
+                    inRole = ((IPrincipal)user).IsInRole(roleName);
                 } else {
                     inRole = RoleProvider.IsUserInRole(username, roleName);
                 }
@@ -448,7 +455,7 @@ namespace Telerik.Security {
             try {
                 RolePrincipal cachedUser = (GetCurrentUser() as RolePrincipal);
                 if (cachedUser != null && cachedUser.ProviderName == RoleProvider.Name) {
-                    if (cachedUser.IsRoleListCached && cachedUser.Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
+                    if (cachedUser.IsRoleListCached && ((IPrincipal)cachedUser).Identity.Name.Equals(username, StringComparison.OrdinalIgnoreCase)) {
                         cachedUser.SetDirty();
                     }
                 }
@@ -561,7 +568,7 @@ namespace Telerik.Security {
         public static bool IsCurrentUserInRole(string roleName, string providerName) {
             RolePrincipal user = (GetCurrentUser() as RolePrincipal);
             if ((user != null) && (user.ProviderName.Equals(providerName))) {
-                return user.IsInRole(roleName);
+                return ((IPrincipal)user).IsInRole(roleName);
             } else
                 return false;
         }
