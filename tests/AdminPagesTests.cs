@@ -169,7 +169,7 @@ namespace Tests
 		/// A user of the served site (application "/", password "secret1") made through its membership provider, and
 		/// put into a role (made when missing) when one is given.
 		/// </summary>
-		public static void MakeUser(string name, string role)
+		internal static void MakeUser(string name, string role)
 		{
 			NameValueCollection config = new NameValueCollection();
 			config.Add("connectionStringName", "Sitefinity");
