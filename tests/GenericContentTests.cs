@@ -26,5 +26,83 @@ namespace Tests
 			Assert.Matches("<td>Item " + site.Suffix + "</td><td>Ann</td><td><span[^>]*>Published:</span></td>", list.Body);
 			Assert.Contains("<td>Item " + site.Suffix + "</td>", browser.Get("/Admin/Modules.aspx?module=_GenericContent").Body);
 		}
+
+		private const string ContentList = ContentPanel + "ctl00$";
+
+		/// <summary>
+		/// Creates an item through the insert screen of the content admin and returns the list that follows.
+		/// </summary>
+		private Answer CreateContent(Browser browser, string title, string author)
+		{
+			Answer insert = browser.Submit(browser.Get("/Admin/Modules.aspx"), "Create new item");
+			Answer list = browser.Submit(insert, "Save", ContentPanel + "ctl00", "<p>" + title + "</p>",
+				ContentPanel + "ctl01$ctl00$Title", title, ContentPanel + "ctl01$ctl00$Author", author);
+			Assert.True(list.Status == HttpStatusCode.OK, Regex.Match(list.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
+			return list;
+		}
+
+		/// <summary>
+		/// The grid's postback argument (Select$n, Delete$n) of the row that shows the title.
+		/// </summary>
+		private static string RowCommand(Answer list, string command, string title)
+		{
+			MatchCollection rows = Regex.Matches(list.Body, "<td><a[^>]*>Edit</a></td><td><a[^>]*>Delete</a></td><td>([^<]*)</td>");
+			for (int i = 0; i < rows.Count; i++)
+				if (rows[i].Groups[1].Value == title)
+					return command + "$" + i;
+			Assert.Fail("no row " + title);
+			return null;
+		}
+
+		[Fact]
+		public void GenericContentIsFoundBySearchOnAMetaField()
+		{
+			Browser browser = new Browser();
+			browser.LogIn(site.Administrator, site.Password);
+			CreateContent(browser, "Found " + site.Suffix, "Finder" + site.Suffix);
+			Answer list = CreateContent(browser, "Other " + site.Suffix, "Someone" + site.Suffix);
+			Answer found = browser.Submit(list, "Search", ContentList + "searchField", "Author", ContentList + "searchWords", "Finder" + site.Suffix);
+			Assert.True(found.Status == HttpStatusCode.OK, Regex.Match(found.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
+			Assert.Contains("<td>Found " + site.Suffix + "</td>", found.Body);
+			Assert.DoesNotContain("<td>Other " + site.Suffix + "</td>", found.Body);
+			Answer none = browser.Submit(list, "Search", ContentList + "searchField", "Title", ContentList + "searchWords", "Nothing" + site.Suffix);
+			Assert.Contains("Nothing found for Title:Nothing" + site.Suffix, none.Body);
+		}
+
+		[Fact]
+		public void GenericContentItemIsEditedCancelledAndDeleted()
+		{
+			Browser browser = new Browser();
+			browser.LogIn(site.Administrator, site.Password);
+			string title = "Edit " + site.Suffix;
+			Answer list = CreateContent(browser, title, "Ann");
+			Answer edit = browser.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Select", title));
+			Assert.True(edit.Status == HttpStatusCode.OK, Regex.Match(edit.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
+			Assert.Contains("value=\"" + title + "\"", edit.Body);
+			list = browser.Submit(edit, "Save", ContentList + "editor", "<p>Edited</p>",
+				ContentList + "metaFields$ctl00$Title", "Edited " + site.Suffix, ContentList + "metaFields$ctl00$Author", "Bob");
+			Assert.Matches("<td>Edited " + site.Suffix + "</td><td>Bob</td><td><span[^>]*>Published:</span></td>", list.Body);
+			edit = browser.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Select", "Edited " + site.Suffix));
+			Assert.Contains("&lt;p&gt;Edited&lt;/p&gt;", edit.Body);
+			list = browser.Submit(edit, "Cancel");
+			Assert.Matches("<td>Edited " + site.Suffix + "</td><td>Bob</td><td><span[^>]*>Published:</span></td>", list.Body);
+			Answer deleted = browser.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Delete", "Edited " + site.Suffix));
+			Assert.True(deleted.Status == HttpStatusCode.OK, Regex.Match(deleted.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
+			Assert.DoesNotContain("<td>Edited " + site.Suffix + "</td>", deleted.Body);
+			Assert.DoesNotContain("<td>Edited " + site.Suffix + "</td>", browser.Get("/Admin/Modules.aspx").Body);
+		}
+
+		[Fact]
+		public void GenericContentWithoutItsMandatoryTitleIsRefused()
+		{
+			Browser browser = new Browser();
+			browser.LogIn(site.Administrator, site.Password);
+			Answer insert = browser.Submit(browser.Get("/Admin/Modules.aspx"), "Create new item");
+			Answer refused = browser.Submit(insert, "Save", ContentPanel + "ctl00", "<p>Untitled</p>",
+				ContentPanel + "ctl01$ctl00$Title", "", ContentPanel + "ctl01$ctl00$Author", "Untitled" + site.Suffix);
+			Assert.True(refused.Status == HttpStatusCode.OK, Regex.Match(refused.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
+			Assert.Contains("Title*:", refused.Body);
+			Assert.DoesNotContain("<td>Untitled" + site.Suffix + "</td>", browser.Get("/Admin/Modules.aspx").Body);
+		}
 	}
 }

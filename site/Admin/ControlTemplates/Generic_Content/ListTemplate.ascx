@@ -5,7 +5,7 @@
 	<asp:DropDownList ID="searchField" runat="server" />
 	<asp:TextBox ID="searchWords" runat="server" />
 	<asp:Button ID="searchButton" runat="server" Text="Search" />
-	<asp:Literal ID="searchResult" runat="server" Text="{0} items found" />
+	<asp:Literal ID="searchResult" runat="server" Text="Nothing found for {0}" />
 </div>
 <asp:Button ID="createNewButton" runat="server" Text="Create new item" />
 <asp:GridView ID="contentGrid" runat="server" AutoGenerateColumns="false" AllowPaging="true" PageSize="20" EmptyDataText="No items">

@@ -332,7 +332,8 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 			if (hasDeleteContent)
 			{
 				dataSource.DeleteMethod = "DeleteContent";
-				dataSource.DeleteParameters.Add("id", Guid.Empty.ToString());
+				// under Mono Add(name, value) makes a TypeCode.Object parameter, which cannot take the Guid key
+				dataSource.DeleteParameters.Add("id", System.Data.DbType.Guid, Guid.Empty.ToString());
 			}
 			
 			dataSource.ObjectCreating += new ObjectDataSourceObjectEventHandler(this.dataSource_ObjectCreating);
@@ -383,6 +384,8 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 				}
 				this.insertTemplate.InstantiateIn(this.edtrCnt);
 			}
+			// under Mono a loaded template builds its controls when it joins the page: add the container first
+			this.Controls.Add(this.edtrCnt);
 		
 			bool allowSave = false;
 			IContent content = null;
@@ -440,7 +443,6 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 				this.edtrCnt.TabStrip.Visible = allowVersioning;
 
 
-			this.Controls.Add(this.edtrCnt);
 			if (content != null)
 				this.edtrCnt.Editor.Html = (string)content.Content;
 			
@@ -606,6 +608,9 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 					}
 				case "SaveContent":
 					{
+						// the meta fields' validators refuse an empty mandatory field
+						if (!this.Page.IsValid)
+							break;
 						RadEditor ed = this.edtrCnt.Editor;
 						IContent cnt;
 
