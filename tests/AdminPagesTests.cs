@@ -350,7 +350,7 @@ namespace Tests
 			xml.LoadXml(settings);
 			((System.Xml.XmlElement)xml.SelectSingleNode("/configuration/telerik/cms")).SetAttribute("allowPageWorkflow", "true");
 			xml.Save(config);
-			Thread.Sleep(5000);
+			WaitForPageApproval(true);
 			try
 			{
 				PagesAdmin admin = new PagesAdmin(site);
@@ -375,7 +375,7 @@ namespace Tests
 			finally
 			{
 				File.WriteAllText(config, settings);
-				Thread.Sleep(5000);
+				WaitForPageApproval(false);
 			}
 		}
 	}

@@ -12,6 +12,27 @@ namespace Tests
 	{
 		private const string Permissions = "ctl00$Content$permissions$";
 
+		/// <summary>
+		/// Waits until the site runs with the page approval setting of its web.config, as the administration page shows
+		/// it: the application restarts on the changed file, and the file is touched again when no restart comes.
+		/// </summary>
+		internal void WaitForPageApproval(bool on)
+		{
+			string config = System.IO.Path.Combine(site.Folder, "web.config");
+			for (int i = 1; i <= 30; i++)
+			{
+				Thread.Sleep(2000);
+				Browser browser = new Browser();
+				browser.LogIn(site.Administrator, site.Password);
+				Match box = Regex.Match(browser.Get("/Admin/CmsAdmin/Default.aspx").Body, "<input id=\"ctl00_Content_allowPageWorkflow\"[^>]*>");
+				if (box.Success && box.Value.Contains(" checked=") == on)
+					return;
+				if (i % 5 == 0)
+					System.IO.File.SetLastWriteTimeUtc(config, System.DateTime.UtcNow);
+			}
+			Assert.Fail("The site does not run with allowPageWorkflow=" + on + ".");
+		}
+
 		[Fact]
 		public void WorkflowSettingMakesTheEditorsDoneStartThePageApproval()
 		{
@@ -21,7 +42,7 @@ namespace Tests
 			Assert.Contains("<li id='mnu_admin_general' class='sel'>", admin.Page.Body);
 			admin.Page = admin.Browser.PostBack(admin.Page, "", "", "ctl00$Content$save", "Save", "ctl00$Content$allowPageWorkflow", "on");
 			Assert.Contains("Saved. The site restarts with the new setting.", admin.Page.Body);
-			Thread.Sleep(6000);
+			WaitForPageApproval(true);
 			try
 			{
 				admin = new PagesAdmin(site);
@@ -35,7 +56,7 @@ namespace Tests
 			{
 				Answer settings = admin.Browser.Get("/Admin/CmsAdmin/Default.aspx");
 				admin.Browser.PostBack(settings, "", "", "ctl00$Content$save", "Save", "ctl00$Content$allowPageWorkflow", null);
-				Thread.Sleep(6000);
+				WaitForPageApproval(false);
 			}
 		}
 
