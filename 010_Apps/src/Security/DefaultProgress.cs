@@ -698,7 +698,6 @@ namespace Telerik.Security.WebControls
         private UsersDataSource dataSource;
         private string errorMessage;
         private IUsersCommandPanel commandPanel;
-        private List<Control> removedControls = new List<Control>();
 
         public void AttachCommandPanel(IUsersCommandPanel commandPanel)
         {
@@ -737,8 +736,7 @@ namespace Telerik.Security.WebControls
         {
             this.providerName = providerName;
             this.manager = null;
-            if (Page != null && HasControls())
-                FindControlState(Controls);
+            Telerik.Web.UI.ControlHelper.ReleaseControlState(this);
             ChildControlsCreated = false;
             ClearChildViewState();
         }
@@ -869,8 +867,7 @@ namespace Telerik.Security.WebControls
                     mode = value;
                     if (mode == Modes.List)
                         username = null;
-                    if (Page != null && HasControls())
-                        FindControlState(Controls);
+                    Telerik.Web.UI.ControlHelper.ReleaseControlState(this);
                     ChildControlsCreated = false;
                     OnModeChanged(EventArgs.Empty);
                 }
@@ -956,32 +953,7 @@ namespace Telerik.Security.WebControls
             base.OnInit(e);
 
             if (Page != null)
-            {
                 Page.RegisterRequiresControlState(this);
-                Page.PreRenderComplete += new EventHandler(Page_PreRenderComplete);
-            }
-        }
-
-        /// <summary>
-        /// Mono keeps the control state of a page by the order in which its controls register for it (see
-        /// PageEditor): the controls of the view shown before give up their places once this request's controls
-        /// have registered, or the controls of the next view get their state on the next postback.
-        /// </summary>
-        private void FindControlState(System.Web.UI.ControlCollection controls)
-        {
-            foreach (Control control in controls)
-            {
-                if (Page.RequiresControlState(control))
-                    removedControls.Add(control);
-                if (control.HasControls())
-                    FindControlState(control.Controls);
-            }
-        }
-
-        private void Page_PreRenderComplete(object sender, EventArgs e)
-        {
-            foreach (Control control in removedControls)
-                Page.UnregisterRequiresControlState(control);
         }
 
         protected override void LoadControlState(object savedState)

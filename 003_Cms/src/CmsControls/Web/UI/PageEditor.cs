@@ -1,11 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Telerik.Cms.Resources;
 using Telerik.Sitefinity;
+using Telerik.Web.UI;
 
 namespace Telerik.Cms.Web.UI
 {
@@ -36,7 +36,6 @@ namespace Telerik.Cms.Web.UI
 		private string errorMessage;
 		private HtmlGenericControl messageControl;
 		private SitefinityManager manager;
-		private List<Control> removedControls = new List<Control>();
 
 		#region Properties
 
@@ -112,10 +111,7 @@ namespace Telerik.Cms.Web.UI
 		{
 			base.OnInit(e);
 			if (Page != null)
-			{
 				Page.RegisterRequiresControlState(this);
-				Page.PreRenderComplete += new EventHandler(Page_PreRenderComplete);
-			}
 		}
 
 		protected override object SaveControlState()
@@ -362,33 +358,10 @@ namespace Telerik.Cms.Web.UI
 
 		#endregion
 
-		/// <summary>
-		/// Mono keeps the control state of a page by the order in which its controls register for it: the
-		/// controls of the view shown before give up their places once this request's controls have
-		/// registered (a control that registers in a freed place would get the state saved there), or the
-		/// controls of the next view get their state on the next postback.
-		/// </summary>
-		private void FindControlState(ControlCollection controls)
-		{
-			foreach (Control control in controls)
-			{
-				if (Page.RequiresControlState(control))
-					removedControls.Add(control);
-				if (control.HasControls())
-					FindControlState(control.Controls);
-			}
-		}
-
-		private void Page_PreRenderComplete(object sender, EventArgs e)
-		{
-			foreach (Control control in removedControls)
-				Page.UnregisterRequiresControlState(control);
-		}
-
 		private void Recreate()
 		{
-			if (Page != null && HasControls())
-				FindControlState(Controls);
+			// the controls of the view shown before give up their control state (Mono)
+			ControlHelper.ReleaseControlState(this);
 			rebind = true;
 			ChildControlsCreated = false;
 		}

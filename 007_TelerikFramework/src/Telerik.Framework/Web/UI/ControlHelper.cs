@@ -117,6 +117,32 @@ namespace Telerik.Web.UI
 		}
 
 		/// <summary>
+		/// Makes the controls under <paramref name="container"/> that registered for control state give up
+		/// their places once the page's controls of this request have registered (at PreRenderComplete), before
+		/// the container makes its children again. Mono keeps the control state of a page by the order in which
+		/// controls register for it, not by their IDs: the controls thrown away would keep their places, and the
+		/// controls made in their stead would get their state on the next postback.
+		/// </summary>
+		public static void ReleaseControlState(Control container)
+		{
+			Page page = container.Page;
+			if (page == null || !container.HasControls())
+				return;
+			List<Control> registered = new List<Control>();
+			foreach (Control control in Descendants(container))
+			{
+				if (page.RequiresControlState(control))
+					registered.Add(control);
+			}
+			if (registered.Count > 0)
+				page.PreRenderComplete += delegate
+				{
+					foreach (Control control in registered)
+						page.UnregisterRequiresControlState(control);
+				};
+		}
+
+		/// <summary>
 		/// The controls under a control, in document order (depth first).
 		/// </summary>
 		internal static IEnumerable<Control> Descendants(Control control)
