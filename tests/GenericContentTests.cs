@@ -104,5 +104,59 @@ namespace Tests
 			Assert.Contains("Title*:", refused.Body);
 			Assert.DoesNotContain("<td>Untitled" + site.Suffix + "</td>", browser.Get("/Admin/Modules.aspx").Body);
 		}
+
+		[Fact]
+		public void GenericContentVersionsAreListedPreviewedAndRolledBack()
+		{
+			Browser browser = new Browser();
+			browser.LogIn(site.Administrator, site.Password);
+			string title = "Versioned " + site.Suffix;
+			Answer list = CreateContent(browser, title, "Ann");
+			for (int i = 2; i <= 3; i++)
+			{
+				Answer edit = browser.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Select", title));
+				list = browser.Submit(edit, "Save", ContentList + "editor", "<p>Version " + i + "</p>",
+					ContentList + "metaFields$ctl00$Title", title, ContentList + "metaFields$ctl00$Author", "Ann");
+			}
+			Answer versions = browser.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Select", title));
+			Assert.Equal(new[] { "3", "2", "1" }, Versions(versions));
+			string item = Regex.Match(versions.Body, "SfVersion.Create\\(\"/Admin/ContentVersionView.aspx\",\"([^\"]*)\"\\)").Groups[1].Value;
+			Assert.Contains("<li><p>" + title + "</p></li>", browser.Get("/Admin/ContentVersionView.aspx?sfvrsid=" + item + "&sfvrsver=1").Body);
+			Match rollback = Regex.Match(versions.Body, "__doPostBack\\(&#39;([^&]*versionList[^&]*)&#39;,&#39;(Delete\\$2)&#39;\\)");
+			Answer rolledBack = browser.PostBack(versions, rollback.Groups[1].Value, rollback.Groups[2].Value);
+			Assert.Equal(new[] { "1" }, Versions(rolledBack));
+			Assert.Contains("&lt;p&gt;" + title + "&lt;/p&gt;", rolledBack.Body);
+		}
+
+		/// <summary>
+		/// The versions of the edit screen's version list, newest first.
+		/// </summary>
+		private static string[] Versions(Answer edit)
+		{
+			Assert.True(edit.Status == HttpStatusCode.OK, Regex.Match(edit.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
+			MatchCollection links = Regex.Matches(edit.Body, "sfVersion.View\\((\\d+)\\)");
+			string[] versions = new string[links.Count];
+			for (int i = 0; i < links.Count; i++)
+				versions[i] = links[i].Groups[1].Value;
+			return versions;
+		}
+
+		[Fact]
+		public void GenericContentEditedByOneUserIsShownLockedToAnother()
+		{
+			Browser browser = new Browser();
+			browser.LogIn(site.Administrator, site.Password);
+			string title = "Locked " + site.Suffix;
+			Answer list = CreateContent(browser, title, "Ann");
+			browser.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Select", title));
+			string other = "other" + site.Suffix;
+			MakeUser(other, "Administrators");
+			Browser second = new Browser();
+			second.LogIn(other, "secret1");
+			list = second.Get("/Admin/Modules.aspx");
+			Assert.Contains("This item is locked by user " + site.Administrator, list.Body);
+			Assert.Contains("The item is being edited by " + site.Administrator + ".",
+				second.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Select", title)).Body);
+		}
 	}
 }

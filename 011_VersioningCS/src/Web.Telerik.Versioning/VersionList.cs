@@ -261,11 +261,13 @@ namespace Telerik.Versioning.WebControls
 			if (AllowRollback)
 			{
 				dataSource.DeleteMethod = "RollbackItem";
-				dataSource.DeleteParameters.Add("id", Guid.Empty.ToString());
-				dataSource.DeleteParameters.Add("version", "0");
+				// under Mono Add(name, value) makes a TypeCode.Object parameter, which the row's Guid and int keys cannot take
+				dataSource.DeleteParameters.Add("id", System.Data.DbType.Guid, Guid.Empty.ToString());
+				dataSource.DeleteParameters.Add("version", TypeCode.Int32, "0");
 			}
 			dataSource.EnablePaging = true;
 			dataSource.ObjectCreating += new ObjectDataSourceObjectEventHandler(dataSource_ObjectCreating);
+			dataSource.Selecting += new ObjectDataSourceSelectingEventHandler(dataSource_Selecting);
 			container.Controls.Add(dataSource);
 
 			container.Grid.DataKeyNames = new string[] { "ID", "Version" };
@@ -385,6 +387,12 @@ namespace Telerik.Versioning.WebControls
 		private void dataSource_ObjectCreating(object sender, ObjectDataSourceEventArgs e)
 		{
 			e.ObjectInstance = manager;
+		}
+
+		private void dataSource_Selecting(object sender, ObjectDataSourceSelectingEventArgs e)
+		{
+			// Mono hands the string of the "id" parameter on as it is: the methods take the Guid
+			e.InputParameters["id"] = itemId;
 		}
 
 		#endregion

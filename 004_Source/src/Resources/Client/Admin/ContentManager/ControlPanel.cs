@@ -110,6 +110,8 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 				this.mode = value;
 				if (this.mode == Modes.List)
 					this.itemId = Guid.Empty;
+				// the controls of the view shown before give up their control state (Mono)
+				ControlHelper.ReleaseControlState(this);
 				this.ChildControlsCreated = false;
 			}
 		}
@@ -542,6 +544,7 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 
 		private void VersionList_AfterRollback(object sender, EventArgs e)
 		{
+			ControlHelper.ReleaseControlState(this);
 			this.ChildControlsCreated = false;
 		}
 
