@@ -1,7 +1,7 @@
 <%@ Control Language="C#" %>
 <%-- The templates of TemplatesSummary: name (select), master page, theme, the pages that use it (TemplatePages),
      edit and preview, delete. The grid binds on each request, so that its rows have their templates --%>
-<asp:GridView ID="gridViewControl" runat="server" EnableViewState="false" CssClass="Templates" EmptyDataText="There are no templates yet.">
+<asp:GridView ID="gridViewControl" runat="server" EnableViewState="false" CssClass="Templates">
   <Columns>
     <asp:TemplateField HeaderText="Template">
       <ItemTemplate><asp:LinkButton runat="server" CommandName="select" CommandArgument='<%# Container.DataItemIndex %>' Text='<%# Server.HtmlEncode((string)Eval("Name")) %>' /></ItemTemplate>
