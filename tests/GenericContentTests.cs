@@ -23,14 +23,25 @@ namespace Tests
 			Answer list = browser.Submit(insert, "Save", ContentPanel + "ctl00", "<p>Shared text " + site.Suffix + "</p>",
 				ContentPanel + "ctl01$ctl00$Title", "Item " + site.Suffix, ContentPanel + "ctl01$ctl00$Author", "Ann");
 			Assert.True(list.Status == HttpStatusCode.OK, Regex.Match(list.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
-			Assert.Matches("<td>Item " + site.Suffix + "</td><td>Ann</td><td><span[^>]*>Published:</span></td>", list.Body);
-			Assert.Contains("<td>Item " + site.Suffix + "</td>", browser.Get("/Admin/Modules.aspx?module=_GenericContent").Body);
+			Assert.Matches("<td>Item " + site.Suffix + "</td><td>Ann</td><td><span[^>]*>Published:</span></td>", Search(browser, list, "Title", "Item " + site.Suffix).Body);
+			Assert.Contains("value=\"Create new item\"", browser.Get("/Admin/Modules.aspx?module=_GenericContent").Body);
 		}
 
 		private const string ContentList = ContentPanel + "ctl00$";
 
 		/// <summary>
-		/// Creates an item through the insert screen of the content admin and returns the list that follows.
+		/// The list searched on a meta field: the grid shows 20 items a page, and the test database keeps the
+		/// items of earlier runs.
+		/// </summary>
+		private static Answer Search(Browser browser, Answer list, string field, string words)
+		{
+			Answer found = browser.Submit(list, "Search", ContentList + "searchField", field, ContentList + "searchWords", words);
+			Assert.True(found.Status == HttpStatusCode.OK, Regex.Match(found.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
+			return found;
+		}
+
+		/// <summary>
+		/// Creates an item through the insert screen of the content admin and returns the list searched for its title.
 		/// </summary>
 		private Answer CreateContent(Browser browser, string title, string author)
 		{
@@ -38,7 +49,7 @@ namespace Tests
 			Answer list = browser.Submit(insert, "Save", ContentPanel + "ctl00", "<p>" + title + "</p>",
 				ContentPanel + "ctl01$ctl00$Title", title, ContentPanel + "ctl01$ctl00$Author", author);
 			Assert.True(list.Status == HttpStatusCode.OK, Regex.Match(list.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
-			return list;
+			return Search(browser, list, "Title", title);
 		}
 
 		/// <summary>
@@ -61,11 +72,10 @@ namespace Tests
 			browser.LogIn(site.Administrator, site.Password);
 			CreateContent(browser, "Found " + site.Suffix, "Finder" + site.Suffix);
 			Answer list = CreateContent(browser, "Other " + site.Suffix, "Someone" + site.Suffix);
-			Answer found = browser.Submit(list, "Search", ContentList + "searchField", "Author", ContentList + "searchWords", "Finder" + site.Suffix);
-			Assert.True(found.Status == HttpStatusCode.OK, Regex.Match(found.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
+			Answer found = Search(browser, list, "Author", "Finder" + site.Suffix);
 			Assert.Contains("<td>Found " + site.Suffix + "</td>", found.Body);
 			Assert.DoesNotContain("<td>Other " + site.Suffix + "</td>", found.Body);
-			Answer none = browser.Submit(list, "Search", ContentList + "searchField", "Title", ContentList + "searchWords", "Nothing" + site.Suffix);
+			Answer none = Search(browser, list, "Title", "Nothing" + site.Suffix);
 			Assert.Contains("Nothing found for Title:Nothing" + site.Suffix, none.Body);
 		}
 
@@ -80,16 +90,16 @@ namespace Tests
 			Assert.True(edit.Status == HttpStatusCode.OK, Regex.Match(edit.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
 			Assert.Contains("value=\"" + title + "\"", edit.Body);
 			list = browser.Submit(edit, "Save", ContentList + "editor", "<p>Edited</p>",
-				ContentList + "metaFields$ctl00$Title", "Edited " + site.Suffix, ContentList + "metaFields$ctl00$Author", "Bob");
-			Assert.Matches("<td>Edited " + site.Suffix + "</td><td>Bob</td><td><span[^>]*>Published:</span></td>", list.Body);
-			edit = browser.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Select", "Edited " + site.Suffix));
+				ContentList + "metaFields$ctl00$Title", title, ContentList + "metaFields$ctl00$Author", "Bob");
+			Assert.Matches("<td>" + title + "</td><td>Bob</td><td><span[^>]*>Published:</span></td>", list.Body);
+			edit = browser.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Select", title));
 			Assert.Contains("&lt;p&gt;Edited&lt;/p&gt;", edit.Body);
 			list = browser.Submit(edit, "Cancel");
-			Assert.Matches("<td>Edited " + site.Suffix + "</td><td>Bob</td><td><span[^>]*>Published:</span></td>", list.Body);
-			Answer deleted = browser.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Delete", "Edited " + site.Suffix));
+			Assert.Matches("<td>" + title + "</td><td>Bob</td><td><span[^>]*>Published:</span></td>", list.Body);
+			Answer deleted = browser.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Delete", title));
 			Assert.True(deleted.Status == HttpStatusCode.OK, Regex.Match(deleted.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
-			Assert.DoesNotContain("<td>Edited " + site.Suffix + "</td>", deleted.Body);
-			Assert.DoesNotContain("<td>Edited " + site.Suffix + "</td>", browser.Get("/Admin/Modules.aspx").Body);
+			Assert.DoesNotContain("<td>" + title + "</td>", deleted.Body);
+			Assert.Contains("Nothing found for Title:" + title, Search(browser, browser.Get("/Admin/Modules.aspx"), "Title", title).Body);
 		}
 
 		[Fact]
@@ -102,7 +112,7 @@ namespace Tests
 				ContentPanel + "ctl01$ctl00$Title", "", ContentPanel + "ctl01$ctl00$Author", "Untitled" + site.Suffix);
 			Assert.True(refused.Status == HttpStatusCode.OK, Regex.Match(refused.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
 			Assert.Contains("Title*:", refused.Body);
-			Assert.DoesNotContain("<td>Untitled" + site.Suffix + "</td>", browser.Get("/Admin/Modules.aspx").Body);
+			Assert.Contains("Nothing found for Author:Untitled" + site.Suffix, Search(browser, browser.Get("/Admin/Modules.aspx"), "Author", "Untitled" + site.Suffix).Body);
 		}
 
 		[Fact]
@@ -153,10 +163,71 @@ namespace Tests
 			MakeUser(other, "Administrators");
 			Browser second = new Browser();
 			second.LogIn(other, "secret1");
-			list = second.Get("/Admin/Modules.aspx");
+			list = Search(second, second.Get("/Admin/Modules.aspx"), "Title", title);
 			Assert.Contains("This item is locked by user " + site.Administrator, list.Body);
 			Assert.Contains("The item is being edited by " + site.Administrator + ".",
 				second.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Select", title)).Body);
+		}
+
+		/// <summary>
+		/// A link of the control editor clicked, the HTML of its content editor (the RadEditor's text area) given.
+		/// </summary>
+		private static Answer EditContent(Browser browser, Answer editor, string link, string html)
+		{
+			string field = Regex.Match(editor.Body, "name=\"([^\"]*ContentEditor)\"").Groups[1].Value;
+			Answer answer = browser.PostBack(editor, PagesAdmin.Target(editor.Body, link), "", field, html);
+			Assert.True(answer.Status == HttpStatusCode.OK, Regex.Match(answer.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
+			return answer;
+		}
+
+		[Fact]
+		public void GenericContentOnAPageShowsInlineHtmlAndASharedItemThatItsEditorChanges()
+		{
+			PagesAdmin admin = new PagesAdmin(site);
+			string url = "/content-" + site.Suffix + ".aspx";
+			admin.Create(PagesAdmin.Root, "content-" + site.Suffix, Template);
+			PageEditorSession page = new PageEditorSession(admin.Browser, url);
+			page.Add("Generic CMS content", "Content");
+			Answer done = EditContent(admin.Browser, page.OpenEditor(0), "Done", "<p>Inline " + site.Suffix + "</p>");
+			Assert.Contains("parent.controlManager.Refresh();", done.Body);
+			page = new PageEditorSession(admin.Browser, url);
+			page.Add("Generic CMS content", "Content");
+			Answer share = EditContent(admin.Browser, page.OpenEditor(1), "Share content", "<p>Shared " + site.Suffix + "</p>");
+			string meta = Regex.Match(share.Body, "name=\"([^\"]*contentMetaFields\\$ctl00\\$)Title\"").Groups[1].Value;
+			Answer shared = admin.Browser.Submit(share, "Share", meta + "Title", "Shared " + site.Suffix, meta + "Author", "Sam");
+			Assert.Contains("This content is shared", shared.Body);
+			admin.Browser.PostBack(shared, PagesAdmin.Target(shared.Body, "Done"), "");
+			admin.Publish(url);
+			Assert.Matches("<p>Inline " + site.Suffix + "</p>\\s*<p>Shared " + site.Suffix + "</p>", new Browser().Get(url).Body);
+
+			EditContent(admin.Browser, new PageEditorSession(admin.Browser, url).OpenEditor(1), "Done", "<p>Changed " + site.Suffix + "</p>");
+			string body = new Browser().Get(url).Body;
+			Assert.Contains("<p>Changed " + site.Suffix + "</p>", body);
+			Assert.DoesNotContain("<p>Shared " + site.Suffix + "</p>", body);
+		}
+
+		[Fact]
+		public void GenericContentOnAPageTakesASharedItemFoundByASearch()
+		{
+			PagesAdmin admin = new PagesAdmin(site);
+			string title = "Picked " + site.Suffix;
+			CreateContent(admin.Browser, "Unpicked " + site.Suffix, "Pia");
+			CreateContent(admin.Browser, title, "Pia");
+			string url = "/picked-" + site.Suffix + ".aspx";
+			admin.Create(PagesAdmin.Root, "picked-" + site.Suffix, Template);
+			PageEditorSession page = new PageEditorSession(admin.Browser, url);
+			page.Add("Generic CMS content", "Content");
+			Answer editor = page.OpenEditor(0);
+			Answer dialog = admin.Browser.PostBack(editor, PagesAdmin.Target(editor.Body, "Select shared content"), "");
+			string field = Regex.Match(dialog.Body, "name=\"([^\"]*\\$)searchWords\"").Groups[1].Value;
+			Answer found = admin.Browser.Submit(dialog, "Search", field + "searchField", "Title", field + "searchWords", title);
+			Assert.Contains("<td>" + title + "</td>", found.Body);
+			Assert.DoesNotContain("<td>Unpicked " + site.Suffix + "</td>", found.Body);
+			Match select = Regex.Match(found.Body, "__doPostBack\\(&#39;([^&]*contentList)&#39;,&#39;(Select\\$0)&#39;\\)");
+			Answer picked = admin.Browser.PostBack(found, select.Groups[1].Value, select.Groups[2].Value);
+			Assert.Contains("This content is shared", picked.Body);
+			admin.Browser.PostBack(picked, PagesAdmin.Target(picked.Body, "Done"), "");
+			Assert.Contains("<p>" + title + "</p>", new PageEditorSession(admin.Browser, url).Page.Body);
 		}
 	}
 }

@@ -70,12 +70,22 @@ namespace Tests
 		/// </summary>
 		public void SetProperty(int control, string property, string value)
 		{
-			Match edit = Regex.Matches(Page.Body, "controlManager.EditControl\\(&#39;([^&]*)&#39;,&#39;([^&]*)&#39;\\)")[control];
-			Answer editor = Browser.Get("/Admin/ControlEditor.aspx?ControlID=" + edit.Groups[1].Value + "&ClientID=" + edit.Groups[2].Value);
+			Answer editor = OpenEditor(control);
 			string field = Regex.Match(editor.Body, "name=\"([^\"]*\\$p_" + property + ")\"").Groups[1].Value;
 			Answer done = Browser.PostBack(editor, PagesAdmin.Target(editor.Body, "Done"), "", field, value);
 			Assert.Contains("parent.controlManager.Refresh();", done.Body);
 			Page = Browser.Get(Url + "?cmspagemode=edit");
+		}
+
+		/// <summary>
+		/// Edit on a control: the control editor as controldesigner.js opens it in the properties window.
+		/// </summary>
+		public Answer OpenEditor(int control)
+		{
+			Match edit = Regex.Matches(Page.Body, "controlManager.EditControl\\(&#39;([^&]*)&#39;,&#39;([^&]*)&#39;\\)")[control];
+			Answer editor = Browser.Get("/Admin/ControlEditor.aspx?ControlID=" + edit.Groups[1].Value + "&ClientID=" + edit.Groups[2].Value);
+			Assert.True(editor.Status == HttpStatusCode.OK, Regex.Match(editor.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
+			return editor;
 		}
 
 		/// <summary>

@@ -141,7 +141,10 @@ namespace Telerik.Cms.Web.UI
             this.defClientId = defClientId;
             cmsControl = null;
             isValueSet = false;
-            RecreateChildControls();
+            // Mono's RecreateChildControls builds the children twice, and the dropped ones keep their places
+            // in the control state: build them once
+            ChildControlsCreated = false;
+            EnsureChildControls();
         }
 
         /// <summary>
@@ -349,6 +352,8 @@ namespace Telerik.Cms.Web.UI
                 ctrl.Content = e.Value;
                 content = e.Value;
                 isValueSet = false;
+                // the controls made so far give up their control state to the ones made anew (Mono)
+                ControlHelper.ReleaseControlState(this);
                 ChildControlsCreated = false;
             }
         }

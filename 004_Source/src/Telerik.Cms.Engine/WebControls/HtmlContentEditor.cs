@@ -314,6 +314,8 @@ namespace Telerik.Cms.Engine.WebControls
 
             // Controls that are mother controls are directly stored in container instance.
             editorTemplate.InstantiateIn(container);
+            // under Mono a loaded template builds its controls when it joins the page: add the container first
+            Controls.Add(container);
 
             // subscribe to motherControl events
             container.Editor.TextChanged += new EventHandler(this.radEditor_TextChanged);
@@ -341,7 +343,6 @@ namespace Telerik.Cms.Engine.WebControls
                 this.container.ShareBranchButton.Command += new CommandEventHandler(this.Button_Command);
             }
 
-            Controls.Add(container);
             this.shareDialog = new ShareContentDialog();
             this.shareDialog.Changed += new EventHandler<EventArgs>(this.shareDialog_Changed);
             Controls.Add(this.shareDialog);

@@ -180,6 +180,8 @@ namespace Telerik.Cms.Engine.WebControls
 
             // Controls that are mother controls are directly stored in container instance.
             dialogTemplate.InstantiateIn(container);
+            // under Mono a loaded template builds its controls when it joins the page: add the container first
+            Controls.Add(container);
             // set default values in specific controls with database data 
             if (container.CanSearch) // this displayes placeholders for the fields also
             {
@@ -231,7 +233,6 @@ namespace Telerik.Cms.Engine.WebControls
                 this.container.CancelButton.CommandName = "Cancel";
                 this.container.CancelButton.Command += new CommandEventHandler(this.Button_Command);
             }
-            Controls.Add(container);
         }
 
         #endregion
@@ -242,14 +243,20 @@ namespace Telerik.Cms.Engine.WebControls
             this.binding = true;
             this.providerName = providerName;
             this.manager = new ContentManager(this.providerName);
-            this.RecreateChildControls();
+            // Mono's RecreateChildControls builds the children twice, and the dropped ones keep their places
+            // in the control state: build them once
+            this.ChildControlsCreated = false;
+            this.EnsureChildControls();
         }
 
         public void Hide()
         {
+            // the list's controls give up their control state (Mono)
+            ControlHelper.ReleaseControlState(this);
             this.binding = false;
             this.providerName = null;
-            this.RecreateChildControls();
+            this.ChildControlsCreated = false;
+            this.EnsureChildControls();
         }
         #endregion
 

@@ -133,6 +133,8 @@ namespace Telerik.Cms.Engine.WebControls
 				}
 			}
 			dialogTemplate.InstantiateIn(container);
+			// under Mono a loaded template builds its controls when it joins the page: add the container first
+			Controls.Add(container);
 
 			// init container
 			container.MetaFields.ContentManager = manager;
@@ -145,7 +147,6 @@ namespace Telerik.Cms.Engine.WebControls
 				container.BackButton.CommandName = "Cancel";
 				container.BackButton.Command += Button_Command;
 			}
-			Controls.Add(container);
 		}
 
 		/// <summary>
@@ -157,7 +158,10 @@ namespace Telerik.Cms.Engine.WebControls
 			binding = true;
 			this.providerName = providerName;
 			manager = new ContentManager(this.providerName);
-			RecreateChildControls();
+			// Mono's RecreateChildControls builds the children twice, and the dropped ones keep their places
+			// in the control state: build them once
+			ChildControlsCreated = false;
+			EnsureChildControls();
 		}
 
 		/// <summary>
@@ -167,7 +171,8 @@ namespace Telerik.Cms.Engine.WebControls
 		{
 			binding = false;
 			providerName = null;
-			RecreateChildControls();
+			ChildControlsCreated = false;
+			EnsureChildControls();
 		}
 
 		private void Button_Command(object sender, CommandEventArgs e) 
