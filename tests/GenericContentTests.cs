@@ -229,5 +229,31 @@ namespace Tests
 			admin.Browser.PostBack(picked, PagesAdmin.Target(picked.Body, "Done"), "");
 			Assert.Contains("<p>" + title + "</p>", new PageEditorSession(admin.Browser, url).Page.Body);
 		}
+
+		[Fact]
+		public void GenericContentPermissionsOfARoleLimitWhatItsUsersMayDo()
+		{
+			string writer = "writer" + site.Suffix, role = "ContentWriters" + site.Suffix;
+			MakeUser(writer, role);
+			Browser browser = new Browser();
+			browser.LogIn(site.Administrator, site.Password);
+			string title = "Permitted " + site.Suffix;
+			CreateContent(browser, title, "Ann");
+			Answer modules = browser.Get("/Admin/Modules.aspx");
+			Answer permissions = browser.PostBack(modules, PagesAdmin.Target(modules.Body, "Permissions"), "");
+			string set = ContentList + "ctl00$";
+			permissions = browser.PostBack(permissions, set + "rolesList", "", set + "rolesList", role);
+			Answer saved = browser.Submit(permissions, "Save", set + "allowView", "on", set + "allowCreate", "on");
+			Assert.Matches("name=\"[^\"]*allowCreate\" checked=\"checked\"", saved.Body);
+
+			Browser second = new Browser();
+			second.LogIn(writer, "secret1");
+			Answer list = Search(second, second.Get("/Admin/Modules.aspx"), "Title", title);
+			Assert.Contains("value=\"Create new item\"", list.Body);
+			Assert.DoesNotContain(">Delete</a>", list.Body);
+			Answer edit = second.PostBack(list, ContentList + "contentGrid", "Select$0");
+			Assert.Contains("value=\"" + title + "\"", edit.Body);
+			Assert.DoesNotContain("value=\"Save\"", edit.Body);
+		}
 	}
 }
