@@ -159,7 +159,7 @@ namespace Tests
 			string title = "Locked " + site.Suffix;
 			Answer list = CreateContent(browser, title, "Ann");
 			browser.PostBack(list, ContentList + "contentGrid", RowCommand(list, "Select", title));
-			string other = "other" + site.Suffix;
+			string other = "lockviewer" + site.Suffix;
 			MakeUser(other, "Administrators");
 			Browser second = new Browser();
 			second.LogIn(other, "secret1");
@@ -233,7 +233,7 @@ namespace Tests
 		[Fact]
 		public void GenericContentPermissionsOfARoleLimitWhatItsUsersMayDo()
 		{
-			string writer = "writer" + site.Suffix, role = "ContentWriters" + site.Suffix;
+			string writer = "contentwriter" + site.Suffix, role = "ContentWriters" + site.Suffix;
 			MakeUser(writer, role);
 			Browser browser = new Browser();
 			browser.LogIn(site.Administrator, site.Password);
