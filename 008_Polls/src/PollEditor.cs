@@ -243,7 +243,7 @@ namespace Telerik.Polls.WebControls
             AjaxPanel.Attributes.Add("class", "dialog");
 
             HtmlGenericControl wrap = new HtmlGenericControl("h3");
-            wrap.InnerText = Polls.Resources.Messages.PollDetails;
+            wrap.InnerText = Messages.PollDetails;
             AjaxPanel.Controls.Add(wrap);
 
             //add field set
@@ -260,7 +260,7 @@ namespace Telerik.Polls.WebControls
            
             //controls
             FieldLabel flblTitle = new FieldLabel();
-            flblTitle.Text = Polls.Resources.Messages.Title;          
+            flblTitle.Text = Messages.Title;          
             
             txtTitle = new TextBox();
             txtTitle.MaxLength = 200;

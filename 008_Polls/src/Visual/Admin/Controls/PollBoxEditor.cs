@@ -89,7 +89,7 @@ namespace Telerik.Polls.WebControls
             Controls.Clear();
             dataSource = new Polls_WB();
             dataSource.ID = "pollsDataSource1";
-            dataSource.Query = new Telerik.Polls.WebControls.Polls();
+            dataSource.Query = new Telerik.Polls.Polls();
             dataSource.Query.AddRange(Manager.GetPolls(new PollsQueryFilter()));
             this.Controls.Add(dataSource);
 

@@ -1,0 +1,13 @@
+namespace Telerik.Polls
+{
+	/// <summary>
+	/// The rights on polls that PollsPermission requests.
+	/// </summary>
+	public enum Rights
+	{
+		None,
+		Create,
+		Edit,
+		Delete
+	}
+}

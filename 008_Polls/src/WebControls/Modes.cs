@@ -1,0 +1,11 @@
+namespace Telerik.Polls.WebControls
+{
+	/// <summary>
+	/// What PollEditor does: creates a poll or edits one.
+	/// </summary>
+	public enum Modes
+	{
+		Insert,
+		Edit
+	}
+}
