@@ -200,6 +200,8 @@ namespace Telerik.Polls.WebControls
         private void CreateViewControls()
         {
             title = Messages.ViewPoll;
+            // Mono keeps control state by registration order: the discarded view gives up its places
+            Telerik.Web.UI.ControlHelper.ReleaseControlState(this);
             Controls.Clear();
             
             LinkButton backButton = new LinkButton();
@@ -251,6 +253,7 @@ namespace Telerik.Polls.WebControls
         private void CreateListControls()
         {
             title = Messages.ModuleTitle;
+            Telerik.Web.UI.ControlHelper.ReleaseControlState(this);
             Controls.Clear();
             pollId = PollId;
 
@@ -364,6 +367,7 @@ namespace Telerik.Polls.WebControls
 
         void CreateEditor()
         {
+            Telerik.Web.UI.ControlHelper.ReleaseControlState(this);
             Controls.Clear();
             pollId = PollId;
 
