@@ -109,6 +109,8 @@ namespace Tests
 	public class Browser
 	{
 		private readonly CookieContainer cookies = new CookieContainer();
+		/// <summary>The X-Forwarded-For header sent with each request, if any (the visitor's address behind a proxy).</summary>
+		public string ForwardedFor;
 
 		public Answer Get(string path)
 		{
@@ -220,6 +222,8 @@ namespace Tests
 			request.AllowAutoRedirect = false;
 			request.CookieContainer = cookies;
 			request.Timeout = 300000;
+			if (ForwardedFor != null)
+				request.Headers["X-Forwarded-For"] = ForwardedFor;
 			if (form != null)
 			{
 				request.Method = "POST";
