@@ -34,7 +34,14 @@
 		config.PreserveWhitespace = true;
 		config.Load(MapPath("~/web.config"));
 		((XmlElement)config.SelectSingleNode("/configuration/telerik/cms")).SetAttribute("allowPageWorkflow", allowPageWorkflow.Checked ? "true" : "false");
-		config.Save(MapPath("~/web.config"));
+		string path = MapPath("~/web.config");
+		// Mono unloads the application as soon as web.config changes, with this answer still being written:
+		// the file is written once the answer is on its way
+		System.Threading.ThreadPool.QueueUserWorkItem(delegate
+		{
+			System.Threading.Thread.Sleep(2000);
+			config.Save(path);
+		});
 		saved.Visible = true;
 	}
 </script>
