@@ -116,8 +116,7 @@ namespace Telerik.Cms.Web
             XmlDocument config = LoadConfig();
             XmlElement add = (XmlElement)config.SelectSingleNode("/configuration/connectionStrings/add[@name='" + ConnectionName + "']");
             add.SetAttribute("connectionString", connection.Text);
-            config.Save(Server.MapPath("~/web.config"));
-            Restarting(Request.RawUrl);
+            Restarting(config, Request.RawUrl);
         }
 
         /// <summary>
@@ -138,16 +137,22 @@ namespace Telerik.Cms.Web
 
             XmlDocument config = LoadConfig();
             ((XmlElement)config.SelectSingleNode("/configuration/telerik/cms")).SetAttribute("disabled", "false");
-            config.Save(Server.MapPath("~/web.config"));
-            Restarting(ResolveUrl("~/Login.aspx"));
+            Restarting(config, ResolveUrl("~/Login.aspx"));
         }
 
         /// <summary>
-        /// Goes on to a URL once the application has restarted on the changed web.config
-        /// (a request that comes while the application unloads is lost).
+        /// Writes the changed web.config and goes on to a URL once the application has restarted on it
+        /// (a request that comes while the application unloads is lost). Mono unloads the application as soon as
+        /// the file changes, with the answer still being written: the file is written once the answer is on its way.
         /// </summary>
-        private void Restarting(string url)
+        private void Restarting(XmlDocument config, string url)
         {
+            string path = Server.MapPath("~/web.config");
+            System.Threading.ThreadPool.QueueUserWorkItem(delegate
+            {
+                System.Threading.Thread.Sleep(1000);
+                config.Save(path);
+            });
             Response.Clear();
             Response.Write("<html><head><meta http-equiv=\"refresh\" content=\"5;url=" + Server.HtmlEncode(url) +
                 "\" /><title>Sitefinity start-up</title></head><body><p>The site restarts with the new settings.</p></body></html>");
