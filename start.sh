@@ -13,7 +13,10 @@ SUDO=""
 
 stop() {
 	[ -f "$RUN/nginx.pid" ] && nginx -p "$RUN" -c "$RUN/nginx.conf" -s stop 2>/dev/null || true
-	[ -f "$RUN/fastcgi.pid" ] && kill "$(cat "$RUN/fastcgi.pid")" 2>/dev/null || true
+	if [ -f "$RUN/fastcgi.pid" ] && kill "$(cat "$RUN/fastcgi.pid")" 2>/dev/null; then
+		# its port is free once it has gone
+		while kill -0 "$(cat "$RUN/fastcgi.pid")" 2>/dev/null; do sleep 0.2; done
+	fi
 	rm -f "$RUN/fastcgi.pid"
 }
 
@@ -47,12 +50,19 @@ http {
 	proxy_temp_path $RUN/proxy;
 	uwsgi_temp_path $RUN/uwsgi;
 	scgi_temp_path $RUN/scgi;
+	# IIS hands "/" to the application as its default document, /default.aspx, where the CMS module sends it on to
+	# the home page; Mono serves default.aspx for "/" but keeps "/" as the request's raw URL
+	map \$request_uri \$cms_request_uri {
+		~^/(\?.*)?\$ /default.aspx\$1;
+		default \$request_uri;
+	}
 	server {
 		listen 127.0.0.1:$PORT;
 		root $SITE;
 		location / {
 			include /etc/nginx/fastcgi_params;
 			fastcgi_param PATH_INFO "";
+			fastcgi_param REQUEST_URI \$cms_request_uri;
 			fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
 			fastcgi_pass 127.0.0.1:$FCGI_PORT;
 			fastcgi_read_timeout 300;

@@ -70,8 +70,16 @@ namespace Tests
 			return TreeScript(id);
 		}
 
+		/// <summary>
+		/// A page dragged onto another in the tree: the tree hands both nodes to its hook, TreeViewBeforeDropHandler.
+		/// </summary>
 		public Answer Drop(string id, string parentId)
 		{
+			Assert.Matches("<div id=\"[^\"]*RadTreeView1\"[^>]*ondrop=\"RadTreeView.Drop\\(event, this, &#39;[^&]*&#39;, &#39;TreeViewBeforeDropHandler&#39;\\)\"", Page.Body);
+			// the page is seen in the tree when it is selected
+			Select(id);
+			foreach (string node in new string[] { id, parentId })
+				Assert.Matches("draggable=\"true\" data-path=\"[0-9_]+\" data-value=\"" + node + "\"", Page.Body);
 			return TreeScript(id + "," + parentId);
 		}
 
@@ -224,6 +232,7 @@ namespace Tests
 			Assert.Matches("<title>\\s*About " + site.Suffix + "\\s*</title>", new Browser().Get("/about-" + site.Suffix + ".aspx").Body);
 			Assert.Equal(HttpStatusCode.OK, new Browser().Get("/about-" + site.Suffix + "/team-" + site.Suffix + ".aspx").Status);
 			Assert.Contains("Status</dt><dd>Published", admin.Select(team).Body);
+			Assert.Contains("Modified</dt><dd>" + DateTime.Now.ToString("d"), admin.Page.Body);
 		}
 
 		[Fact]
@@ -337,6 +346,8 @@ namespace Tests
 			Assert.DoesNotContain("Second " + site.Suffix, first);
 
 			admin.PostBack(Regex.Match(admin.Page.Body, "<td>2</td>.*?__doPostBack\\(&#39;([^&]*RollbackButton)&#39;", RegexOptions.Singleline).Groups[1].Value);
+			// the history lists the versions that are left
+			Assert.Equal("1 2", string.Join(" ", Regex.Matches(admin.Page.Body, "PreviewVersion\\(&#39;[^&]*&#39;,&#39;(\\d+)&#39;\\)").Cast<Match>().Select(m => m.Groups[1].Value).OrderBy(v => v)));
 			Assert.DoesNotContain("Second " + site.Suffix, admin.Browser.Get("/versions-" + site.Suffix + ".aspx?cmspagemode=preview").Body);
 			Assert.Contains("Second " + site.Suffix, new Browser().Get("/versions-" + site.Suffix + ".aspx").Body);
 		}

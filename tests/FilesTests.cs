@@ -54,6 +54,16 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// The path of a folder in the tree, as its node's drag and drop posts it.
+		/// </summary>
+		private static string DraggedNode(PagesAdmin admin, string folder)
+		{
+			Match node = Regex.Match(admin.Page.Body, "draggable=\"true\" data-path=\"([0-9_]+)\" data-value=\"[^\"]*\" data-text=\"" + Regex.Escape(folder) + "\"");
+			Assert.True(node.Success, "no folder " + folder + " to drag in the tree");
+			return node.Groups[1].Value;
+		}
+
+		/// <summary>
 		/// A click on a folder of the tree.
 		/// </summary>
 		private Answer OpenInTree(PagesAdmin admin, string folder)
@@ -194,8 +204,11 @@ namespace Tests
 		{
 			string moved = "moved-" + site.Suffix, target = "target-" + site.Suffix;
 			PagesAdmin admin = Files("", moved, target, moved + "/inside.txt");
-			// what the script posts when a folder is dragged onto another, before any folder was opened
-			admin.Page = admin.Browser.PostBack(admin.Page, FileManager + "FolderTree", "Drop:" + TreeNode(admin, moved) + ":" + TreeNode(admin, target));
+			// what the tree posts when a folder is dragged onto another (no OnBeforeFolderDrop on the page), before any
+			// folder was opened
+			string tree = Regex.Match(admin.Page.Body, "ondrop=\"RadTreeView.Drop\\(event, this, &#39;([^&]*)&#39;, &#39;OnBeforeFolderDrop&#39;\\)\"").Groups[1].Value;
+			Assert.Equal(FileManager + "FolderTree", tree);
+			admin.Page = admin.Browser.PostBack(admin.Page, tree, "Drop:" + DraggedNode(admin, moved) + ":" + DraggedNode(admin, target));
 			Assert.Equal("site", ShownFolder(admin));
 			Assert.False(Directory.Exists(Path.Combine(site.Folder, moved)));
 			Assert.True(File.Exists(Path.Combine(site.Folder, target, moved, "inside.txt")));

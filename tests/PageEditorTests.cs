@@ -1,6 +1,10 @@
+using System.IO;
 using System.Net;
+using System.Security.Principal;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Web;
+using Telerik.Cms;
 using Xunit;
 
 namespace Tests
@@ -46,6 +50,7 @@ namespace Tests
 			string id = Regex.Match(Page.Body, "controlId=\"([^\"]*)\"[^>]*>" + Regex.Escape(toolboxName) + "<").Groups[1].Value;
 			Assert.NotEqual("", id);
 			Page = Browser.PostBack(Page, "", "", Toolbox + "sel", id, Toolbox + "addCtrl_zns", zone, Toolbox + "addCtrl", "Add");
+			Assert.True(Page.Status == HttpStatusCode.OK, Regex.Match(Page.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
 		}
 
 		public void Move(int control, string zone, int index)
@@ -127,6 +132,39 @@ namespace Tests
 			string content = Content(new Browser().Get("/edited-" + site.Suffix + ".aspx"));
 			Assert.Matches("^\\s*<a[^>]*></a>\\s*<span[^>]*>Hello " + site.Suffix + "</span>", content);
 			Assert.DoesNotContain("<img", content);
+		}
+
+		/// <summary>
+		/// In the hosted application: the template "Menu {suffix}" on the master page Menu{suffix}.master.
+		/// </summary>
+		public static string MakeMenuTemplate(string suffix)
+		{
+			HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
+			HttpContext.Current.User = new GenericPrincipal(new GenericIdentity("editor"), new string[0]);
+			CmsManager manager = new CmsManager();
+			PageTemplate template = manager.CreateTemplate();
+			template.Name = "Menu " + suffix;
+			template.MasterPage = "Menu" + suffix + ".master";
+			manager.Transaction.Commit();
+			HttpContext.Current = null;
+			return null;
+		}
+
+		[Fact]
+		public void PageOnAMasterPageWithANavigationMenuGetsAControlAndIsPublished()
+		{
+			File.WriteAllText(Path.Combine(site.Folder, "App_Master", "Menu" + site.Suffix + ".master"), "<%@ Master Language=\"C#\" %>"
+				+ "<html><head runat=\"server\"><title></title></head><body><form id=\"form1\" runat=\"server\">"
+				+ "<asp:SiteMapDataSource ID=\"map\" runat=\"server\" /><asp:Menu ID=\"menu\" runat=\"server\" DataSourceID=\"map\" />"
+				+ "<div class=\"content\"><asp:ContentPlaceHolder ID=\"Content\" runat=\"server\" /></div></form></body></html>");
+			HostedSite.Call(MakeMenuTemplate, site.Suffix);
+			PagesAdmin admin = new PagesAdmin(site);
+			admin.Create(PagesAdmin.Root, "menu-" + site.Suffix, "Menu " + site.Suffix);
+			PageEditorSession editor = new PageEditorSession(admin.Browser, "/menu-" + site.Suffix + ".aspx");
+			editor.Add("Text", "Content");
+			editor.SetProperty(0, "Text", "Beside a menu " + site.Suffix);
+			editor.Finish("Publish");
+			Assert.Contains("Beside a menu " + site.Suffix, Content(new Browser().Get("/menu-" + site.Suffix + ".aspx")));
 		}
 
 		[Fact]

@@ -50,7 +50,7 @@ namespace Tests
 			for (int i = 0; i < 60 && (FirstAnswer == null || FirstAnswer.Status == HttpStatusCode.BadGateway); i++)
 			{
 				Thread.Sleep(1000);
-				FirstAnswer = browser.Get("/default.aspx");
+				FirstAnswer = browser.Get("/");
 			}
 			Answer wizard = browser.Get("/cmsstartup.aspx");
 			wizard = browser.Submit(wizard, "Save the connection", "connection", PostgreSqlDatabase.ConnectionString);
@@ -405,8 +405,8 @@ namespace Tests
 		[Fact]
 		public void DefaultGoesToTheHomePage()
 		{
-			Answer answer = new Browser().Get("/default.aspx");
-			Assert.EndsWith("/plain-" + site.Suffix + ".aspx", answer.Location);
+			Assert.EndsWith("/plain-" + site.Suffix + ".aspx", new Browser().Get("/default.aspx").Location);
+			Assert.EndsWith("/plain-" + site.Suffix + ".aspx", new Browser().Get("/").Location);
 		}
 
 		[Fact]

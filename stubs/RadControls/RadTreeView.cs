@@ -2,9 +2,11 @@
 // nodes live in ViewState (so code that builds them on the first request only keeps them); + and -
 // links post back to expand (raising NodeExpand for server-side nodes) and collapse, node texts post
 // back as NodeClick when AutoPostBack is on, the selected node is an editable text box when
-// AllowNodeEditing is on (a changed text raises NodeEdit), and a page script may post
-// "Drop:<source path>:<target path>" to raise NodeDrop. A node's text calls the BeforeClientClick hook,
-// when there is one, with the node's Value and Text; the other Before* client hooks are kept, not called.
+// AllowNodeEditing is on (a changed text raises NodeEdit). A node's text calls the BeforeClientClick hook,
+// when there is one, with the node's Value and Text. With DragAndDrop a node can be dragged onto another
+// (HTML drag and drop): the BeforeClientDrop hook, when the page has it, gets the two nodes ({Value, Text}),
+// and unless it returns false the drop posts "Drop:<source path>:<target path>" back to raise NodeDrop.
+// BeforeClientContextMenu is kept, not called.
 using System;
 using System.Collections.Specialized;
 using System.Text;
@@ -192,13 +194,50 @@ namespace Telerik.WebControls
 			RadHelper.RegisterSkin(this, SkinsPath, Skin);
 			if (AllowNodeEditing && Page != null)
 				Page.RegisterRequiresPostBack(this);
+			if (DragAndDrop && Page != null)
+			{
+				Page.ClientScript.GetPostBackEventReference(this, string.Empty);
+				Page.ClientScript.RegisterClientScriptBlock(typeof(RadTreeView), "DragAndDrop", DragAndDropScript, true);
+			}
 		}
+
+		/// <summary>The dragged node's row is kept; a drop on another row of its tree calls the hook and posts the Drop.</summary>
+		private const string DragAndDropScript = @"var RadTreeView = {
+	Row: function (element) {
+		while (element && !(element.getAttribute && element.getAttribute('data-path')))
+			element = element.parentNode;
+		return element;
+	},
+	Drag: function (e) {
+		RadTreeView.dragged = RadTreeView.Row(e.target);
+		if (RadTreeView.dragged)
+			e.dataTransfer.setData('text', RadTreeView.dragged.getAttribute('data-path'));
+	},
+	Drop: function (e, tree, uniqueId, hook) {
+		e.preventDefault();
+		var source = RadTreeView.dragged, target = RadTreeView.Row(e.target);
+		RadTreeView.dragged = null;
+		if (!source || !target || source == target || !tree.contains(source) || !tree.contains(target))
+			return;
+		var node = function (row) { return { Value: row.getAttribute('data-value'), Text: row.getAttribute('data-text') }; };
+		if (typeof window[hook] == 'function' && window[hook](node(source), node(target)) === false)
+			return;
+		__doPostBack(uniqueId, 'Drop:' + source.getAttribute('data-path') + ':' + target.getAttribute('data-path'));
+	}
+};
+";
 
 		protected override void AddAttributesToRender(HtmlTextWriter writer)
 		{
 			string css = CssClass;
 			CssClass = ("RadTreeView RadTreeView_" + Skin + " " + css).Trim();
 			base.AddAttributesToRender(writer);
+			if (DragAndDrop)
+			{
+				writer.AddAttribute("ondragstart", "RadTreeView.Drag(event)");
+				writer.AddAttribute("ondragover", "event.preventDefault()");
+				writer.AddAttribute("ondrop", "RadTreeView.Drop(event, this, '" + UniqueID + "', '" + BeforeClientDrop + "')");
+			}
 			CssClass = css;
 		}
 
@@ -219,7 +258,10 @@ namespace Telerik.WebControls
 				RadTreeNode node = list[i];
 				string nodePath = path + i;
 				string css = ("rtIn " + node.CssClass + (node.Selected ? " rtSelected " + node.CssClassSelect : string.Empty)).Trim();
-				html.Append("<li class=\"rtLI\"><div class=\"rtTop\">");
+				html.Append("<li class=\"rtLI\"><div class=\"rtTop\"");
+				if (DragAndDrop)
+					html.AppendFormat(" draggable=\"true\" data-path=\"{0}\" data-value=\"{1}\" data-text=\"{2}\"", nodePath, RadHelper.Encode(node.Value), RadHelper.Encode(node.Text));
+				html.Append(">");
 				if (node.Nodes.Count > 0 || node.ExpandMode != ExpandMode.ClientSide)
 				{
 					bool open = node.Expanded && node.Nodes.Count > 0;

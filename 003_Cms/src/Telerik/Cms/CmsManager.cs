@@ -151,7 +151,7 @@ namespace Telerik.Cms
 		#region Cache notification
 
 		/// <summary>
-		/// Notes whether the transaction changes pages or page URLs.
+		/// Notes whether the transaction changes pages or page URLs; the pages it saves are modified now.
 		/// </summary>
 		protected override void OnBeginCommit(object sender, EventArgs e)
 		{
@@ -162,10 +162,9 @@ namespace Telerik.Cms
 				foreach (IOdbClass item in tran)
 				{
 					if (item is PageBase || item is CmsUrl)
-					{
 						pagesChanged = true;
-						break;
-					}
+					if (item is PageBase && item.CurrentState != OdbObjectStates.Deleted)
+						((PageBase)item).DateModified = DateTime.Now;
 				}
 			}
 			base.OnBeginCommit(sender, e);

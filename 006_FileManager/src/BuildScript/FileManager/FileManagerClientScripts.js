@@ -1,13 +1,11 @@
 // The file manager (ManageFiles). A right-click on a row of the files list checks the row, puts its index into
 // the hidden field contextMenuRow (Rename and Paste act on that row, Delete and Copy on the checked rows) and
-// shows the list's menu there. The folder tree's menu acts on the selected folder: it empties the field. A
-// folder of the tree dragged onto another posts "Drop:<folder>:<target>" back to the tree.
+// shows the list's menu there. The folder tree's menu acts on the selected folder: it empties the field.
 var TelerikFileManager = {
 	Create: function (id, treeMenuId) {
 		var row = document.getElementById(id + "_contextMenuRow");
 		var menu = document.getElementById(id + "_gridContextMenu");
 		var treeMenu = document.getElementById(treeMenuId);
-		var tree = document.getElementById(id + "_FolderTree");
 		if (menu) {
 			menu.style.display = "none";
 			menu.style.position = "absolute";
@@ -31,29 +29,5 @@ var TelerikFileManager = {
 		}
 		if (treeMenu)
 			treeMenu.onmousedown = function () { row.value = ""; };
-		if (!tree)
-			return;
-		var nodes = tree.getElementsByTagName("*");
-		for (var i = 0; i < nodes.length; i++) {
-			var match = /Click:([0-9_]+)/.exec(nodes[i].href || "") || /\$edit\$([0-9_]+)$/.exec(nodes[i].name || "");
-			if (!match)
-				continue;
-			var target = /__doPostBack\('([^']*)'/.exec(nodes[i].href || "");
-			if (target)
-				tree.uniqueId = target[1];
-			nodes[i].draggable = true;
-			nodes[i].ondragstart = (function (path) {
-				return function (e) { e.dataTransfer.setData("text", path); };
-			})(match[1]);
-			nodes[i].ondragover = function (e) { e.preventDefault(); };
-			nodes[i].ondrop = (function (path) {
-				return function (e) {
-					e.preventDefault();
-					var source = e.dataTransfer.getData("text");
-					if (source && source != path && tree.uniqueId)
-						__doPostBack(tree.uniqueId, "Drop:" + source + ":" + path);
-				};
-			})(match[1]);
-		}
 	}
 };

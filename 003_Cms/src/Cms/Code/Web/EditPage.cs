@@ -243,6 +243,14 @@ RemoveNavigation();
 			#endregion
 		}
 
+		protected override void OnInit(EventArgs e)
+		{
+			base.OnInit(e);
+			// the toolbar and the swapped form stand where they stood when the view state was saved: Mono loads the
+			// states of the form's controls by their places
+			EnsureChildControls();
+		}
+
 		protected override void CreateChildControls()
 		{
 			dataSrcCtrlHldr = new PlaceHolder();

@@ -261,10 +261,18 @@ namespace Telerik.Cms.Web.UI
 				AddCommand(commands, properties);
 			}
 
+			// the history binds through DataSourceID: after a roll back it binds itself again (RequiresDataBinding)
+			ObjectDataSource historySource = new ObjectDataSource(typeof(SitefinityManager).FullName, "GetPage");
+			historySource.ID = "historySource";
+			historySource.SelectParameters.Add("id", pageId.ToString());
+			// Mono hands the string of the "id" parameter on as it is: GetPage takes the Guid
+			historySource.Selecting += delegate(object sender, ObjectDataSourceSelectingEventArgs e) { e.InputParameters["id"] = pageId; };
+			Controls.Add(historySource);
+
 			PageHistory history = new PageHistory();
 			history.ID = "history";
+			history.DataSourceID = historySource.ID;
 			Controls.Add(history);
-			history.DataSource = new PageBase[] { page };
 			if (dataBind)
 				history.DataBind();
 		}
