@@ -118,6 +118,9 @@ namespace Tests
 			PagesAdmin admin = new PagesAdmin(site);
 			admin.Create(PagesAdmin.Root, "edited-" + site.Suffix, Template);
 			PageEditorSession editor = new PageEditorSession(admin.Browser, "/edited-" + site.Suffix + ".aspx");
+			// the editor's script (RemoveNavigation) finds the form by this id before it creates controlManager
+			Assert.Contains("document.getElementById(\"aspnetForm\")", editor.Page.Body);
+			Assert.Matches("<form [^>]*id=\"aspnetForm\"", editor.Page.Body);
 			editor.Add("Text", "Content");
 			editor.Add("Link", "Content");
 			editor.Add("Image", "Content");
@@ -135,16 +138,16 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// In the hosted application: the template "Menu {suffix}" on the master page Menu{suffix}.master.
+		/// In the hosted application: a template ("{name}/{master page}").
 		/// </summary>
-		public static string MakeMenuTemplate(string suffix)
+		public static string MakeTemplate(string argument)
 		{
 			HttpContext.Current = new HttpContext(new HttpRequest("", "http://127.0.0.1/", ""), new HttpResponse(TextWriter.Null));
 			HttpContext.Current.User = new GenericPrincipal(new GenericIdentity("editor"), new string[0]);
 			CmsManager manager = new CmsManager();
 			PageTemplate template = manager.CreateTemplate();
-			template.Name = "Menu " + suffix;
-			template.MasterPage = "Menu" + suffix + ".master";
+			template.Name = argument.Split('/')[0];
+			template.MasterPage = argument.Split('/')[1];
 			manager.Transaction.Commit();
 			HttpContext.Current = null;
 			return null;
@@ -157,7 +160,7 @@ namespace Tests
 				+ "<html><head runat=\"server\"><title></title></head><body><form id=\"form1\" runat=\"server\">"
 				+ "<asp:SiteMapDataSource ID=\"map\" runat=\"server\" /><asp:Menu ID=\"menu\" runat=\"server\" DataSourceID=\"map\" />"
 				+ "<div class=\"content\"><asp:ContentPlaceHolder ID=\"Content\" runat=\"server\" /></div></form></body></html>");
-			HostedSite.Call(MakeMenuTemplate, site.Suffix);
+			HostedSite.Call(MakeTemplate, "Menu " + site.Suffix + "/Menu" + site.Suffix + ".master");
 			PagesAdmin admin = new PagesAdmin(site);
 			admin.Create(PagesAdmin.Root, "menu-" + site.Suffix, "Menu " + site.Suffix);
 			PageEditorSession editor = new PageEditorSession(admin.Browser, "/menu-" + site.Suffix + ".aspx");
@@ -165,6 +168,38 @@ namespace Tests
 			editor.SetProperty(0, "Text", "Beside a menu " + site.Suffix);
 			editor.Finish("Publish");
 			Assert.Contains("Beside a menu " + site.Suffix, Content(new Browser().Get("/menu-" + site.Suffix + ".aspx")));
+		}
+
+		/// <summary>
+		/// A new page on the plain template in the page editor, with a control of the toolbox added.
+		/// </summary>
+		private PageEditorSession NewPageWith(string name, string control)
+		{
+			PagesAdmin admin = new PagesAdmin(site);
+			admin.Create(PagesAdmin.Root, name, Template);
+			PageEditorSession editor = new PageEditorSession(admin.Browser, "/" + name + ".aspx");
+			editor.Add(control, "Content");
+			return editor;
+		}
+
+		[Fact]
+		public void SiteMapPathShowsInTheEditorAsOnThePage()
+		{
+			PageEditorSession editor = NewPageWith("path-" + site.Suffix, "Site map path");
+			Assert.Contains("<span id=\"SiteMapPath1\">", editor.Page.Body);
+			Assert.DoesNotContain("Object reference not set", editor.Page.Body);
+		}
+
+		[Fact]
+		public void PropertyValueThatDoesNotConvertIsShownAndTheWindowStays()
+		{
+			PageEditorSession editor = NewPageWith("tab-" + site.Suffix, "Text");
+			Answer properties = editor.OpenEditor(0);
+			string field = Regex.Match(properties.Body, "name=\"([^\"]*\\$p_TabIndex)\"").Groups[1].Value;
+			Answer done = editor.Browser.PostBack(properties, PagesAdmin.Target(properties.Body, "Done"), "", field, "seven");
+			// the converter's message, in the control editor's window instead of its properties
+			Assert.Matches("<span>TabIndex: [^<]+</span>", done.Body);
+			Assert.DoesNotContain("parent.controlManager.Refresh();", done.Body);
 		}
 
 		[Fact]

@@ -153,6 +153,8 @@ namespace Tests
 			Answer done = admin.Browser.PostBack(picked, PagesAdmin.Target(picked.Body, "Done"), "");
 			Assert.Contains("parent.controlManager.Refresh();", done.Body);
 			editor.Page = admin.Browser.Get(url + "?cmspagemode=edit");
+			// the editor shows the poll as the page does
+			Assert.Contains(">" + title + "<", editor.Page.Body);
 			editor.Finish("Publish");
 			return url;
 		}

@@ -72,6 +72,35 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TemplateSelectedInTheListIsRenamedThroughItsProperties()
+		{
+			HostedSite.Call(MakeTemplate, "Rename " + site.Suffix + "/Default.master");
+			PagesAdmin admin = Templates();
+			admin.Click("Rename " + site.Suffix);
+			Answer saved = admin.Browser.PostBack(admin.Page, PagesAdmin.Target(admin.Page.Body, "Save changes"), "", "ctl00$Content$properties$name", "Renamed " + site.Suffix);
+			Assert.Equal(HttpStatusCode.Found, saved.Status);
+			Assert.NotNull(TemplateRow(admin.Browser.Get("/Admin/Templates.aspx"), "Renamed " + site.Suffix));
+		}
+
+		[Fact]
+		public void FileThatIsNoMasterPageMakesABrokenTemplateThatIsDeleted()
+		{
+			PagesAdmin admin = Templates();
+			Answer form = admin.Click("Upload a master page");
+			// the template is made, then the upload fails where the file is read as a master page
+			admin.Browser.Upload(form, new string[] { "__EVENTTARGET", PagesAdmin.Target(form.Body, "Upload master page") },
+				new string[] { "ctl00$Content$upload$masterPageUploader$file0", "notes" + site.Suffix + ".txt", "notes" },
+				"ctl00$Content$upload$templateName", "Notes " + site.Suffix);
+			admin.Page = admin.Browser.Get("/Admin/Templates.aspx");
+			Assert.Equal(HttpStatusCode.OK, admin.Page.Status);
+			string row = TemplateRow(admin.Page, "Notes " + site.Suffix);
+			Assert.Contains("gridBroken", row);
+			Answer deleted = admin.Browser.PostBack(admin.Page, Regex.Match(row, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\"[^>]*>Delete<").Groups[1].Value, "");
+			Assert.Equal(HttpStatusCode.Found, deleted.Status);
+			Assert.Null(TemplateRow(admin.Browser.Get("/Admin/Templates.aspx"), "Notes " + site.Suffix));
+		}
+
+		[Fact]
 		public void LibraryMasterPageBecomesATemplateThatIsDeletedWhileNoPageUsesIt()
 		{
 			// a master page put into the library (the files admin would upload it there)

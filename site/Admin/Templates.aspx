@@ -16,6 +16,9 @@
 		ContentTitle = "Templates";
 		KeysToRemove = new string[] { "select" };
 		base.OnInit(e);
+		// Mono gives control state back by the order in which controls register: the list makes its grid (which
+		// registers) first on every request, also when the properties' binders look for their transaction in it
+		ControlCollection listControls = summary.Controls;
 	}
 
 	protected override void OnLoad(EventArgs e)

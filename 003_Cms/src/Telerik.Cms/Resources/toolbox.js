@@ -38,6 +38,8 @@ var ToolBox = {
 				field("tIdx").value = index;
 				var zones = field("addCtrl_zns");
 				zones.value = zone;
+				// the page editor's SubmitHandler lets a submit through only then (as the Add button does)
+				cmscancelsubmit = false;
 				field("moveCtrl").click();
 			}
 		};

@@ -181,6 +181,11 @@ namespace Telerik.Cms.Web.UI
                 {
                     e.Row.CssClass = "gridBroken";
                 }
+                catch (ArgumentNullException)
+                {
+                    // Mono's answer to a file that is not a master page
+                    e.Row.CssClass = "gridBroken";
+                }
             }
         }
 

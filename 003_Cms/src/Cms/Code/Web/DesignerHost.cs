@@ -133,6 +133,8 @@ namespace Telerik.Cms.Hosting
 			Control live = control.LoadControl(page);
 			if (!components.Contains(live))
 			{
+				// the control is rendered outside the page's tree: it has the page as it has there
+				live.Page = page;
 				Add(live);
 				if (string.IsNullOrEmpty(live.ID) && live.Site != null && !string.IsNullOrEmpty(live.Site.Name))
 					live.ID = live.Site.Name;
@@ -217,11 +219,15 @@ namespace Telerik.Cms.Hosting
 		/// Mono's <see cref="System.Web.UI.Design.HtmlControlDesigner"/> constructor throws
 		/// NotImplementedException, so there the designer is made without running the constructors of its
 		/// bases; it uses none of the state they set up.
+		/// The HTML is asked for before the page renders, and Mono lets a control that posts back (a button,
+		/// a radio button list) render only while the page renders its form: the page is marked so meanwhile.
 		/// </remarks>
 		private class LiveControlDesigner : System.Web.UI.Design.ControlDesigner
 		{
 			private static bool constructorThrows;
 			private static readonly MethodInfo ensureChildControls = typeof(Control).GetMethod("EnsureChildControls", BindingFlags.Instance | BindingFlags.NonPublic);
+			private static readonly FieldInfo renderingForm = typeof(Page).GetField("renderingForm", BindingFlags.Instance | BindingFlags.NonPublic);
+			private static readonly FieldInfo pageInRender = typeof(ClientScriptManager).GetField("_pageInRender", BindingFlags.Instance | BindingFlags.NonPublic);
 
 			private Control liveControl;
 
@@ -260,13 +266,36 @@ namespace Telerik.Cms.Hosting
 					ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 				}
 
-				using (StringWriter text = new StringWriter(CultureInfo.InvariantCulture))
+				Page page = liveControl.Page;
+				object wasRenderingForm = Mark(renderingForm, page, true);
+				object wasInRender = Mark(pageInRender, page == null ? null : page.ClientScript, true);
+				try
 				{
-					HtmlTextWriter writer = new HtmlTextWriter(text);
-					liveControl.RenderControl(writer);
-					writer.Flush();
-					return text.ToString();
+					using (StringWriter text = new StringWriter(CultureInfo.InvariantCulture))
+					{
+						HtmlTextWriter writer = new HtmlTextWriter(text);
+						liveControl.RenderControl(writer);
+						writer.Flush();
+						return text.ToString();
+					}
 				}
+				finally
+				{
+					Mark(renderingForm, page, wasRenderingForm);
+					Mark(pageInRender, page == null ? null : page.ClientScript, wasInRender);
+				}
+			}
+
+			/// <summary>
+			/// Sets a field of the page's (when there are the page and the field) and returns what it held.
+			/// </summary>
+			private static object Mark(FieldInfo field, object owner, object value)
+			{
+				if (field == null || owner == null || value == null)
+					return null;
+				object old = field.GetValue(owner);
+				field.SetValue(owner, value);
+				return old;
 			}
 		}
 	}

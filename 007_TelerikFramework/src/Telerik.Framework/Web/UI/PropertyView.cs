@@ -48,7 +48,12 @@ namespace Telerik.Web.UI
 			get
 			{
 				this.ApplyChanges();
-				this.CollectValues();
+				if (!this.CollectValues())
+				{
+					// the host shows the first value that can't be read (its editor shows it too)
+					foreach (KeyValuePair<string, string[]> invalid in this.invalidValues)
+						throw new FormatException(invalid.Key + ": " + invalid.Value[1]);
+				}
 				return this.editedControl;
 			}
 			set
