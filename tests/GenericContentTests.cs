@@ -72,7 +72,8 @@ namespace Tests
 			browser.LogIn(site.Administrator, site.Password);
 			CreateContent(browser, "Found " + site.Suffix, "Finder" + site.Suffix);
 			Answer list = CreateContent(browser, "Other " + site.Suffix, "Someone" + site.Suffix);
-			Answer found = Search(browser, list, "Author", "Finder" + site.Suffix);
+			// in another case: the search compares without case
+			Answer found = Search(browser, list, "Author", ("Finder" + site.Suffix).ToUpperInvariant());
 			Assert.Contains("<td>Found " + site.Suffix + "</td>", found.Body);
 			Assert.DoesNotContain("<td>Other " + site.Suffix + "</td>", found.Body);
 			Answer none = Search(browser, list, "Title", "Nothing" + site.Suffix);
@@ -211,7 +212,7 @@ namespace Tests
 		{
 			PagesAdmin admin = new PagesAdmin(site);
 			string title = "Picked " + site.Suffix;
-			CreateContent(admin.Browser, "Unpicked " + site.Suffix, "Pia");
+			CreateContent(admin.Browser, "Left " + site.Suffix, "Pia");
 			CreateContent(admin.Browser, title, "Pia");
 			string url = "/picked-" + site.Suffix + ".aspx";
 			admin.Create(PagesAdmin.Root, "picked-" + site.Suffix, Template);
@@ -222,7 +223,7 @@ namespace Tests
 			string field = Regex.Match(dialog.Body, "name=\"([^\"]*\\$)searchWords\"").Groups[1].Value;
 			Answer found = admin.Browser.Submit(dialog, "Search", field + "searchField", "Title", field + "searchWords", title);
 			Assert.Contains("<td>" + title + "</td>", found.Body);
-			Assert.DoesNotContain("<td>Unpicked " + site.Suffix + "</td>", found.Body);
+			Assert.DoesNotContain("<td>Left " + site.Suffix + "</td>", found.Body);
 			Match select = Regex.Match(found.Body, "__doPostBack\\(&#39;([^&]*contentList)&#39;,&#39;(Select\\$0)&#39;\\)");
 			Answer picked = admin.Browser.PostBack(found, select.Groups[1].Value, select.Groups[2].Value);
 			Assert.Contains("This content is shared", picked.Body);

@@ -93,11 +93,16 @@ namespace Tests
 
 			Answer edit = EditPoll(browser, title);
 			Assert.Contains("value=\"" + title + "\"", edit.Body);
+			// the colour picker's button
+			Assert.Equal(HttpStatusCode.OK, browser.Get(Regex.Match(edit.Body, "src=\"([^\"]*/BackColor.gif)\"").Groups[1].Value).Status);
 			Assert.Matches("(?s)Which colour\\?</textarea>.*selected=\"selected\" value=\"RadioButton\".*value=\"Red\".*value=\"#ff0000\".*value=\"Blue\""
 				+ ".*Which fruits\\?</textarea>.*selected=\"selected\" value=\"Checkbox\".*value=\"Apple\".*value=\"Pear\"", edit.Body);
 			Answer list = Click(browser, edit, "Save changes", 0, PollEditor + "pollTitle", title + " edited", Names(edit, "ansTxt")[1], "Green");
 			Assert.Contains(">" + title + " edited</a>", list.Body);
 			Assert.Matches("(?s)value=\"Red\".*value=\"Green\".*value=\"Apple\"", EditPoll(browser, title + " edited").Body);
+			// the questions as typed, after the editor's postbacks
+			Assert.Equal("Which colour?|Which fruits?", PostgreSqlDatabase.Scalar("SELECT string_agg(q.text, '|' ORDER BY q.sortorder) FROM sf_polls_questiondata q "
+				+ "JOIN sf_polls_polldata p ON p.id = q.pollid WHERE p.title = '" + title + " edited'"));
 		}
 
 		[Fact]
@@ -121,7 +126,9 @@ namespace Tests
 			Browser browser = AdministratorBrowser();
 			string title = "Deleted " + site.Suffix;
 			Answer list = CreatePoll(browser, title);
+			Assert.Contains("The poll has been added.", list.Body);
 			Answer deleted = Ok(browser.PostBack(list, PollRowTarget(list, title, " "), ""));
+			Assert.Contains("The poll has been deleted.", deleted.Body);
 			Assert.DoesNotContain(">" + title + "</a>", deleted.Body);
 			Assert.DoesNotContain(">" + title + "</a>", browser.Get(PollsAdmin).Body);
 		}

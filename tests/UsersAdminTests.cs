@@ -219,7 +219,8 @@ namespace Tests
 			string role = "Checked" + site.Suffix, a = "assigned" + site.Suffix, b = "unassigned" + site.Suffix;
 			admin.CreateRole(role);
 			admin.CreateUser(a, "secret1", a + "@example.com");
-			admin.CreateUser(b, "secret1", b + "@example.com");
+			// the last of the checked users has the role already: the count changes all the same
+			admin.CreateUser(b, "secret1", b + "@example.com", role);
 
 			admin.PostBack(admin.Field("actionsList"), admin.Field("actionsList"), role, admin.Check(a)[0], "on", admin.Check(b)[0], "on");
 			Assert.Contains(">" + role + " (2)<", admin.Page.Body);

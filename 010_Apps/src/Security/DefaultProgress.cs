@@ -1684,7 +1684,7 @@ namespace Telerik.Security.WebControls
             bool res = false;
             foreach (string username in usernames)
             {
-                res = UnassignUserFromRole(username, roleName);
+                res |= UnassignUserFromRole(username, roleName);
             }
             return res;
         }
@@ -1694,7 +1694,7 @@ namespace Telerik.Security.WebControls
             bool res = false;
             foreach (string username in usernames)
             {
-                res = AssignUserToRole(username, roleName);
+                res |= AssignUserToRole(username, roleName);
             }
             return res;
         }

@@ -164,6 +164,12 @@ namespace Norrinex.ORMapper.DataProviders
 			}
 		}
 
+		protected override void EmitText(string textToAppend)
+		{
+			// a condition's LIKE compares without case, as SQL Server's usual collation does
+			base.EmitText(conditionColumn != null && textToAppend == " LIKE " ? " ILIKE " : textToAppend);
+		}
+
 		#endregion
 
 		#region Schema discovery

@@ -237,7 +237,8 @@ namespace Telerik.Polls.WebControls
 
         void questionText_TextChanged(object sender, EventArgs e)
         {
-            question.Text = questionText.Text;
+            // Mono writes a multi-line box's text after an indented line break, and the browser posts the indent back
+            question.Text = questionText.Text.TrimStart();
             question.SortOrder = index;
         }
 
