@@ -267,8 +267,9 @@ namespace Telerik.Cms.Hosting
 				}
 
 				Page page = liveControl.Page;
+				ClientScriptManager scripts = page == null ? null : page.ClientScript;
 				object wasRenderingForm = Mark(renderingForm, page, true);
-				object wasInRender = Mark(pageInRender, page == null ? null : page.ClientScript, true);
+				object wasInRender = Mark(pageInRender, scripts, true);
 				try
 				{
 					using (StringWriter text = new StringWriter(CultureInfo.InvariantCulture))
@@ -282,7 +283,7 @@ namespace Telerik.Cms.Hosting
 				finally
 				{
 					Mark(renderingForm, page, wasRenderingForm);
-					Mark(pageInRender, page == null ? null : page.ClientScript, wasInRender);
+					Mark(pageInRender, scripts, wasInRender);
 				}
 			}
 
