@@ -346,8 +346,13 @@ namespace Tests
 			Assert.DoesNotContain("Second " + site.Suffix, first);
 
 			admin.PostBack(Regex.Match(admin.Page.Body, "<td>2</td>.*?__doPostBack\\(&#39;([^&]*RollbackButton)&#39;", RegexOptions.Singleline).Groups[1].Value);
-			// the history lists the versions that are left
-			Assert.Equal("1 2", string.Join(" ", Regex.Matches(admin.Page.Body, "PreviewVersion\\(&#39;[^&]*&#39;,&#39;(\\d+)&#39;\\)").Cast<Match>().Select(m => m.Groups[1].Value).OrderBy(v => v)));
+			Func<string> versions = () => string.Join(" ", Regex.Matches(admin.Page.Body, "PreviewVersion\\(&#39;[^&]*&#39;,&#39;(\\d+)&#39;\\)").Cast<Match>().Select(m => m.Groups[1].Value).OrderBy(v => v));
+			// the history lists the versions that are left, and again when the page is selected in the tree
+			Assert.Equal("1 2", versions());
+			admin.Select(id);
+			Assert.Equal("1 2", versions());
+			admin.Select(admin.Id("Menu plain-" + site.Suffix));
+			Assert.Contains("PreviewVersion(&#39;plain-" + site.Suffix + ".aspx&#39;", admin.Page.Body);
 			Assert.DoesNotContain("Second " + site.Suffix, admin.Browser.Get("/versions-" + site.Suffix + ".aspx?cmspagemode=preview").Body);
 			Assert.Contains("Second " + site.Suffix, new Browser().Get("/versions-" + site.Suffix + ".aspx").Body);
 		}

@@ -22,9 +22,17 @@ namespace Tests
 			for (int i = 1; i <= 30; i++)
 			{
 				Thread.Sleep(2000);
-				Browser browser = new Browser();
-				browser.LogIn(site.Administrator, site.Password);
-				Match box = Regex.Match(browser.Get("/Admin/CmsAdmin/Default.aspx").Body, "<input id=\"ctl00_Content_allowPageWorkflow\"[^>]*>");
+				Browser browser = new Browser { Timeout = 20000 };
+				Match box = Match.Empty;
+				try
+				{
+					browser.LogIn(site.Administrator, site.Password);
+					box = Regex.Match(browser.Get("/Admin/CmsAdmin/Default.aspx").Body, "<input id=\"ctl00_Content_allowPageWorkflow\"[^>]*>");
+				}
+				catch (WebException e) when (e.Status == WebExceptionStatus.Timeout)
+				{
+					// a request sent while the application unloads may get no answer: it costs one try
+				}
 				if (box.Success && box.Value.Contains(" checked=") == on)
 					return;
 				if (i % 5 == 0)

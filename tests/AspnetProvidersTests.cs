@@ -248,6 +248,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AProfileIsSavedAfterARefusedValue()
+		{
+			Create("alice", "secret1", "alice@example.org");
+			SettingsPropertyValueCollection values = profiles.GetPropertyValues(Context("alice", true), Properties());
+			values["Age"].PropertyValue = "many";
+			Assert.Throws<InvalidCastException>(() => profiles.SetPropertyValues(Context("alice", true), values));
+			values = profiles.GetPropertyValues(Context("alice", true), Properties());
+			values["Age"].PropertyValue = 43;
+			profiles.SetPropertyValues(Context("alice", true), values);
+			ObDataCache.Current = new ObDataCache();
+			Assert.Equal(43, profiles.GetPropertyValues(Context("alice", true), Properties())["Age"].PropertyValue);
+		}
+
+		[Fact]
 		public void AnAnonymousProfileIsListedApartAndItsUserIsNoMember()
 		{
 			Create("alice", "secret1", "alice@example.org");

@@ -111,6 +111,8 @@ namespace Tests
 		private readonly CookieContainer cookies = new CookieContainer();
 		/// <summary>The X-Forwarded-For header sent with each request, if any (the visitor's address behind a proxy).</summary>
 		public string ForwardedFor;
+		/// <summary>How long a request waits for its answer, in milliseconds.</summary>
+		public int Timeout = 300000;
 
 		public Answer Get(string path)
 		{
@@ -221,7 +223,7 @@ namespace Tests
 			HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 			request.AllowAutoRedirect = false;
 			request.CookieContainer = cookies;
-			request.Timeout = 300000;
+			request.Timeout = Timeout;
 			if (ForwardedFor != null)
 				request.Headers["X-Forwarded-For"] = ForwardedFor;
 			if (form != null)

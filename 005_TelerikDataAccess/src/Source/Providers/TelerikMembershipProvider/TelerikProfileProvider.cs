@@ -109,70 +109,79 @@ namespace Telerik.DataAccess.AspnetProviders
 
 			User user = app.GetUserByName(username);
 			Transaction tran = new Transaction();
-			if (user == null)
+			try
 			{
-				user = app.CreateUser(username);
-				user.IsAnonymous = !authenticated;
-				user.Password = user.PasswordSalt = String.Empty;
-				OdbClass.Create(user, tran);
-			}
-			else
-				tran.Join(user);
-			user.LastActivityDate = DateTime.Now;
-			Profile profile = user.Profile;
-			if (profile == null)
-				OdbClass.Create(profile = new Profile(user.UserId), tran);
-			else
-				tran.Join(profile);
-			Dictionary<string, UserMetaInfo> metas = new Dictionary<string, UserMetaInfo>();
-			foreach (UserMetaInfo meta in profile.MetaData)
-				metas[meta.PropertyName] = meta;
-
-			StringBuilder names = new StringBuilder(), strings = new StringBuilder();
-			MemoryStream binary = new MemoryStream();
-			foreach (SettingsPropertyValue value in collection)
-			{
-				if (!authenticated && !AllowAnonymous(value))
-					continue;
-				UserMetaInfo meta;
-				metas.TryGetValue(value.Name, out meta);
-				MetaValueTypes type;
-				if (IsTyped(value, out type))
+				if (user == null)
 				{
-					if (meta == null)
-					{
-						meta = new UserMetaInfo();
-						meta.UserId = user.UserId;
-						meta.PropertyName = value.Name;
-						OdbClass.Create(meta, tran);
-					}
-					else
-						tran.Join(meta);
-					meta.ValueType = type;
-					meta.Value = value.PropertyValue;
-					continue;
-				}
-				if (meta != null)
-					tran.Delete(meta);
-				object serialized = value.Deserialized && value.PropertyValue == null ? null : value.SerializedValue;
-				if (serialized is string)
-				{
-					names.AppendFormat("{0}:S:{1}:{2}:", value.Name, strings.Length, ((string)serialized).Length);
-					strings.Append((string)serialized);
-				}
-				else if (serialized is byte[])
-				{
-					names.AppendFormat("{0}:B:{1}:{2}:", value.Name, binary.Length, ((byte[])serialized).Length);
-					binary.Write((byte[])serialized, 0, ((byte[])serialized).Length);
+					user = app.CreateUser(username);
+					user.IsAnonymous = !authenticated;
+					user.Password = user.PasswordSalt = String.Empty;
+					OdbClass.Create(user, tran);
 				}
 				else
-					names.AppendFormat("{0}:B:-1:-1:", value.Name);
+					tran.Join(user);
+				user.LastActivityDate = DateTime.Now;
+				Profile profile = user.Profile;
+				if (profile == null)
+					OdbClass.Create(profile = new Profile(user.UserId), tran);
+				else
+					tran.Join(profile);
+				Dictionary<string, UserMetaInfo> metas = new Dictionary<string, UserMetaInfo>();
+				foreach (UserMetaInfo meta in profile.MetaData)
+					metas[meta.PropertyName] = meta;
+
+				StringBuilder names = new StringBuilder(), strings = new StringBuilder();
+				MemoryStream binary = new MemoryStream();
+				foreach (SettingsPropertyValue value in collection)
+				{
+					if (!authenticated && !AllowAnonymous(value))
+						continue;
+					UserMetaInfo meta;
+					metas.TryGetValue(value.Name, out meta);
+					MetaValueTypes type;
+					if (IsTyped(value, out type))
+					{
+						if (meta == null)
+						{
+							meta = new UserMetaInfo();
+							meta.UserId = user.UserId;
+							meta.PropertyName = value.Name;
+							OdbClass.Create(meta, tran);
+						}
+						else
+							tran.Join(meta);
+						meta.ValueType = type;
+						meta.Value = value.PropertyValue;
+						continue;
+					}
+					if (meta != null)
+						tran.Delete(meta);
+					object serialized = value.Deserialized && value.PropertyValue == null ? null : value.SerializedValue;
+					if (serialized is string)
+					{
+						names.AppendFormat("{0}:S:{1}:{2}:", value.Name, strings.Length, ((string)serialized).Length);
+						strings.Append((string)serialized);
+					}
+					else if (serialized is byte[])
+					{
+						names.AppendFormat("{0}:B:{1}:{2}:", value.Name, binary.Length, ((byte[])serialized).Length);
+						binary.Write((byte[])serialized, 0, ((byte[])serialized).Length);
+					}
+					else
+						names.AppendFormat("{0}:B:-1:-1:", value.Name);
+				}
+				profile.PropertyNames = names.ToString();
+				profile.PropertyValuesString = strings.ToString();
+				profile.PropertyValuesBinary = binary.ToArray();
+				profile.LastUpdatedDate = DateTime.Now;
+				tran.Commit();
 			}
-			profile.PropertyNames = names.ToString();
-			profile.PropertyValuesString = strings.ToString();
-			profile.PropertyValuesBinary = binary.ToArray();
-			profile.LastUpdatedDate = DateTime.Now;
-			tran.Commit();
+			catch (Exception)
+			{
+				// the user and its rows leave the transaction, so that a later save can join them
+				tran.Rollback();
+				throw;
+			}
 		}
 
 		private static bool AllowAnonymous(SettingsPropertyValue value)

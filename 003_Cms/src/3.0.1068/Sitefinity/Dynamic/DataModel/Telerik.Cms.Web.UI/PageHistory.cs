@@ -294,6 +294,8 @@ namespace Telerik.Cms.Web.UI
 			sp.Rollback();
 			trans.Commit();
             
+            // the grid made before gives up its control state, as the history makes its grid again (Mono)
+            ControlHelper.ReleaseControlState(this);
             this.RequiresDataBinding = true;
 		}
 
