@@ -111,7 +111,7 @@ namespace Tests
 		private readonly CookieContainer cookies = new CookieContainer();
 		/// <summary>The X-Forwarded-For header sent with each request, if any (the visitor's address behind a proxy).</summary>
 		public string ForwardedFor;
-		/// <summary>How long a request waits for its answer, in milliseconds.</summary>
+		/// <summary>How long a request waits for its answer, and for each read of its body, in milliseconds.</summary>
 		public int Timeout = 300000;
 
 		public Answer Get(string path)
@@ -224,6 +224,8 @@ namespace Tests
 			request.AllowAutoRedirect = false;
 			request.CookieContainer = cookies;
 			request.Timeout = Timeout;
+			// Mono bounds a body that stops coming only by this
+			request.ReadWriteTimeout = Timeout;
 			if (ForwardedFor != null)
 				request.Headers["X-Forwarded-For"] = ForwardedFor;
 			if (form != null)
