@@ -169,7 +169,7 @@ namespace Norrinex.ORMapper.Base
          		if (groupName != null) {
             			GroupEnumerator groups = new GroupEnumerator(groupName);
             			groups.ScanRoot(dbClass);
-            			foreach(IOdbClass member in groups) {
+            			foreach(IOdbView member in groups) {
                		   		Add(root, -1, member);
             			}
          		}
@@ -591,7 +591,7 @@ namespace Norrinex.ORMapper.Base
 							throw new FendatoException(NNErrors.SR.errRootType, typeName);
 						}
 						ConstructorInfo constructor = objectType.GetConstructor(Type.EmptyTypes);
-						object content = constructor.Invoke(null);
+						object content = objectType.IsArray ? Array.CreateInstance(objectType.GetElementType(), RootCount(ds.Tables[GroupSerialize.RootTable], root)) : constructor.Invoke(null);
 						roots.SetAt(root, content);
 					} else {
 						roots.SetAt(root, loadedClasses.GetAt((long)dataRow["$id"]));
@@ -599,9 +599,24 @@ namespace Norrinex.ORMapper.Base
 				}
 				if (root.Length > 0 && index > 0) {
 					IList rootList = (IList)roots.GetAt(root);
-					rootList.Add(loadedClasses.GetAt((long)dataRow["$id"]));
+					if (rootList is Array) {
+						rootList[index - 1] = loadedClasses.GetAt((long)dataRow["$id"]);
+					} else {
+						rootList.Add(loadedClasses.GetAt((long)dataRow["$id"]));
+					}
 				}
 			}
+		}
+
+		private static int RootCount(DataTable rootTable, string root)
+		{
+			int count = 0;
+			foreach(DataRow row in rootTable.Rows) {
+				if ((string)row["$root"] == root && (int)row["$index"] > 0) {
+					count++;
+				}
+			}
+			return count;
 		}
 
 
