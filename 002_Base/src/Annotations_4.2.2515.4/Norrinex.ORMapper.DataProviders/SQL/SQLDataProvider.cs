@@ -313,14 +313,18 @@ namespace Norrinex.ORMapper.DataProviders
 			{
 				DataSet dsRetVal = new DataSet();
 				OdbClassManager.OdbQueryInfo enforcedQueryInfo = null;
+				bool mixedQueries = false;
 				string	groupExpr = null;
 				foreach (DataTable tbl in queries.Tables)
 				{
 					OdbClassManager.OdbQueryInfo queryInfo= OdbClassManager.GetQueryInfo(tbl.TableName, true);
-					if (enforcedQueryInfo == null)
+					if (enforcedQueryInfo == null && !mixedQueries)
 						enforcedQueryInfo = queryInfo;
 					else if (enforcedQueryInfo != queryInfo)
+					{
 						enforcedQueryInfo = null;
+						mixedQueries = true;
+					}
 					foreach (DataRow queryRow in tbl.Rows)
 					{
 						int maxElements = (int)queryRow["$maxElements"];
@@ -408,6 +412,7 @@ namespace Norrinex.ORMapper.DataProviders
 							{
 								enumInfo = null;
 								currRow = null;
+								ctr = currBase + parts.Length - 1;
 								continue;
 							}
 							else
@@ -429,6 +434,8 @@ namespace Norrinex.ORMapper.DataProviders
 								ctr++;
 							}
 						}
+						else
+							ctr = currBase + parts.Length - 1;
 					}
 					if (enumInfo != null)
 						AcceptRow(dtSource, currRow, enumInfo);
