@@ -26,7 +26,7 @@ namespace Norrinex.ORMapper.Base
 		ByValueCompare = EQ,
 		Forward = EQ,
 		MatchFullIgnoreCase = EQ,
-		LowerOrEqualThan = EQ,
+		LowerOrEqualThan = LE,
 		LessThanOrEqual = LE,
 		GreaterEqual = GE,
 		GreaterOrEqual = GE,
