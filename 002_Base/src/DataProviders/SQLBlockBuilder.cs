@@ -189,7 +189,7 @@ namespace Norrinex.ORMapper.DataProviders
             EmitText("SELECT * FROM ");
             EmitObjectName(oName);
             EndStatement();
-            return statements[0];
+            return statements[statements.Count - 1];
         }
 
         /// <summary>
@@ -530,7 +530,7 @@ namespace Norrinex.ORMapper.DataProviders
                 {
                     SQLTypeMap stm = CurrentConnection.Provider.TypeMaps.FindMap(fva, true);
                     IDbDataParameter par = stm.CreateParamFor(CurrentCommand, data[fva.EffectiveFieldName, operation == SQLCrudOperations.Insert ? DataRowVersion.Current : DataRowVersion.Original]);
-                    par.ParameterName = MapName(fva.EffectiveFieldName, NameTypes.ParamName);
+                    par.ParameterName = MapName(fva.EffectiveFieldName, operation == SQLCrudOperations.Insert ? NameTypes.ParamName : NameTypes.ParamNameForOriginal);
                     CurrentCommand.Parameters.Add(par);
                     EmitStmtParamName(fva, context, operation != SQLCrudOperations.Insert);
                 }
@@ -596,7 +596,7 @@ namespace Norrinex.ORMapper.DataProviders
             StringValueAttribute fieldInfo = GetThreadUserField();
             SQLTypeMap map = CurrentConnection.Provider.TypeMaps.FindMap((FieldValueAttribute)fieldInfo, true);
             EmitParamName(fieldInfo, context, false);
-            if (CurrentCommand != null)
+            if (CurrentCommand != null && !CurrentCommand.Parameters.Contains(MapName(fieldInfo.FieldName, NameTypes.ParamName)))
             {
                 IDbDataParameter param = map.CreateParamFor(CurrentCommand, DataConnection.CurrentLogin);
                 param.ParameterName = MapName(fieldInfo.FieldName, NameTypes.ParamName);
@@ -1285,7 +1285,7 @@ namespace Norrinex.ORMapper.DataProviders
             EmitText("SELECT * FROM ");
             EmitObjectName(new ObjectName(schemaObjectName, NameTypes.Table, this));
             EndStatement();
-            return statements[0];
+            return statements[statements.Count - 1];
         }
 
         /// <summary>
@@ -1555,7 +1555,7 @@ namespace Norrinex.ORMapper.DataProviders
                     else
                         baseField = info.Find(fva.PropertyName, true);
 
-                    EmitTableName(info.DeclaringClass(fva));
+                    EmitTableName(info.DeclaringClass(baseField));
                     EmitText(".");
                     EmitFieldName(baseField, info);
                 }
@@ -2085,7 +2085,7 @@ namespace Norrinex.ORMapper.DataProviders
         protected virtual void DefineRemoveContraints(FieldValueAttribute fva, OdbClassManager.OdbClassInfo dbClassInfo)
         {
             string fieldName = MapName(fva.EffectiveFieldName, NameTypes.Column);
-            SQLConstraints cl = constraints.Lookup(dbClassInfo);
+            SQLConstraints cl = GetConstraints(dbClassInfo);
 
             List<SQLConstraintInfo> removelist = new List<SQLConstraintInfo>();
             removelist.AddRange(cl);
@@ -2733,7 +2733,7 @@ namespace Norrinex.ORMapper.DataProviders
             OdbClassManager.OdbClassInfo dbClassInfo = context.ClassInfo;
             string procName = GetBaseProcedureName(context);
             if (procName.IndexOf('.') < 0 && dbClassInfo.TableName.IndexOf('.') > 0)
-                procName = dbClassInfo.TableName.Substring(0, dbClassInfo.TableName.LastIndexOf('.')) + procName;
+                procName = dbClassInfo.TableName.Substring(0, dbClassInfo.TableName.LastIndexOf('.')) + "." + procName;
             return new ObjectName(procName, NameTypes.Procedure, this);
         }
 
@@ -3048,6 +3048,7 @@ namespace Norrinex.ORMapper.DataProviders
                     CurrentConnection.Provider.OnAfterExecuteCommand(args);
                     currentCommand.Dispose();
                     currentCommand = null;
+                    sqlCmd = null;
                     if (args.QueryException != null)
                         throw args.QueryException;
                     break;
@@ -3055,6 +3056,7 @@ namespace Norrinex.ORMapper.DataProviders
                     currentCommand.CommandText = sqlCmd.ToString();
                     goto case SQLBlockModes.ExecQueryProcedure;
                 case SQLBlockModes.ExecQueryProcedure:
+                    sqlCmd = null;
                     CurrentConnection.Provider.OnBeforeExecuteCommand(args);
                     reader = currentCommand.ExecuteReader();
                     CurrentConnection.Provider.OnAfterExecuteCommand(args);
