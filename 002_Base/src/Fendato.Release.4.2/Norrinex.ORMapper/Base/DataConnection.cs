@@ -23,6 +23,13 @@ namespace Norrinex.ORMapper.Base
 		{
             GenericPrincipal principal = new GenericPrincipal(new GenericIdentity(userName), roles);
             Thread.CurrentPrincipal = principal;
+			EventHandler handler;
+			lock (loginLock)
+			{
+				handler = loginEvent;
+			}
+			if (handler != null)
+				handler(null, EventArgs.Empty);
 		}
 
 		public static void WinLogin(params string[] roles)
