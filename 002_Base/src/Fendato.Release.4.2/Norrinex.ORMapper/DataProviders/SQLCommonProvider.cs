@@ -186,7 +186,7 @@ namespace Norrinex.ORMapper.DataProviders
 
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
-			selection = null;
+			selection = value as string;
 
 			//  uses the IWindowsFormsEditorService to display a 
 			//  drop-down UI in the Properties window.
