@@ -219,11 +219,11 @@ namespace Norrinex.ORMapper.Base
 
 			public override int Compare (object x, object y)
 			{
-				decimal v1 = (decimal) this.Descriptor.GetValue(x);
-				decimal v2 = (decimal) this.Descriptor.GetValue(y);
+				decimal? v1 = (decimal?) this.Descriptor.GetValue(x);
+				decimal? v2 = (decimal?) this.Descriptor.GetValue(y);
 
-				if(v1 < v2) return -1;
 				if(v1 == v2) return 0;
+				if(!v1.HasValue || v1 < v2) return -1;
 				return 1;
 			}
 		}
