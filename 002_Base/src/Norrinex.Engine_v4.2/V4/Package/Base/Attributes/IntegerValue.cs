@@ -180,9 +180,9 @@ namespace Norrinex.ORMapper.Base
 
 			public override int Compare (object x, object y)
 			{
-				int v1 = (int) this.Descriptor.GetValue(x);
-				int v2 = (int) this.Descriptor.GetValue(y);
-				return v1 - v2;
+				int? v1 = (int?) this.Descriptor.GetValue(x);
+				int? v2 = (int?) this.Descriptor.GetValue(y);
+				return System.Nullable.Compare(v1, v2);
 			}
 		}
 	}
@@ -360,8 +360,9 @@ namespace Norrinex.ORMapper.Base
 
 			public override int Compare (object x, object y)
 			{
-				long v1 = (long) this.Descriptor.GetValue(x);
-				long v2 = (long) this.Descriptor.GetValue(y);
+				long? v1 = (long?) this.Descriptor.GetValue(x);
+				long? v2 = (long?) this.Descriptor.GetValue(y);
+				if(!v1.HasValue || !v2.HasValue) return System.Nullable.Compare(v1, v2);
 
 				if(v1 > v2) return 1;
 				if(v1 < v2) return -1;
