@@ -175,9 +175,9 @@ namespace Norrinex.ORMapper.Base
 
 			public override int Compare (object x, object y)
 			{
-				short v1 = (short) this.Descriptor.GetValue(x);
-				short v2 = (short) this.Descriptor.GetValue(y);
-				return v1 - v2;
+				short? v1 = (short?) this.Descriptor.GetValue(x);
+				short? v2 = (short?) this.Descriptor.GetValue(y);
+				return System.Nullable.Compare(v1, v2);
 			}
 		}
 
