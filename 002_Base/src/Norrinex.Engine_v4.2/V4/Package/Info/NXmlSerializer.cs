@@ -114,7 +114,9 @@ namespace Norrinex.ORMapper.NXmlSerializer
 			}
 
 			reader.Read();
+			reader.ReadStartElement(RootName);
 			innerObject = (T) xs.Deserialize(reader);
+			reader.ReadEndElement();
 			reader.Read();
 
 		}
