@@ -106,7 +106,7 @@ public class Set<K> : IEnumerable<K>, IEnumerable, ISerializable, IDeserializati
 	/// </summary>
 	public int Count {
 		get {
-			return usedSize;
+			return usedSize - deletedSize;
 		}
 	}
 
