@@ -170,6 +170,7 @@ namespace Norrinex.ORMapper.Base.Generator
 			if ( value.GetType().IsEnum )
 			{
 				CodeExpression	ex;
+				string[]	memberNames = value.ToString().Split( new string[] { ", " }, StringSplitOptions.None );
 
 				ex = new CodeFieldReferenceExpression
 				(
@@ -180,8 +181,18 @@ namespace Norrinex.ORMapper.Base.Generator
 							value.GetType()
 						)
 					),
-					value.ToString()
+					memberNames[ 0 ]
 				);
+
+				for ( int i = 1; i < memberNames.Length; i++ )
+				{
+					ex = new CodeBinaryOperatorExpression
+					(
+						ex,
+						CodeBinaryOperatorType.BitwiseOr,
+						new CodeFieldReferenceExpression( new CodeTypeReferenceExpression( new CodeTypeReference( value.GetType() ) ), memberNames[ i ] )
+					);
+				}	// for
 
 				if ( name == null )
 				{
