@@ -175,10 +175,10 @@ namespace Norrinex.ORMapper.WebBinding
                     }
                     ParentSource.BaseQuery.ApplySort(new FieldPropertyDescriptor(fva), dir);
                 }
-                if (arguments.StartRowIndex > 0)
+                if (arguments.StartRowIndex > 0 || arguments.MaximumRows > 0)
                 {
                     ArrayList result = new ArrayList();
-                    for (int i = arguments.StartRowIndex; i < ParentSource.BaseQuery.Count; i++)
+                    for (int i = arguments.StartRowIndex; i < ParentSource.BaseQuery.Count && (arguments.MaximumRows <= 0 || i < arguments.StartRowIndex + arguments.MaximumRows); i++)
                     {
                         result.Add(ParentSource.BaseQuery[i]);
                     }
