@@ -132,12 +132,12 @@ namespace Norrinex.ORMapper.Collection
 
     public int Count
     {
-      get { return usedSize; }
+      get { return usedSize - deletedSize; }
     }
 
     public int GetSize()
     {
-      return usedSize;
+      return usedSize - deletedSize;
     }
 
     public T Lookup(K key)
@@ -285,7 +285,7 @@ namespace Norrinex.ORMapper.Collection
 
     public void ForEach(Action<T> action)
     {
-      for (int i = 0; i < assocData.Length; i++)
+      for (int i = 0; i < usedSize; i++)
       {
         if (assocData[i].HasData)
           action(assocData[i].Data);
@@ -296,7 +296,7 @@ namespace Norrinex.ORMapper.Collection
     {
       List<T> set = new List<T>();
 
-      for (int i = 0; i < assocData.Length; i++)
+      for (int i = 0; i < usedSize; i++)
       {
         if (assocData[i].HasData && predicate(assocData[i].Data))
           set.Add(assocData[i].Data);
@@ -347,7 +347,7 @@ namespace Norrinex.ORMapper.Collection
 
       public virtual bool MoveNext()
       {
-        while (++pos < myMap.GetSize())
+        while (++pos < myMap.usedSize)
         {
           if (myMap.assocData[pos].HasData)
             return true;
@@ -396,7 +396,7 @@ namespace Norrinex.ORMapper.Collection
 
       public bool MoveNext()
       {
-        while (++pos < myMap.GetSize())
+        while (++pos < myMap.usedSize)
         {
           if (myMap.assocData[pos].HasData)
             return true;
