@@ -331,8 +331,8 @@ namespace Norrinex.ORMapper.Base
             if(Order > 0) 
                 return;
 
-            SortedList<int, FieldValueAttribute> primes = 
-                new SortedList<int,FieldValueAttribute>();
+            List<KeyValuePair<int, FieldValueAttribute>> primes = 
+                new List<KeyValuePair<int, FieldValueAttribute>>();
 
             foreach (FieldValueAttribute value in FieldValueAttribute.GetValueTypes(boundToClass))
             {
@@ -340,14 +340,14 @@ namespace Norrinex.ORMapper.Base
                 {
                     if (oIndex.Index == this.Index)
                     {
-                        primes.Add(oIndex.Order, value);
+                        primes.Add(new KeyValuePair<int, FieldValueAttribute>(oIndex.Order, value));
                     }
                 }
             }
 
             List<FieldValueAttribute> l = new List<FieldValueAttribute>();
 
-            l.AddRange(primes.Values);
+            l.AddRange(primes.OrderBy(p => p.Key).Select(p => p.Value));
 
             WriteIndex(classElement, Index, Unique, l.ToArray());
         }
@@ -514,7 +514,9 @@ namespace Norrinex.ORMapper.Base
                     if (dvAttr.Nullable)
                     {
                         if (((String)convValue).Trim().Length == 0) return new double?();
-                        return new double?(Double.Parse(((String)convValue).Trim()));
+                        return new double?(culture != null
+                            ? Double.Parse(((String)convValue).Trim(), culture.NumberFormat)
+                            : Double.Parse(((String)convValue).Trim()));
                     }
                     else
                     {
@@ -556,8 +558,11 @@ namespace Norrinex.ORMapper.Base
                 if (fNullable)
                 {
                     xx = (double?)Descriptor.GetValue(x);
+                    yy = (double?)Descriptor.GetValue(y);
+                    if (!xx.HasValue || !yy.HasValue)
+                        return xx.HasValue ? 1 : (yy.HasValue ? -1 : 0);
                     sx = xx.Value;
-                    sy = ((double?)Descriptor.GetValue(y)).Value;
+                    sy = yy.Value;
                 }
                 else
                 {
