@@ -271,6 +271,8 @@ namespace Norrinex.ORMapper.DataProviders
 							ci.ConstraintType = SQLConstraintInfo.ContraintTypes.DefaultValue;	
 						if (reader.GetString(1) == "R")
 							ci.ConstraintType = SQLConstraintInfo.ContraintTypes.ForeignKeyRestrict;
+						if (reader.GetString(1) == "U")
+							ci.ConstraintType = SQLConstraintInfo.ContraintTypes.UniqueIndex;
 						
 						ci.FieldName = reader.GetString(3);
 						if (ci.ConstraintType != SQLConstraintInfo.ContraintTypes.DefaultValue)
