@@ -775,6 +775,12 @@ namespace Norrinex.ORMapper.UpgradeTool
 
         private Stream ResolveResource(string pathName, Assembly fromAssembly)
         {
+            return ResolveResource(pathName, fromAssembly, new Set<string>());
+        }
+
+        private Stream ResolveResource(string pathName, Assembly fromAssembly, Set<string> visited)
+        {
+            visited.Add(fromAssembly.FullName);
             foreach (string res in fromAssembly.GetManifestResourceNames())
             {
                 if (string.Compare(res, pathName, true) == 0)
@@ -786,13 +792,13 @@ namespace Norrinex.ORMapper.UpgradeTool
             foreach (AssemblyName asm in fromAssembly.GetReferencedAssemblies())
             {
                 Assembly a = Assembly.Load(asm);
-                if (a == typeof(string).Assembly)
+                if (a == typeof(string).Assembly || visited.Has(a.FullName))
                 {
                     continue; // system worldではresolvingしない
                 }
                 else
                 {
-                    Stream s = ResolveResource(pathName, a);
+                    Stream s = ResolveResource(pathName, a, visited);
                     if (s != null)
                     {
                         return s;
@@ -868,6 +874,12 @@ namespace Norrinex.ORMapper.UpgradeTool
 
         private Stream ResolveResource(string pathName, Assembly fromAssembly)
         {
+            return ResolveResource(pathName, fromAssembly, new Set<string>());
+        }
+
+        private Stream ResolveResource(string pathName, Assembly fromAssembly, Set<string> visited)
+        {
+            visited.Add(fromAssembly.FullName);
             foreach (string res in fromAssembly.GetManifestResourceNames())
             {
                 if (string.Compare(res, pathName, true) == 0)
@@ -879,7 +891,11 @@ namespace Norrinex.ORMapper.UpgradeTool
             foreach (AssemblyName asm in fromAssembly.GetReferencedAssemblies())
             {
                 Assembly a = Assembly.Load(asm);
-                Stream s = ResolveResource(pathName, a);
+                if (visited.Has(a.FullName))
+                {
+                    continue;
+                }
+                Stream s = ResolveResource(pathName, a, visited);
                 if (s != null)
                 {
                     return s;
@@ -1127,6 +1143,7 @@ namespace Norrinex.ORMapper.UpgradeTool
 						return;
 					}
 					comments.Append ('*');
+					continue;
 				}
 				if (ch =='\r')
 				{
