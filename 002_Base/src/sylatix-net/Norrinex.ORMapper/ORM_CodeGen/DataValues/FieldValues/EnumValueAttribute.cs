@@ -28,6 +28,7 @@ namespace Norrinex.ORMapper.CodeGen
 			else if (phase is DefineViewSave) 
 			{
 				GenSaveProperty((DefineViewSave) phase);
+				return;
 			}
 			// Called base to allow commands and verify method to be done
 			base.InitializePhase (phase, report);

@@ -55,6 +55,7 @@ namespace Norrinex.ORMapper.Base
 				if (phase is DefineViewSave) 
 				{
 					this.GenSaveProperty((DefineViewSave) phase);
+					return;
 				}
 
 				// Called base to allow commands and verify method to be done
