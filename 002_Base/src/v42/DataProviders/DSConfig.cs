@@ -166,10 +166,10 @@ namespace Norrinex.ORMapper.DataProviders
 		}
 
 		static void UpgradeAttribute(XmlAttribute attr) {
-			int indexOf = 0;
+			int indexOf = -1;
 			if (attr.Value != null)
 				indexOf = attr.Value.ToLower().IndexOf(UpgString);
-			while (indexOf > 0) {
+			while (indexOf >= 0) {
 				int indexOf2 = attr.Value.ToLower().IndexOf(UpgStringPostfix, indexOf);
 				if (indexOf2 > 0) {
 					// OK, found an upgrade string
@@ -180,10 +180,10 @@ namespace Norrinex.ORMapper.DataProviders
 				indexOf = attr.Value.ToLower().IndexOf(UpgString, indexOf + UpgString.Length);
 			}
 
-			indexOf = 0;
+			indexOf = -1;
 			if (attr.Value != null)
 				indexOf = attr.Value.ToLower().IndexOf(UpgString2);
-			while (indexOf > 0) {
+			while (indexOf >= 0) {
 				int indexOf2 = attr.Value.ToLower().IndexOf(UpgStringPostfix, indexOf);
 				if (indexOf2 > 0) {
 					// OK, found an upgrade string
