@@ -21,7 +21,20 @@ namespace Telerik.Cms.Web.UI
 					url = ((CmsPage)version.Parent).DefaultUrl.Url;
 				else if (version.Parent is PageTemplate)
 					url = HttpUtility.HtmlEncode(((PageTemplate)version.Parent).Name) + ".template";
-				link.NavigateUrl = String.Format("javascript:pageHistory.PreviewVersion('{0}','{1}')", url, version.Version);
+				link.NavigateUrl = String.Format("javascript:pageHistory.PreviewVersion('{0}','{1}')", EncodeScriptString(url), version.Version);
+			}
+
+			private static string EncodeScriptString(string value)
+			{
+				System.Text.StringBuilder sb = new System.Text.StringBuilder();
+				foreach (char c in value)
+				{
+					if (char.IsLetterOrDigit(c))
+						sb.Append(c);
+					else
+						sb.AppendFormat("\\u{0:x4}", (int)c);
+				}
+				return sb.ToString();
 			}
 
 			/// <summary>
