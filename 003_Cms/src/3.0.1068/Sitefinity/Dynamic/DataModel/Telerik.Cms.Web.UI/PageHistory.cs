@@ -225,7 +225,7 @@ namespace Telerik.Cms.Web.UI
 				    else if(p.Parent is PageTemplate)
 					    url = HttpUtility.HtmlEncode(((PageTemplate)p.Parent).Name) + ".template";
 
-				    prevLink.NavigateUrl = String.Format("javascript:pageHistory.PreviewVersion('{0}','{1}')",url, p.Version.ToString());
+				    prevLink.NavigateUrl = String.Format("javascript:pageHistory.PreviewVersion('{0}','{1}')", EscapeScriptString(url), p.Version.ToString());
 
 				    // Rollback button
 				    IButtonControl rbBtn = e.Row.Cells[actionsColIndex].FindControl("RollbackButton") as IButtonControl;
@@ -250,6 +250,14 @@ namespace Telerik.Cms.Web.UI
             }
         }
 
+
+        private static string EscapeScriptString(string value)
+        {
+            if (String.IsNullOrEmpty(value))
+                return value;
+            return value.Replace("\\", "\\\\").Replace("'", "\\'").Replace("\"", "\\\"")
+                .Replace("\r", "\\r").Replace("\n", "\\n").Replace("%", "%25");
+        }
 
         RadWindowManager winManager;
         RadWindow preview;
