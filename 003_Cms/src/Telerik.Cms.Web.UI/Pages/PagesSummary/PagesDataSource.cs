@@ -115,9 +115,10 @@ namespace Telerik.Cms.Web.UI
 				if (this.view == null)
 				{
 					this.view = new PagesDataSourceView(this, views[0]);
-					if (this.IsTrackingViewState)
+					IStateManager stateManager = this.view as IStateManager;
+					if (this.IsTrackingViewState && stateManager != null)
 					{
-						((IStateManager)this.view).TrackViewState();
+						stateManager.TrackViewState();
 					}
 				}
 				return this.view;

@@ -47,9 +47,10 @@ namespace Telerik.Cms.Web.UI
 				if (this.view == null)
 				{
 					this.view = new PageHistoryDataSourceView(this, views[0]);
-					if (this.IsTrackingViewState)
+					IStateManager stateManager = this.view as IStateManager;
+					if (this.IsTrackingViewState && stateManager != null)
 					{
-						((IStateManager)this.view).TrackViewState();
+						stateManager.TrackViewState();
 					}
 				}
 				return this.view;
