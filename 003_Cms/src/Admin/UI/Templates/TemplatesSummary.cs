@@ -166,7 +166,7 @@ namespace Telerik.Cms.Web.UI
 
         private void grid_RowCreated(object sender, GridViewRowEventArgs e)
         {
-            if (e.Row.RowIndex >= 0)
+            if (e.Row.RowIndex >= 0 && e.Row.DataItem != null)
             {
                 TemplatePages pages = new TemplatePages();
                 pages.Template = "~/Admin/Templates/Page Templates/TemplatePagesTemplate2.ascx";
