@@ -47,6 +47,8 @@ namespace Telerik.Cms.Web
 						break;
 					}
 				}
+				if (this.stagedPage == null)
+					throw new HttpException(404, Messages.InvalidPageRequest);
 			}
 			else
 			{
