@@ -151,7 +151,14 @@ namespace Telerik.Cms.Web
             System.Threading.ThreadPool.QueueUserWorkItem(delegate
             {
                 System.Threading.Thread.Sleep(1000);
-                config.Save(path);
+                try
+                {
+                    config.Save(path);
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Trace.TraceError("web.config can't be saved: " + ex);
+                }
             });
             Response.Clear();
             Response.Write("<html><head><meta http-equiv=\"refresh\" content=\"5;url=" + Server.HtmlEncode(url) +
