@@ -522,7 +522,7 @@ namespace Telerik.Cms.Web.UI
             }
 
             saveTemplate = false;
-            questionDiv.Visible = true;
+            if (questionDiv != null) questionDiv.Visible = true;
             _filesToOverwrite[filesCount++] = e.UploadedFile;
         }
 
