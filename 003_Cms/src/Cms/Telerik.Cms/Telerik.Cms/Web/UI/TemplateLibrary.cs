@@ -162,7 +162,7 @@ namespace Telerik.Cms.Web.UI
                         	System.Diagnostics.Trace.WriteLine(string.Format(Resources.Messages.ThumbnailException, ex.Message));
                         }
                         
-                        string imageSrc = "~/App_Master/Library/Thumbs/" + template.Name.Remove(template.Name.IndexOf(".master")) + ".bmp";
+                        string imageSrc = "~/App_Master/Library/Thumbs/" + getThumbBaseName(template.Name) + ".bmp";
 
                         if (File.Exists(this.Page.MapPath(imageSrc)))
 							image.ImageUrl = imageSrc;
@@ -187,8 +187,16 @@ namespace Telerik.Cms.Web.UI
 			return count;
 		}
 
+        private static string getThumbBaseName(string name)
+        {
+            int index = name.IndexOf(".master", StringComparison.OrdinalIgnoreCase);
+            return index < 0 ? name : name.Remove(index);
+        }
+
         private void doTemplateThumbnail(object _data)
         {
+            try
+            {
             ThumbData data = _data as ThumbData;
             WebPageBitmap p = new WebPageBitmap(data.url, data.cookies, 1024, 768, 320, 240);
             
@@ -203,9 +211,14 @@ namespace Telerik.Cms.Web.UI
 			if (!Directory.Exists(this.Page.Server.MapPath("~/App_Master/Library/Thumbs")))
 				Directory.CreateDirectory(this.Page.Server.MapPath("~/App_Master/Library/Thumbs"));
 
-            string outfile = this.Page.Server.MapPath("~/App_Master/Library/Thumbs/") + data.file.Name.Remove(data.file.Name.IndexOf(".master")) + ".bmp";
+            string outfile = this.Page.Server.MapPath("~/App_Master/Library/Thumbs/") + getThumbBaseName(data.file.Name) + ".bmp";
             
             bitmap.Save(outfile);            
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Trace.WriteLine(string.Format(Resources.Messages.ThumbnailException, ex.Message));
+            }
         }
 
         /// <summary>
