@@ -235,6 +235,10 @@ namespace Telerik.Cms.Web.UI
                 }
                 PagePermission permission = new PagePermission(newParent, PageRights.ChangeProperties);
                 permission.Demand();
+                PagePermission targetPermission;
+                if (targetParentID == Guid.Empty) targetPermission = new PagePermission(manager.GetRootPage(), PageRights.Create);
+                else targetPermission = new PagePermission(manager.GetPage(targetParentID), PageRights.Create);
+                targetPermission.Demand();
                 Constraints.Enforce(new PageNameConstraint(targetParentID, newParent.Name, manager));
                 manager.SetParent(newParentID, targetParentID);
             }
