@@ -456,7 +456,7 @@ namespace Telerik.Cms
 
 			StagedControlLink link = GetLinkForControl(id);
 
-			if (link.Control.PageLinks.Count > 1)
+			if (link.Control.PageLinks.Count > 0 || link.Control.StagedLinks.Count > 1)
 			{
 				tran.Join(link);
 				link.Delete();
