@@ -43,6 +43,7 @@ namespace Telerik.Cms.Web
                 {
                     Server.Execute("~/ErrorPage.aspx", false);
                     this.Visible = false;
+                    Response.End();
                     return;
                 }
             }
