@@ -36,9 +36,6 @@ namespace Telerik.Cms.Web
 
         public override SiteMapNode BuildSiteMap()
         {
-            if (root != null)
-                return root;
-
             lock (this)
             {
                 if (root != null)
