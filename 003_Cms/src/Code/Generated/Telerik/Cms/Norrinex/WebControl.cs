@@ -209,7 +209,8 @@ namespace Telerik.Cms {
 					target_lnk.Control  = target;
 					target_lnk.Content  = lnk.Content;
 					target_lnk.Property = lnk.Property;
-					tran.Create(target_lnk);
+					if (tran != null)
+						tran.Create(target_lnk);
 				}
 
                 for (int i = 0; i < source.EditorOptions.Count; ++i)
