@@ -130,7 +130,7 @@ namespace Telerik.Cms.Web.UI
             Page.ClientScript.RegisterClientScriptResource(typeof(HelpBox), "Telerik.Web.UI.Resources.common.js");
             Page.ClientScript.RegisterClientScriptResource(typeof(ControlDesigner), "Telerik.Cms.Resources.controldesigner.js");
             Page.ClientScript.RegisterStartupScript(typeof(ControlDesigner), "create", string.Format("ControlManager.Create(\"{0}\", \"{1}\");", appPath, Page.ClientScript.GetPostBackEventReference(this, "Refresh")), true);
-            Page.ClientScript.RegisterStartupScript(typeof(ControlDesigner), ClientID, "controlManager.AddControl('" + ClientID + "','" + titleCtrl.ClientID + "'," + controlLink.Ordinal + ",'" + controlLink.ControlID + "','" + controlLink.ContainerID + "');",true);
+            if (controlLink != null) Page.ClientScript.RegisterStartupScript(typeof(ControlDesigner), ClientID, "controlManager.AddControl('" + ClientID + "','" + titleCtrl.ClientID + "'," + controlLink.Ordinal + ",'" + controlLink.ControlID + "','" + controlLink.ContainerID + "');",true);
         }
 
         /// <summary>
