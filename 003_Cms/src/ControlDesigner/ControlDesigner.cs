@@ -238,7 +238,7 @@ namespace Telerik.Cms.Web.UI
                 {
                     if (ctrlErrors != null && ctrlErrors.ContainsKey(controlLink.ControlID))
                     {
-                        container.Controls.Add(new LiteralControl(ctrlErrors[controlLink.ControlID]));
+                        container.Controls.Add(new LiteralControl(HttpUtility.HtmlEncode(ctrlErrors[controlLink.ControlID])));
                     }
                     else
                     {
@@ -266,7 +266,7 @@ namespace Telerik.Cms.Web.UI
                             catch (ArgumentException ae)
                             {
                                 controlToRender = controlLink.Control.LoadControl(Page);
-                                container.Controls.Add(new LiteralControl(ae.Message));
+                                container.Controls.Add(new LiteralControl(HttpUtility.HtmlEncode(ae.Message)));
                             }
                         }
                     }
@@ -275,7 +275,7 @@ namespace Telerik.Cms.Web.UI
                 {
 
                     if (container.Controls.Contains(controlToRender)) container.Controls.Remove(controlToRender);
-                    container.Controls.Add(new LiteralControl(e.Message));
+                    container.Controls.Add(new LiteralControl(HttpUtility.HtmlEncode(e.Message)));
                     if (ctrlErrors == null) ctrlErrors = new Dictionary<Guid, string>();
                     ctrlErrors.Add(controlLink.ControlID, e.Message);
                 }

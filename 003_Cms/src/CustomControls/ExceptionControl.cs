@@ -75,7 +75,7 @@ namespace Telerik.Cms.Web.UI
 		/// <param name="output">The output.</param>
 		protected override void RenderContents(HtmlTextWriter output)
 		{
-			output.Write(message);
+			output.Write(System.Web.HttpUtility.HtmlEncode(message));
 		}
 	}
 }
