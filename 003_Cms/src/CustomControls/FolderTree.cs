@@ -116,12 +116,12 @@ namespace Telerik.Cms.Web.UI
 		public void LoadFolder(DirectoryInfo folder)
 		{
 			//populate the parent folders
-			while (FindNodeByValue(Path.GetFullPath(folder.FullName)) == null && folder.Parent != null)
+			while (FindNodeByValue(Path.GetFullPath(folder.FullName).TrimEnd(Path.DirectorySeparatorChar)) == null && folder.Parent != null)
 			{
 				LoadFolder(folder.Parent);
 			}
 			
-			RadTreeNode node = FindNodeByValue(folder.FullName);
+			RadTreeNode node = FindNodeByValue(Path.GetFullPath(folder.FullName).TrimEnd(Path.DirectorySeparatorChar));
 
 			node.Nodes.Clear();
 
