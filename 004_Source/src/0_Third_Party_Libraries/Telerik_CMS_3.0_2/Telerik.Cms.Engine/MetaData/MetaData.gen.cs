@@ -358,7 +358,6 @@ public partial class MetaData: IMetaData, INotifyPropertyChanged {
 		serInfo.SetValue("ContentID", this, GuidValueAttribute.ValueToDS(this._fld__ContentID), GuidValueAttribute.ValueToDS(this._org__ContentID), typeof(System.Guid));
 		serInfo.SetValue("KeyValue", this, this._fld__Key, this._org__Key, typeof(string));
 		serInfo.SetValue("ValueType", this, (int)this._fld__ValueType, (int)this._org__ValueType, typeof(int));
-		serInfo.SetValue("ValueType", this, this._fld__ValueType, this._org__ValueType, typeof(int));
 		serInfo.SetValue("ShortText", this, this._fld__ShortText, this._org__ShortText, typeof(string));
 		serInfo.SetValue("LongText", this, this._fld__LongText, this._org__LongText, typeof(string));
 		serInfo.SetValue("DateTimeValue", this, UtcDateTimeValueAttribute.ValueToDS(this._fld__DateTime), UtcDateTimeValueAttribute.ValueToDS(this._org__DateTime), typeof(DateTime));
