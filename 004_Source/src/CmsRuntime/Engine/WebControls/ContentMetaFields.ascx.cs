@@ -121,7 +121,9 @@ namespace Telerik.Cms.Engine.WebControls
                 return;
             foreach (IMetaInfo meta in manager.MetaKeys.Values)
             {
-                Control c = container.GetField(meta.Key, meta.Mandatory);
+                Control c = container.GetField(meta.Key, meta.Mandatory && meta.Visible);
+                if (c == null || !meta.Visible)
+                    continue;
                 object val = null;
                 if (c != null)
                     switch (meta.ValueType)
@@ -213,6 +215,9 @@ namespace Telerik.Cms.Engine.WebControls
                     {
                         case MetaValueTypes.ShortText:
                         case MetaValueTypes.LongText:
+                        case MetaValueTypes.DateTime:
+                        case MetaValueTypes.Integer:
+                        case MetaValueTypes.FloatingPoint:
                             FieldLabel lbl = new FieldLabel();
                             lbl.TargetID = meta.Key;
                             lbl.Text = meta.Key + (meta.Mandatory ? "*" : "") + ":";
@@ -231,7 +236,7 @@ namespace Telerik.Cms.Engine.WebControls
                     }
                     c.ID = meta.Key;
                     li.Controls.Add(c);
-                    if (meta.Mandatory)
+                    if (meta.Mandatory && !(c is CheckBox))
                     {
                         RequiredFieldValidator reqValidator = new RequiredFieldValidator();
                         reqValidator.Text = " !*";
