@@ -250,6 +250,22 @@ namespace Telerik.Cms.Engine
 							break;
 					}
 				}
+				else
+				{
+					object fromValue = info.From, toValue = info.To;
+					if (info.ValueType == MetaValueTypes.DateTime)
+					{
+						fromValue = GetUtcTime(info.From);
+						toValue = GetUtcTime(info.To);
+					}
+					string field = info.ValueType == MetaValueTypes.Integer ? "IntegerValue" :
+						info.ValueType == MetaValueTypes.FloatingPoint ? "FloatValue" :
+						info.ValueType == MetaValueTypes.DateTime ? "DateTime" :
+						info.ValueType == MetaValueTypes.LongText ? "LongText" : "ShortText";
+					if (info.From != null)
+						q.AndCondition(field, condition, fromValue);
+					q.AndCondition(field, (QueryCondition)info.ToCondition, toValue);
+				}
 				q.LoadAll();
 				query = new ContentQuery();
 				q.ForEach(delegate(MetaData md) { query.Add(md.Parent);	});
@@ -290,7 +306,7 @@ namespace Telerik.Cms.Engine
 								case MetaValueTypes.DateTime:
 								case MetaValueTypes.Integer:
 								case MetaValueTypes.FloatingPoint:
-									int valR = valA.CompareTo(info.From);
+									int valR = valA.CompareTo(Convert.ChangeType(info.From, valA.GetType()));
 									switch(info.Condition)
 									{
 										case SearchCondition.Equal:
@@ -311,6 +327,8 @@ namespace Telerik.Cms.Engine
 									}
 									break;
 							}
+							if (result && info.To != null)
+								result = MatchesTo(valA, info);
 							//set the result AND/OR
 							if (!result)
 								return false;
@@ -389,6 +407,22 @@ namespace Telerik.Cms.Engine
 							break;
 					}
 				}
+				else
+				{
+					object fromValue = info.From, toValue = info.To;
+					if (info.ValueType == MetaValueTypes.DateTime)
+					{
+						fromValue = GetUtcTime(info.From);
+						toValue = GetUtcTime(info.To);
+					}
+					string field = info.ValueType == MetaValueTypes.Integer ? "IntegerValue" :
+						info.ValueType == MetaValueTypes.FloatingPoint ? "FloatValue" :
+						info.ValueType == MetaValueTypes.DateTime ? "DateTime" :
+						info.ValueType == MetaValueTypes.LongText ? "LongText" : "ShortText";
+					if (info.From != null)
+						query.AndCondition(field, condition, fromValue);
+					query.AndCondition(field, (QueryCondition)info.ToCondition, toValue);
+				}
 				query.LoadAll();
 			}
 			return query;
@@ -407,6 +441,20 @@ namespace Telerik.Cms.Engine
 			if (data is string)
 				return DateTime.Parse((string)data).ToUniversalTime();
 			throw new InvalidCastException(string.Format(Messages.CannotConvertToDateTime, data.GetType().FullName));
+		}
+
+		private bool MatchesTo(IComparable val, IMetaSearchInfo info)
+		{
+			int valR = val.CompareTo(Convert.ChangeType(info.To, val.GetType()));
+			switch ((SearchCondition)info.ToCondition)
+			{
+				case SearchCondition.Equal: return valR == 0;
+				case SearchCondition.GreaterOrEqual: return valR >= 0;
+				case SearchCondition.GreaterThen: return valR > 0;
+				case SearchCondition.LessOrEqual: return valR <= 0;
+				case SearchCondition.LessThen: return valR < 0;
+			}
+			return false;
 		}
 
 		///<inheritdoc/>
