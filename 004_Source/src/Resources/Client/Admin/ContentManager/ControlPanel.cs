@@ -349,7 +349,7 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 			this.listCnt.Grid.RowDataBound += new GridViewRowEventHandler(this.Grid_RowDataBound);
 			this.listCnt.Grid.SelectedIndexChanged += new EventHandler(this.grid_SelectedIndexChanged);
 
-			if (!hasDeleteContent)
+			if (!hasDeleteContent && this.listCnt.Grid.Columns.Count > 1)
 				this.listCnt.Grid.Columns[1].Visible = false;
 		}
 		protected void CreateEditView()
@@ -745,46 +745,8 @@ namespace Telerik.Cms.Engine.WebControls.Admin
 
 				container.Controls.Add(new LiteralControl("<br />"));
 
-				HtmlGenericControl fieldSet = new HtmlGenericControl("fieldset");
-				container.Controls.Add(fieldSet);
-
-				HtmlGenericControl legend = new HtmlGenericControl("legent");
-				legend.InnerText = Messages.Metadata;
-				fieldSet.Controls.Add(legend);
-
-				HtmlGenericControl ulist = new HtmlGenericControl("ul");
-				fieldSet.Controls.Add(ulist);
-				foreach (IMetaInfo mi in this.parent.manager.MetaKeys.Values)
-				{
-					if (mi.ValueType != MetaValueTypes.LongText && mi.ValueType != MetaValueTypes.ShortText)
-						continue;
-
-					HtmlGenericControl li = new HtmlGenericControl("li");
-					ulist.Controls.Add(li);
-
-                    FieldLabel lbl = new FieldLabel();
-					lbl.TargetID = mi.Key;
-					lbl.Text = mi.Key + (mi.Mandatory ? "*" : "") + ":";
-					lbl.Width = Unit.Pixel(200);
-					li.Controls.Add(lbl);
-					li.Controls.Add(new LiteralControl("&nbsp;"));
-
-					TextBox tb = new TextBox();
-					tb.ID = mi.Key;
-					if (mi.ValueType == MetaValueTypes.LongText)
-						tb.TextMode = TextBoxMode.MultiLine;
-
-					li.Controls.Add(tb);
-
-					if (mi.Mandatory)
-					{
-						RequiredFieldValidator rfv = new RequiredFieldValidator();
-						rfv.Text = " !*";
-						rfv.Font.Bold = true;
-						rfv.ControlToValidate = tb.ID;
-						li.Controls.Add(rfv);
-					}
-				}
+				ContentMetaFields mflds = new ContentMetaFields();
+				container.Controls.Add(mflds);
 
 				Button saveBtn = new Button();
 				saveBtn.Text = Messages.Save;
