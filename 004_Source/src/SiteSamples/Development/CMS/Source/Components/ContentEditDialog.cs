@@ -114,6 +114,7 @@ namespace Telerik.Cms.Engine.WebControls
 		{
 			Controls.Clear();
 			if (!binding) return;
+			if (manager == null) manager = new ContentManager(providerName);
 
 			container = new Container(this);
 
@@ -219,6 +220,7 @@ namespace Telerik.Cms.Engine.WebControls
 
 				// create close link
 				LinkButton closeLink = new LinkButton();
+				closeLink.ID = "backButton";
 				closeLink.Text = "Close";
 				closeLink.CommandName = "Cancel";
 				closeLink.Attributes.Add("class", "close");
@@ -242,39 +244,16 @@ namespace Telerik.Cms.Engine.WebControls
 				l.InnerText = Messages.Properties;
 				fs.Controls.Add(l);
 
-				// create list
-				HtmlGenericControl li, ul = new HtmlGenericControl("ul");
-				fs.Controls.Add(ul);
-
 				// create meta fields
-				Label label;
-				TextBox txt;
-				foreach (IMetaInfo item in parent.manager.MetaKeys.Values)
-				{
-					if (item.ValueType == MetaValueTypes.LongText || item.ValueType == MetaValueTypes.ShortText)
-					{
-						// create list item
-						li = new HtmlGenericControl("li");
-						ul.Controls.Add(li);
-
-						// create label
-						label = new Label();
-						label.AssociatedControlID = item.Key;
-						label.Text = item.Key;
-						li.Controls.Add(label);
-
-						// create text box
-						txt = new TextBox();
-						txt.ID = item.Key;
-						if (item.ValueType == MetaValueTypes.LongText) txt.TextMode = TextBoxMode.MultiLine;
-						li.Controls.Add(txt);
-					}
-				}
+				ContentMetaFields metaFields = new ContentMetaFields();
+				metaFields.ID = "contentMetaFields";
+				fs.Controls.Add(metaFields);
 
 				// create commit button
 				LinkButton CmsButLeft = new LinkButton();
 				CmsButLeft.CssClass = "CmsButLeft ok";
-				CmsButLeft.CommandName = "Submit";
+				CmsButLeft.ID = "saveButton";
+				CmsButLeft.CommandName = "Save";
 				div.Controls.Add(CmsButLeft);
 
 				HtmlGenericControl CmsButLight = new HtmlGenericControl("strong");
@@ -287,6 +266,7 @@ namespace Telerik.Cms.Engine.WebControls
 
 				// create cancel link
 				LinkButton cancelLink = new LinkButton();
+				cancelLink.ID = "cancelButton";
 				cancelLink.Text = Messages.Cancel;
 				cancelLink.Attributes.Add("class", "cmscclcmd");
 				cancelLink.CommandName = "Cancel";
