@@ -551,11 +551,21 @@ namespace Telerik.Cms.Engine
 							break;
 						case MetaValueTypes.Integer:
 							o1 = Int32.Parse(value1);
-							if (!String.IsNullOrEmpty(value2)) o2 = Int32.Parse(value2);
+							if (!String.IsNullOrEmpty(value2))
+							{
+								o2 = Int32.Parse(value2);
+								c1 = SearchCondition.GreaterOrEqual;
+								c2 = SearchCondition.LessOrEqual;
+							}
 							break;
 						case MetaValueTypes.FloatingPoint:
 							o1 = Double.Parse(value1);
-							if (!String.IsNullOrEmpty(value2)) o2 = Double.Parse(value2);
+							if (!String.IsNullOrEmpty(value2))
+							{
+								o2 = Double.Parse(value2);
+								c1 = SearchCondition.GreaterOrEqual;
+								c2 = SearchCondition.LessOrEqual;
+							}
 							break;
 					}
 					filter[k++] = new MetaSearchInfo(type, name, o1, c1, o2, c2);
