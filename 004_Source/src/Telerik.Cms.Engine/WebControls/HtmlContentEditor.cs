@@ -254,7 +254,7 @@ namespace Telerik.Cms.Engine.WebControls
                 {
                     StagedContent cont = this.manager.GetCurrentState(this.contId);
                     Control LockedWarning = (Control)this.container.LockedWarning;
-                    LockedWarning.Visible = cont.Locked && !SecurityManager.GetCurrentUserName().Equals(cont.Modifier, StringComparison.OrdinalIgnoreCase);
+                    LockedWarning.Visible = cont != null && cont.Locked && !SecurityManager.GetCurrentUserName().Equals(cont.Modifier, StringComparison.OrdinalIgnoreCase);
 
                     if (LockedWarning.Visible)
                     {
@@ -494,18 +494,20 @@ namespace Telerik.Cms.Engine.WebControls
                 container.Controls.Add(footLinks);
 
                 HtmlGenericControl warning = new HtmlGenericControl("p");
-                warning.ID = "Warning";
+                warning.ID = "SharedContentInfo";
                 warning.EnableViewState = false;
                 warning.InnerText = Messages.SharedContentWarning;
                 footLinks.Controls.Add(warning);
 
                 LinkButton sell = new LinkButton();
+                sell.ID = "SelectContent";
                 sell.Text = Messages.SelectSharedContent;
                 sell.CommandName = "Select";
                 sell.CssClass = "select";
                 footLinks.Controls.Add(sell);
 
                 LinkButton share = new LinkButton();
+                share.ID = "ShareContent";
                 share.Text = Messages.ShareContent;
                 share.CommandName = "Share";
                 share.CssClass = "share";
