@@ -93,6 +93,8 @@ namespace Telerik.Cms.Engine.WebControls
                 this.binding = (bool)state[0];
                 this.providerName = (string)state[1];
                 this.filterExp = (string)state[2];
+                if (this.binding)
+                    this.manager = new ContentManager(this.providerName);
             }
         }
 
