@@ -125,15 +125,18 @@ namespace Telerik.DataAccess.AspnetProviders
 
 		public override void RemoveUsersFromRoles(string[] usernames, string[] roleNames)
 		{
-			Transaction tran = new Transaction();
+			List<UsersInRole> links = new List<UsersInRole>();
 			foreach (Role role in GetRoles(roleNames))
 				foreach (User user in GetUsers(usernames))
 				{
 					UsersInRole link = GetLink(user, role);
 					if (link == null)
 						throw new ProviderException(String.Format("The user {0} is not in the role {1}.", user.UserName, role.RoleName));
-					tran.Delete(link);
+					links.Add(link);
 				}
+			Transaction tran = new Transaction();
+			foreach (UsersInRole link in links)
+				tran.Delete(link);
 			tran.Commit();
 		}
 
