@@ -484,7 +484,7 @@ public class Profile : IOdbClass, IOdbView, INotifyPropertyChanged, IOdbEventDel
 		OdbClassHelper.ContructClass(this);
 	}
 
-	public Profile(System.Guid userId)
+	public Profile(System.Guid userId) : this()
 	{
 		this.UserId=userId;
 

@@ -1191,6 +1191,7 @@ namespace Telerik.DataAccess.AspnetProviders
         /// create from application and username
         /// </summary>
         public User(Guid applicationId, string username)
+            : this()
         {
             UserId = Guid.NewGuid();
             ApplicationId = applicationId;
