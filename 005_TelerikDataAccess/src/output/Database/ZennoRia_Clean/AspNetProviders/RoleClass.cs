@@ -356,7 +356,7 @@ namespace Telerik.DataAccess.AspnetProviders
 			return null;
 		}
 		
-		public Role(Guid applicationId, string roleName)
+		public Role(Guid applicationId, string roleName) : this()
 		{
 			RoleId = Guid.NewGuid();
 			ApplicationId = applicationId;
