@@ -1044,7 +1044,7 @@ namespace Telerik.FileManager
                 if (this.clipBoard.Length == 0)
                 {
                     if (this.ViewState["FileManagerClipBoard"] != null)
-                        this.clipBoard = ((string)this.ViewState["FileManagerClipBoard"]).Split(',');
+                        this.clipBoard = ((string)this.ViewState["FileManagerClipBoard"]).Split('|');
                 }
 
                 return this.clipBoard;
@@ -1052,7 +1052,7 @@ namespace Telerik.FileManager
             set
             {
                 clipBoard = value;
-                this.ViewState["FileManagerClipBoard"] = String.Join(",", value);
+                this.ViewState["FileManagerClipBoard"] = String.Join("|", value);
             }
         }
 
@@ -1455,11 +1455,13 @@ namespace Telerik.FileManager
 
         public void BindNode(DirectoryInfo folder)
         {
-            while (tree.FindNodeByValue(Path.GetFullPath(folder.FullName)) == null && folder.Parent != null)
+            if (tree.FindNodeByValue(Path.GetFullPath(folder.FullName)) == null && folder.Parent != null)
             {
                 BindNode(folder.Parent);                
             }
             RadTreeNode current = tree.FindNodeByValue(folder.FullName);
+            if (current == null)
+                return;
             FillChildren(current);
             if (current.Nodes.Count > 0)
             {
