@@ -92,7 +92,20 @@ namespace Telerik
 
 				return _transaction;
 			}
-			set { _transaction = value; }
+			set
+			{
+				if (_transaction != null)
+				{
+					_transaction.BeginCommit -= OnBeginCommit;
+					_transaction.EndCommit -= OnEndCommit;
+				}
+				_transaction = value;
+				if (_transaction != null)
+				{
+					_transaction.BeginCommit += OnBeginCommit;
+					_transaction.EndCommit += OnEndCommit;
+				}
+			}
 		}
 
 		protected void SetProvider(string provider)
