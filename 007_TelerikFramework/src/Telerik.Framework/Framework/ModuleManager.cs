@@ -92,13 +92,31 @@ namespace Telerik
 						foreach (Assembly assembly in BuildManager.CodeAssemblies)
 						{
 							// locate types there implement IModule interface
-							foreach (Type module in assembly.GetTypes())
+							Type[] types;
+							try
+							{
+								types = assembly.GetTypes();
+							}
+							catch (Exception ex)
+							{
+								Log.Exception(typeof(ModuleManager), Messages.ErrorLoadingModule, ex);
+								continue;
+							}
+							foreach (Type module in types)
 							{
 								foreach (Type i in module.GetInterfaces())
 								{
 									if (i.Equals(typeof(IWebModule)) && !module.IsAbstract)
 									{
-										tmpWebModules.Add((IModule)Activator.CreateInstance(module));					
+										try
+										{
+											tmpWebModules.Add((IModule)Activator.CreateInstance(module));
+										}
+										catch (Exception ex)
+										{
+											Log.Exception(module, Messages.ErrorLoadingModule, ex);
+											break;
+										}
 
 										TypeResolutionService.RegisterAssembly(assembly.GetName());
 										
