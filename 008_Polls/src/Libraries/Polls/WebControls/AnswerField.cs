@@ -85,7 +85,7 @@ namespace Telerik.Polls.WebControls
                 answerBox.Controls.Add(textValidator);
             }    
 
-            if (Manager.GetAnswerById(answer.ID) != null)
+            if (answer != null && Manager.GetAnswerById(answer.ID) != null)
             {
                 HtmlGenericControl votesBox = new HtmlGenericControl("li");
                 votesBox.Attributes.Add("class", "votes");
