@@ -342,6 +342,7 @@ namespace Telerik.Polls.WebControls
         private void pollsList_SortCommand(object source, GridSortCommandEventArgs e)
 		{
 			e.Canceled = true;
+            this.ViewState["sortExpression"] = e.SortExpression;
             if (this.SortDirection == System.ComponentModel.ListSortDirection.Ascending)
 			{
                 this.dataSource.Query.Sort(e.SortExpression, System.ComponentModel.ListSortDirection.Ascending);
@@ -421,7 +422,13 @@ namespace Telerik.Polls.WebControls
 
             this.dataSource.Query = new Polls();
             this.dataSource.Query.AddRange(this.Manager.GetPolls(FilterQuery));
-            this.dataSource.Query.Sort("LastModified", System.ComponentModel.ListSortDirection.Descending);
+            string sortExpression = (string)this.ViewState["sortExpression"];
+            if (sortExpression == null)
+                this.dataSource.Query.Sort("LastModified", System.ComponentModel.ListSortDirection.Descending);
+            else if (this.SortDirection == System.ComponentModel.ListSortDirection.Ascending)
+                this.dataSource.Query.Sort(sortExpression, System.ComponentModel.ListSortDirection.Descending);
+            else
+                this.dataSource.Query.Sort(sortExpression, System.ComponentModel.ListSortDirection.Ascending);
             this.FillOwnersSource();
         }
         #endregion
