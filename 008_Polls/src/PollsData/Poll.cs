@@ -130,6 +130,9 @@ namespace Telerik.Polls
                     
                 }
 
+                transaction.Join(this);
+                VoterNumber = 0;
+
                 transaction.Commit();
             }
             else
