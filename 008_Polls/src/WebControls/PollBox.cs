@@ -385,6 +385,10 @@ namespace Telerik.Polls.WebControls
                         listControls[i].DataTextField = "Text";
                         listControls[i].DataValueField = "ID";
                         listControls[i].DataBind();
+                        // radio buttons and check boxes write their text as it is
+                        if (!(listControls[i] is DropDownList))
+                            foreach (ListItem answerItem in listControls[i].Items)
+                                answerItem.Text = HttpUtility.HtmlEncode(answerItem.Text);
                         
                         if (Validation == true)
                         {

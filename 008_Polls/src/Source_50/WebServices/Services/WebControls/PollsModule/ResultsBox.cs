@@ -229,7 +229,8 @@ namespace Telerik.Polls.WebControls
 				foreach (ChartSeriesItem item in series.Items)
 					CopySeriesItem(item, series.Items[0]);
 
-				chart.Series.Add(series);
+				if (!chart.Series.Contains(series))
+					chart.Series.Add(series);
 				for (int i = 0; i < nAnswersCount; i++)
 				{
 					HtmlGenericControl li = new HtmlGenericControl("li");
@@ -377,19 +378,20 @@ namespace Telerik.Polls.WebControls
 					foreach(ChartSeriesItem item in series.Items)
 						CopySeriesItem(item, series.Items[0]);
 					
-					chart.Series.Add(series);
+					if (!chart.Series.Contains(series))
+						chart.Series.Add(series);
 
 					Literal literal = new Literal();
 
 					if(Double.IsNaN(itemPercent))
 					{
 						series.SetItemLabel(0, String.Format(ChartLabelFormat, i+1,"0"));
-						literal.Text = String.Format(LabelFormat, question.Answers[i].Text);
+						literal.Text = String.Format(LabelFormat, System.Web.HttpUtility.HtmlEncode(question.Answers[i].Text));
 					}
 					else
 					{
 						series.SetItemLabel(0, String.Format(ChartLabelFormat, i+1,itemPercent.ToString("#0.##")));
-						literal.Text = String.Format(LabelFormat, question.Answers[i].Text,itemPercent.ToString("#0.##"));
+						literal.Text = String.Format(LabelFormat, System.Web.HttpUtility.HtmlEncode(question.Answers[i].Text),itemPercent.ToString("#0.##"));
 					}
 						
 					li.Controls.Add(literal);
@@ -448,12 +450,12 @@ namespace Telerik.Polls.WebControls
 					if(Double.IsNaN(itemPercent))
 					{
 						series.SetItemLabel(0, String.Format(ChartLabelFormat, i+1,"0"));
-						literal.Text = String.Format(LabelFormat, question.Answers[i].Text);
+						literal.Text = String.Format(LabelFormat, System.Web.HttpUtility.HtmlEncode(question.Answers[i].Text));
 					}
 					else
 					{
 						series.SetItemLabel(0, String.Format(ChartLabelFormat, i+1,itemPercent.ToString("#0.##")));
-						literal.Text = String.Format(LabelFormat, question.Answers[i].Text,itemPercent.ToString("#0.##"));
+						literal.Text = String.Format(LabelFormat, System.Web.HttpUtility.HtmlEncode(question.Answers[i].Text),itemPercent.ToString("#0.##"));
 					}
 						
 					li.Controls.Add(literal);
@@ -489,12 +491,12 @@ namespace Telerik.Polls.WebControls
 			if (Double.IsNaN(itemPercent))
 			{
 				s.SetItemLabel(answersCount - i - 1, String.Format(ChartLabelFormat, i+1,0));
-				literal.Text = String.Format(LabelFormat, question.Answers[i].Text, 0);
+				literal.Text = String.Format(LabelFormat, System.Web.HttpUtility.HtmlEncode(question.Answers[i].Text), 0);
 			}
 			else
 			{
 				s.SetItemLabel(answersCount - i - 1, String.Format(ChartLabelFormat, i+1,itemPercent.ToString("#0.##")));
-				literal.Text = String.Format(LabelFormat, question.Answers[i].Text, itemPercent.ToString("#0.##"));
+				literal.Text = String.Format(LabelFormat, System.Web.HttpUtility.HtmlEncode(question.Answers[i].Text), itemPercent.ToString("#0.##"));
 			}
 		}
 
