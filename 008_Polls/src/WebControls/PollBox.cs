@@ -462,11 +462,12 @@ namespace Telerik.Polls.WebControls
                     return;
             }
 
+            if (CheckVisitorStatus(true))
+                return;
             Manager.IncrementVoterCount(PollId, 1);
-            CheckVisitorStatus(true);
 
             if (!String.IsNullOrEmpty(RedirectionURL))
-                this.Context.Response.Redirect(RedirectionURL);
+                this.Context.Response.Redirect(RedirectionURL, false);
             else
             {
                 ShowResultsBox();
@@ -487,7 +488,8 @@ namespace Telerik.Polls.WebControls
                 else
                 {
                     ListControl lc = listControl;
-                    Manager.IncrementAnswerCount(new Guid(lc.SelectedValue), 1);
+                    if (!String.IsNullOrEmpty(lc.SelectedValue))
+                        Manager.IncrementAnswerCount(new Guid(lc.SelectedValue), 1);
                 }
                 Manager.Transaction.Commit();
             }
