@@ -101,6 +101,10 @@ namespace Telerik.Security {
                             }
                         }
 
+                        if (objPerms == null) {
+                            continue;
+                        }
+
                         SetPermission(obj, tran, objPerms, null, role);
                         SetChildPermissions(obj, tran, objPerms, oldObjPerms, role);
                     }
