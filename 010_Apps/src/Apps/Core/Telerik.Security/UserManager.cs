@@ -54,7 +54,7 @@ namespace Telerik.Security {
 
         public int GetAllUsersCount() {
             if (usersCount < 0) {
-                this.MembershipProvider.GetAllUsers(0, 0, out usersCount);
+                this.MembershipProvider.GetAllUsers(0, 1, out usersCount);
             }
             return usersCount;
         }
@@ -86,7 +86,7 @@ namespace Telerik.Security {
                 return null;
             }
 
-            usersCount++;
+            if (usersCount >= 0) usersCount++;
             return user;
         }
 
