@@ -295,7 +295,7 @@ namespace Telerik.Security.WebControls
                 get
                 {
                     if (_rolesList == null)
-                        _rolesList = (WC.ListControl)FindControl(typeof(WC.ListControl), "RolesList", true);
+                        _rolesList = (WC.ListControl)FindControl(typeof(WC.ListControl), "RolesList", false);
                     return _rolesList;
                 }
             }
@@ -1452,7 +1452,9 @@ namespace Telerik.Security.WebControls
         {
             if (e.CommandName.Equals("DeleteSelected"))
             {
-                if (AttemptDeleteUsers(GetSelectedUsers()))
+                ActionCancelEventArgs cancelArgs = new ActionCancelEventArgs();
+                OnDeletingUser(cancelArgs);
+                if (!cancelArgs.Cancel && AttemptDeleteUsers(GetSelectedUsers()))
                     BindUsers(true);
             }
         }
@@ -1811,13 +1813,8 @@ namespace Telerik.Security.WebControls
                 {
                     if (System.Web.Security.Roles.Enabled && !string.IsNullOrEmpty(roleName))
                     {
-                        ((Control)btn).Visible = true;
                         WC.ListItem selectedItem = actionsList.Items.FindByValue(roleName);
                         actionsList.Items.Remove(selectedItem);
-                    }
-                    else
-                    {
-                        ((Control)btn).Visible = false;
                     }
                 }
                 listCnt.Grid.DataBind();
