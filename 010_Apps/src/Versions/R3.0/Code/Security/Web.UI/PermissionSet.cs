@@ -425,7 +425,7 @@ namespace Telerik.Security.Web.UI
 
 		private void SetCheckBoxes()
 		{
-			if (!EnsureDataSource()) return;
+			if (rights == null || !EnsureDataSource()) return;
 
 			int mask = 1;
 
@@ -519,7 +519,7 @@ namespace Telerik.Security.Web.UI
 		{
 			if (e.CommandName == "Submit")
 			{
-				if (!EnsureDataSource()) return;
+				if (rights == null || !EnsureDataSource()) return;
 
 				int grant = 0, deny = 0;
 				
