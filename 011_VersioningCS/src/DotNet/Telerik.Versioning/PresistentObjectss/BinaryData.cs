@@ -29,6 +29,7 @@ namespace Telerik.Versioning.PresistentObjects
             tmp.Application = Application;
             tmp.Key = Key;
             tmp.DataImpl = DataImpl;
+            tmp.Serialized = Serialized;
 
             return tmp;
         }
