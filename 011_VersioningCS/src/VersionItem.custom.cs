@@ -121,7 +121,9 @@ namespace Telerik.Versioning.PresistentObjects
                     {
                         if (item.Data is byte[])
                         {
-                            this.GetBinaryKey(item.Key).Data = item.Data;
+                            BinaryData raw = this.GetBinaryKey(item.Key);
+                            raw.Data = item.Data;
+                            raw.Serialized = false;
                             continue;
                         }
 
@@ -179,6 +181,7 @@ namespace Telerik.Versioning.PresistentObjects
                                         BinaryData bd = this.GetBinaryKey(item.Key);
                                         bd.Data = memoryStream.ToArray();
                                         bd.Serialized = true;
+                                        ((IOdbClass)this).CurrentTransaction.Delete(td);
 
                                     }
                                     finally
