@@ -37,6 +37,7 @@ namespace Telerik.Versioning.PresistentObjects
 			copy.Application = Application;
 			copy.Key = Key;
 			copy.DataImpl = DataImpl;
+			copy.TypeCode = TypeCode;
 
 			return copy;
 		}
