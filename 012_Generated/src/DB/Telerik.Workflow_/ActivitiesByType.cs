@@ -51,7 +51,7 @@ namespace Telerik.Workflow
 		[GeneratedCodeAttribute("Norrinex.ORMapper Object Modeling Tool", "3.1.0213.43")]
 		protected override void nn_SaveQueryData(OdbQuerySerialization serInfo) {
 			base.nn_SaveQueryData(serInfo);
-			serInfo.SetValue("Status", this, (int)(byte)_fld__Status.Value, typeof(int));
+			serInfo.SetValue("Status", this, _fld__Status.HasValue ? (object)(int)(byte)_fld__Status.Value : null, typeof(int));
 			serInfo.SetValue("Type", this, _fld__Type, typeof(String));
 		}
 
