@@ -25,7 +25,7 @@ namespace Telerik.Workflow {
         
         protected override void nn_SaveQueryData(Norrinex.ORMapper.Base.OdbQuerySerialization serInfo) {
             base.nn_SaveQueryData(serInfo);
-            serInfo.SetValue("Status", this, ((int)(Status.Value)), typeof(int));
+            serInfo.SetValue("Status", this, (Status.HasValue ? ((object)((int)(Status.Value))) : null), typeof(int));
             serInfo.SetValue("Type", this, Type, typeof(string));
         }
     }
