@@ -178,6 +178,8 @@ namespace Tests
 			Assert.Equal(new[] { "bob" }, Names(membership.GetUsersInRole("Editors", 0, 1, "UserName DESC", out total)));
 			Assert.Equal(2, total);
 
+			// bob is no admin: alice stays one, and her link can be removed later
+			Assert.Throws<ProviderException>(() => roles.RemoveUsersFromRoles(new[] { "alice", "bob" }, new[] { "Admins" }));
 			roles.RemoveUsersFromRoles(new[] { "bob" }, new[] { "Editors" });
 			Assert.False(roles.IsUserInRole("bob", "Editors"));
 			Assert.Equal(new[] { "alice" }, roles.GetUsersInRole("Editors"));

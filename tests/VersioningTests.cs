@@ -32,6 +32,12 @@ namespace Tests
 			manager.RollbackItem(id, 1);
 			Assert.Equal(1, manager.GetVersion(id));
 			Assert.Equal("first", manager.GetItem(id).Data[0].Data);
+
+			// a value of another type (a Guid) is kept serialized
+			Guid other = Guid.NewGuid(), reference = Guid.NewGuid();
+			manager.CreateItem(other, new IVersionData[] { new VersionData("Reference", reference) }, true);
+			Norrinex.ORMapper.Base.DataConnection.InitWebRequest();
+			Assert.Equal(reference, manager.GetItem(other, 1).Data[0].Data);
 		}
 	}
 }
