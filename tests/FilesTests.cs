@@ -163,7 +163,7 @@ namespace Tests
 		public void FileIsCopiedIntoAnotherFolder()
 		{
 			string from = "copy-" + site.Suffix, to = "paste-" + site.Suffix;
-			PagesAdmin admin = Files("", from, to, from + "/copied.txt");
+			PagesAdmin admin = Files("", from, to, from + "/copied.txt", from + "/copied, too.txt");
 			OpenInTree(admin, from);
 			Menu(admin, "gridContextMenu", "Copy", "copied.txt");
 			OpenInTree(admin, to);
@@ -171,6 +171,12 @@ namespace Tests
 			Assert.Contains(">copied.txt<", admin.Page.Body);
 			Assert.Equal("content of " + from + "/copied.txt", File.ReadAllText(Path.Combine(site.Folder, to, "copied.txt")));
 			Assert.True(File.Exists(Path.Combine(site.Folder, from, "copied.txt")));
+			// a name with a comma stays one name on the clipboard
+			OpenInTree(admin, from);
+			Menu(admin, "gridContextMenu", "Copy", "copied, too.txt");
+			OpenInTree(admin, to);
+			Menu(admin, "treeContextMenu", "Paste", null);
+			Assert.True(File.Exists(Path.Combine(site.Folder, to, "copied, too.txt")));
 		}
 
 		[Fact]
