@@ -176,6 +176,7 @@ namespace Tests
 			{
 				doc.Save(xmlFile);
 				File.WriteAllText(rulesFile,
+					"/* the model as text **/\n" +
 					"// one line per table, the key columns marked with a star\n" +
 					"Main\n{\n\tFor('n:Class', 'Table')\n\tFor('n:Query', 'Query')\n}\n" +
 					"Table\n{\n\t'table ' \"@TableName\" ':' For('n:Property', 'Column') '$NL$'\n}\n" +
@@ -266,6 +267,7 @@ namespace Tests
 			GroupSerialize gs = new GroupSerialize();
 			gs.Add("order", order);
 			gs.Add("lines", lines);
+			gs.Add("array", lines.ToArray());
 			StringWriter saved = new StringWriter();
 			gs.Save(saved);
 
@@ -287,6 +289,7 @@ namespace Tests
 			Assert.Equal(new[] { "first", "second" }, lines2.Select(l => l.Text).ToArray());
 			Assert.All(lines2, l => Assert.Same(order2, l.Order_lnk));
 			Assert.Equal(2, order2.Lines.Count);
+			Assert.Equal(lines2.ToArray(), Assert.IsType<TestLine[]>(loader.GetRoot("array")));
 		}
 
 		#endregion
