@@ -80,7 +80,7 @@ namespace Tests
 			Assert.NotNull(OdbClassManager.GetQueryInfo(typeof(TestOrders), true));
 		}
 
-		#region 1. Generate the C# of a persistent class (survey job 7)
+		#region 1. Generate the C# of a persistent class
 
 		[Fact]
 		public void GeneratorWritesTheClassOfAnAnnotatedModel()
@@ -124,7 +124,7 @@ namespace Tests
 
 		#endregion
 
-		#region 2. Write the XML model, 3. run upgrade rules over it (survey jobs 8, 9)
+		#region 2. Write the XML model, 3. run upgrade rules over it
 
 		private static XmlDocument WriteModelXml(out int count)
 		{
@@ -217,7 +217,7 @@ namespace Tests
 
 		#endregion
 
-		#region 4. Verify an assembly's annotations (survey job 12)
+		#region 4. Verify an assembly's annotations
 
 		/// <summary>
 		/// A persistent class compiled at run time, so that its wrong annotations stay out of the test assembly:
@@ -246,7 +246,7 @@ namespace Tests
 
 		#endregion
 
-		#region 5. Save an object group and load it back (survey job 5)
+		#region 5. Save an object group and load it back
 
 		[Fact]
 		public void GroupSerializeSavesObjectsThatGroupLoaderRestores()
@@ -294,7 +294,7 @@ namespace Tests
 
 		#endregion
 
-		#region 6. Read a dataConnections section (survey job 13)
+		#region 6. Read a dataConnections section
 
 		[Fact]
 		public void DSConfigCreatesAndSetsUpTheConfiguredProvider()
