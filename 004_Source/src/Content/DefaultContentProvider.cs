@@ -251,21 +251,7 @@ namespace Telerik.Cms.Engine
 					}
 				}
 				else
-				{
-					object fromValue = info.From, toValue = info.To;
-					if (info.ValueType == MetaValueTypes.DateTime)
-					{
-						fromValue = GetUtcTime(info.From);
-						toValue = GetUtcTime(info.To);
-					}
-					string field = info.ValueType == MetaValueTypes.Integer ? "IntegerValue" :
-						info.ValueType == MetaValueTypes.FloatingPoint ? "FloatValue" :
-						info.ValueType == MetaValueTypes.DateTime ? "DateTime" :
-						info.ValueType == MetaValueTypes.LongText ? "LongText" : "ShortText";
-					if (info.From != null)
-						q.AndCondition(field, condition, fromValue);
-					q.AndCondition(field, (QueryCondition)info.ToCondition, toValue);
-				}
+					AndRangeConditions(q, info, condition);
 				q.LoadAll();
 				query = new ContentQuery();
 				q.ForEach(delegate(MetaData md) { query.Add(md.Parent);	});
@@ -408,21 +394,7 @@ namespace Telerik.Cms.Engine
 					}
 				}
 				else
-				{
-					object fromValue = info.From, toValue = info.To;
-					if (info.ValueType == MetaValueTypes.DateTime)
-					{
-						fromValue = GetUtcTime(info.From);
-						toValue = GetUtcTime(info.To);
-					}
-					string field = info.ValueType == MetaValueTypes.Integer ? "IntegerValue" :
-						info.ValueType == MetaValueTypes.FloatingPoint ? "FloatValue" :
-						info.ValueType == MetaValueTypes.DateTime ? "DateTime" :
-						info.ValueType == MetaValueTypes.LongText ? "LongText" : "ShortText";
-					if (info.From != null)
-						query.AndCondition(field, condition, fromValue);
-					query.AndCondition(field, (QueryCondition)info.ToCondition, toValue);
-				}
+					AndRangeConditions(query, info, condition);
 				query.LoadAll();
 			}
 			return query;
@@ -441,6 +413,26 @@ namespace Telerik.Cms.Engine
 			if (data is string)
 				return DateTime.Parse((string)data).ToUniversalTime();
 			throw new InvalidCastException(string.Format(Messages.CannotConvertToDateTime, data.GetType().FullName));
+		}
+
+		/// <summary>
+		/// The conditions of a range (info.To set) on the meta data's value field.
+		/// </summary>
+		private void AndRangeConditions(MetaDataQuery q, IMetaSearchInfo info, QueryCondition condition)
+		{
+			object fromValue = info.From, toValue = info.To;
+			if (info.ValueType == MetaValueTypes.DateTime)
+			{
+				fromValue = GetUtcTime(info.From);
+				toValue = GetUtcTime(info.To);
+			}
+			string field = info.ValueType == MetaValueTypes.Integer ? "IntegerValue" :
+				info.ValueType == MetaValueTypes.FloatingPoint ? "FloatValue" :
+				info.ValueType == MetaValueTypes.DateTime ? "DateTime" :
+				info.ValueType == MetaValueTypes.LongText ? "LongText" : "ShortText";
+			if (info.From != null)
+				q.AndCondition(field, condition, fromValue);
+			q.AndCondition(field, (QueryCondition)info.ToCondition, toValue);
 		}
 
 		private bool MatchesTo(IComparable val, IMetaSearchInfo info)
