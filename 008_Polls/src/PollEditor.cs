@@ -124,8 +124,8 @@ namespace Telerik.Polls.WebControls
 
         public void Edit(Guid pollID)
         {
-            mode = Modes.Edit;
             Cancel();
+            mode = Modes.Edit;
             this.Poll = Manager.GetPollById(pollID);
             DataBind();
         }
