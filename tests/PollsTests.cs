@@ -121,6 +121,40 @@ namespace Tests
 		}
 
 		[Fact]
+		public void PollsListOffersEditOnlyOnTheRowsOfTheUsersOwnPolls()
+		{
+			string owner = "pollster" + site.Suffix, title = "Owned " + site.Suffix;
+			MakeUser(owner, "Pollsters" + site.Suffix);
+			// the user's poll is the newest, above eleven polls of another owner: more than a page of the list
+			string insert = "INSERT INTO sf_polls_polldata (id, title, voternumber, resultsboxdisplaycounter, creationdate, lastmodified, archive, activated, chartlayout, owner) "
+				+ "SELECT md5(random()::text)::uuid, '{0}', 0, 0, now(), now() + interval '1 hour' - interval '1 minute' * {1}, false, true, 0, '{2}' FROM generate_series(1, {3})";
+			PostgreSqlDatabase.Execute(string.Format(insert, "Others " + site.Suffix, 1, site.Administrator, 11));
+			PostgreSqlDatabase.Execute(string.Format(insert, title, 0, owner, 1));
+			try
+			{
+				Browser browser = new Browser();
+				browser.LogIn(owner, "secret1");
+				Func<Answer, string, Answer> page = (answer, argument) => Ok(browser.PostBack(answer,
+					Regex.Match(answer.Body, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;Page\\$" + argument + "&#39;\\)").Groups[1].Value, "Page$" + argument));
+				// the list's pages, each postback building the shown rows again before it binds the next ones
+				Answer list = page(page(Ok(browser.Get(PollsAdmin)), "Next"), "Prev");
+				MatchCollection rows = Regex.Matches(list.Body, "<tr class=\"Grid(?:Alt)?Row[^>]*>(.*?)</tr>", RegexOptions.Singleline);
+				Assert.Contains(">" + title + "<", rows[0].Value);
+				Assert.Contains(">Edit</a>", rows[0].Value);
+				for (int i = 1; i < rows.Count; i++)
+					Assert.DoesNotContain(">Edit</a>", rows[i].Value);
+				// the user deletes the poll: the rows that move up keep their own owners
+				list = Ok(browser.PostBack(list, Regex.Match(rows[0].Value, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\"> </a>").Groups[1].Value, ""));
+				Assert.Contains("The poll has been deleted.", list.Body);
+				Assert.DoesNotContain(">Edit</a>", list.Body);
+			}
+			finally
+			{
+				PostgreSqlDatabase.Execute("DELETE FROM sf_polls_polldata WHERE title IN ('" + title + "', 'Others " + site.Suffix + "')");
+			}
+		}
+
+		[Fact]
 		public void PollIsDeleted()
 		{
 			Browser browser = AdministratorBrowser();

@@ -79,7 +79,7 @@ namespace Telerik.WebControls
 			}
 		}
 
-		private int CurrentPageIndex { get { return ViewState.Get("PageIndex", 0); } set { ViewState["PageIndex"] = value; } }
+		public int CurrentPageIndex { get { return ViewState.Get("PageIndex", 0); } private set { ViewState["PageIndex"] = value; } }
 		private int PageCount { get { return ViewState.Get("PageCount", 1); } set { ViewState["PageCount"] = value; } }
 		private string SortExpression { get { return ViewState.Get("SortExpression", string.Empty); } set { ViewState["SortExpression"] = value; } }
 		private bool SortDescending { get { return ViewState.Get("SortDescending", false); } set { ViewState["SortDescending"] = value; } }

@@ -334,6 +334,7 @@ namespace Telerik.Polls.WebControls
             this.Manager.Transaction.Commit();
 
 			this.dataSource.Query.Remove(poll);
+            this.FillOwnersSource();
 		}
 
 		/// <summary>
@@ -475,7 +476,6 @@ namespace Telerik.Polls.WebControls
         private class CommandTemplate : ITemplate
         {
             private PollsList parent;
-            private int sourceCounter = 0;
 
             public CommandTemplate(PollsList parent)
             {
@@ -503,10 +503,9 @@ namespace Telerik.Polls.WebControls
             {
                 string[] ownerSource = this.parent.OwnersSource;
 
-                if (this.sourceCounter == ownerSource.Length)
-                    this.sourceCounter = 0;
-
-                string owner = ownerSource[this.sourceCounter++];
+                // the owners are those of all the polls: the row's place in them is its page's start and its index
+                int index = this.parent.pollsList.CurrentPageIndex * this.parent.pollsList.PageSize + ((GridItem)container.NamingContainer).ItemIndex;
+                string owner = index < ownerSource.Length ? ownerSource[index] : string.Empty;
 
                 LinkButton linkView = new LinkButton();
                 linkView.Text = "View";
