@@ -127,14 +127,17 @@ namespace Telerik.Polls.WebControls
 
         void colorPicker_ColorChanged(object sender, EventArgs e)
         {
-            answer.ChartColor = colorPicker.Color.ToArgb();
+            if (answer != null)
+                answer.ChartColor = colorPicker.Color.ToArgb();
         }
 
         void answerText_TextChanged(object sender, EventArgs e)
         {
-            answer.Text = answerText.Text;
-            answer.SortOrder = index;
-         
+            if (answer != null)
+            {
+                answer.Text = answerText.Text;
+                answer.SortOrder = index;
+            }
         }
         void answerText_Validate(object sender, EventArgs e)
         {            

@@ -202,12 +202,13 @@ namespace Telerik.Polls.WebControls
             lastLi.Controls.Add(answerContainer);
 
             if (question != null)
+            {
                 answers = new AnswerFields();
+                answerContainer.Controls.Add(answers);
+            }
 
-            answerContainer.Controls.Add(answers);
-
-            if (this.GetPermission(Rights.Edit).CheckDemand(question.Poll.Owner) ||
-                this.GetPermission(Rights.Create).CheckDemand(question.Poll.Owner))
+            if (question != null && (this.GetPermission(Rights.Edit).CheckDemand(question.Poll.Owner) ||
+                this.GetPermission(Rights.Create).CheckDemand(question.Poll.Owner)))
             {
                 LinkButton addAnswer = new LinkButton();
                 addAnswer.CausesValidation = false;
@@ -232,14 +233,18 @@ namespace Telerik.Polls.WebControls
 
         void questionLayout_SelectedIndexChanged(object sender, EventArgs e)
         {
-            question.Layout = (QuestionLayout)Enum.Parse(Type.GetType("Telerik.Polls.QuestionLayout"), questionLayout.SelectedItem.Value);
+            if (question != null)
+                question.Layout = (QuestionLayout)Enum.Parse(Type.GetType("Telerik.Polls.QuestionLayout"), questionLayout.SelectedItem.Value);
         }
 
         void questionText_TextChanged(object sender, EventArgs e)
         {
             // Mono writes a multi-line box's text after an indented line break, and the browser posts the indent back
-            question.Text = questionText.Text.TrimStart();
-            question.SortOrder = index;
+            if (question != null)
+            {
+                question.Text = questionText.Text.TrimStart();
+                question.SortOrder = index;
+            }
         }
 
         public override void DataBind()
