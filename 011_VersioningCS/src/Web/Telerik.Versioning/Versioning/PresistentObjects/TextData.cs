@@ -339,9 +339,6 @@ namespace Telerik.Versioning.PresistentObjects
 			// _fld__TypeCode
 			serInfo.SetValue("TypeCode", this, (int)this._fld__TypeCode, (int)this._org__TypeCode, typeof(int));
 
-			serInfo.SetValue("TypeCode", this, this._fld__TypeCode, 
-				this._org__TypeCode, typeof(int)); // EnumValue
-
 		}
 
 		public virtual void Create(Transaction tran, OdbDataProvider provider, ObDataCache cache)
