@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.RegularExpressions;
+using Telerik.Cms.Engine;
 using Xunit;
 
 namespace Tests
@@ -229,6 +230,7 @@ namespace Tests
 			Assert.Contains("This content is shared", picked.Body);
 			admin.Browser.PostBack(picked, PagesAdmin.Target(picked.Body, "Done"), "");
 			Assert.Contains("<p>" + title + "</p>", new PageEditorSession(admin.Browser, url).Page.Body);
+
 		}
 
 		[Fact]
@@ -255,6 +257,39 @@ namespace Tests
 			Answer edit = second.PostBack(list, ContentList + "contentGrid", "Select$0");
 			Assert.Contains("value=\"" + title + "\"", edit.Body);
 			Assert.DoesNotContain("value=\"Save\"", edit.Body);
+		}
+	}
+
+	/// <summary>
+	/// The generic content provider (004) in the hosted application (tests/Site/web.config, section telerik/cmsEngine).
+	/// </summary>
+	[Collection("PostgreSQL")]
+	public class GenericContentProviderTests
+	{
+		[Fact]
+		public void ContentAndMetaDataAreFoundByFiltersJoinedByAndOrOr()
+		{
+			HostedSite.Run(FindByJoinedFilters);
+		}
+
+		private static void FindByJoinedFilters()
+		{
+			ContentManager manager = new ContentManager();
+			string suffix = System.Guid.NewGuid().ToString("N");
+			foreach (string[] meta in new string[][] { new string[] { "First" + suffix, "Ann" }, new string[] { "Second" + suffix, "Bob" + suffix } })
+			{
+				IContent item = manager.Provider.CreateContent("text/html");
+				item.SetMetaData("Title", meta[0]);
+				item.SetMetaData("Author", meta[1]);
+				manager.Provider.SaveContent(item);
+			}
+			MetaSearchInfo secondAuthor = new MetaSearchInfo(MetaValueTypes.ShortText, "Author", "Bob" + suffix);
+			Assert.Equal(2, manager.GetContent(new MetaSearchInfo(MetaValueTypes.ShortText, "Title", "First" + suffix, JoinType.Or), secondAuthor).Count);
+			Assert.Empty(manager.GetContent(new MetaSearchInfo(MetaValueTypes.ShortText, "Title", "First" + suffix), secondAuthor));
+
+			// the meta data: the rows of either filter, all of them without one
+			Assert.Equal(2, manager.GetMetaData(new MetaSearchInfo(MetaValueTypes.ShortText, "Title", "First" + suffix, JoinType.Or), secondAuthor).Count);
+			Assert.True(manager.GetMetaData().Count >= 4);
 		}
 	}
 }

@@ -265,16 +265,26 @@ namespace Telerik.Cms.Engine
 				
 				if(filter != null)
 					q.Filter(delegate(CmsContentBase item){
+						// the filters joined by And make a group; a filter joined by Or to the next one closes its group
+						bool group = true;
+						JoinType join = JoinType.And;
 						foreach (IMetaSearchInfo info in filter)
 					{
+						if (join == JoinType.Or)
+						{
+							if (group)
+								return true;
+							group = true;
+						}
 						bool result = false;
 						System.IComparable valA = (System.IComparable)item.GetMetaData(info.Key);
 						if (valA == info.From)
 						{
 							//do nothing - this is match
+							result = true;
 						}
 						else if (valA == null || info.From == null)
-							return false;
+							result = false;
 						else
 						{
 							switch (info.ValueType)
@@ -315,12 +325,12 @@ namespace Telerik.Cms.Engine
 							}
 							if (result && info.To != null)
 								result = MatchesTo(valA, info);
-							//set the result AND/OR
-							if (!result)
-								return false;
 						}
+						//set the result AND/OR
+						group = group && result;
+						join = info.JoinType;
 					}
-					return true;
+					return group;
 				});
 				query = q;
 			}
@@ -346,11 +356,15 @@ namespace Telerik.Cms.Engine
 		{
 			MetaDataQuery query = new MetaDataQuery();
 			query.Provider = odbProvider;
-			//make an optimized query if only one filter is given
-			if (filter != null && filter.Length == 1)
-			{
-				IMetaSearchInfo info = filter[0];
+			//all the meta data if no filter is given; a filter joined by Or to the next one starts a new group of conditions
+			if (filter == null || filter.Length == 0)
 				query.AndCondition("Application", QueryCondition.EqualTo, Application);
+			JoinType join = JoinType.Or;
+			foreach (IMetaSearchInfo info in filter ?? new IMetaSearchInfo[0])
+			{
+				if (join == JoinType.Or)
+					query.OrCondition("Application", QueryCondition.EqualTo, Application);
+				join = info.JoinType;
 				QueryCondition condition = (QueryCondition)info.Condition;
 				query.AndCondition("Key", QueryCondition.EqualTo, info.Key);
 				if (info.To == null)
@@ -395,8 +409,8 @@ namespace Telerik.Cms.Engine
 				}
 				else
 					AndRangeConditions(query, info, condition);
-				query.LoadAll();
 			}
+			query.LoadAll();
 			return query;
 		}
 
