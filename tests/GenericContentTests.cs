@@ -231,6 +231,23 @@ namespace Tests
 			admin.Browser.PostBack(picked, PagesAdmin.Target(picked.Body, "Done"), "");
 			Assert.Contains("<p>" + title + "</p>", new PageEditorSession(admin.Browser, url).Page.Body);
 
+			// without its template file the dialog is built in, and its grid's Select takes an item all the same
+			string template = System.IO.Path.Combine(site.Folder, "Admin", "ControlTemplates", "Generic_Content", "SelectContentDialog.ascx");
+			page = new PageEditorSession(admin.Browser, url);
+			page.Add("Generic CMS content", "Content");
+			editor = page.OpenEditor(1);
+			System.IO.File.Move(template, template + ".off");
+			try
+			{
+				dialog = admin.Browser.PostBack(editor, PagesAdmin.Target(editor.Body, "Select shared content"), "");
+				select = Regex.Match(dialog.Body, "__doPostBack\\(&#39;([^&]*contentList)&#39;,&#39;(Select\\$0)&#39;\\)");
+				Assert.True(select.Success, Regex.Match(dialog.Body, "Exception stack trace.{0,3000}", RegexOptions.Singleline).Value);
+				Assert.Contains("This content is shared", admin.Browser.PostBack(dialog, select.Groups[1].Value, select.Groups[2].Value).Body);
+			}
+			finally
+			{
+				System.IO.File.Move(template + ".off", template);
+			}
 		}
 
 		[Fact]

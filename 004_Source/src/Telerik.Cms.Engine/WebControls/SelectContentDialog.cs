@@ -341,6 +341,7 @@ namespace Telerik.Cms.Engine.WebControls
                 cont.Controls.Add(div3);
 
                 LinkButton close = new LinkButton();
+                close.ID = "backButton";
                 close.Text = "Close";
                 close.Attributes.Add("class", "close");               
                 div3.Controls.Add(close);
@@ -365,31 +366,27 @@ namespace Telerik.Cms.Engine.WebControls
                 ol.Controls.Add(li);
                 
                 /// Grid
-                RadGrid rg = new RadGrid();
-                rg.ID = "radGrid1";
-                rg.MasterTableView.DataKeyNames = new string[] { "ID" };
-                rg.MasterTableView.RetrieveAllDataFields = false;
-                rg.MasterTableView.AllowCustomSorting = true;
+                GridView rg = new GridView();
+                rg.ID = "contentList";
                 rg.AutoGenerateColumns = false;
                 rg.AllowSorting = true;
-                rg.MasterTableView.RetrieveAllDataFields = false;
                 rg.AllowPaging = true;
                 rg.PageSize = 10;
                 
                 rg.GridLines = GridLines.None;
-                rg.SkinsPath = "~/Admin/Common/Skins/Grid";
-                rg.Skin = "Sitefinity";
                 
-                rg.ClientSettings.Selecting.AllowRowSelect = true;
+                CommandField select = new CommandField();
+                select.ShowSelectButton = true;
+                rg.Columns.Add(select);
                 ol.Controls.Add(rg);
 
                 /// Create Metafield Collumns
-                GridBoundColumn gc;
+                BoundField gc;
                 foreach (IMetaInfo m in this.parent.manager.MetaKeys.Values)
                 {
-                    gc = new GridBoundColumn();
+                    gc = new BoundField();
                     gc.DataField = m.Key;
-                    gc.UniqueName = m.Key;
+                    gc.SortExpression = m.Key;
                     gc.HeaderText = m.Key;
                     gc.ItemStyle.CssClass = "gridTitle";
                     rg.Columns.Add(gc);
@@ -416,6 +413,7 @@ namespace Telerik.Cms.Engine.WebControls
                 LinkButton cancel = new LinkButton();
                 cancel.Text = Telerik.Cms.Engine.Resources.Messages.Cancel;
                 cancel.Attributes.Add("class", "cmscclcmd");
+                cancel.ID = "cancelButton";
                 cancel.CommandName = "Cancel";
                 div3.Controls.Add(cancel);
                 #endregion 
