@@ -249,6 +249,38 @@ namespace Tests
 		}
 
 		[Fact]
+		public void UsersAdminWithoutItsListTemplatesListsUsersAndRolesThatOpen()
+		{
+			UsersAdmin admin = Users();
+			string role = "Builtin" + site.Suffix, user = "builtin" + site.Suffix;
+			admin.CreateRole(role);
+			admin.CreateUser(user, "secret1", user + "@example.com", role);
+			string templates = System.IO.Path.Combine(site.Folder, "Admin", "ControlTemplates", "Users");
+			foreach (string name in new string[] { "UsersList.ascx", "Roles.ascx" })
+				System.IO.File.Move(System.IO.Path.Combine(templates, name), System.IO.Path.Combine(templates, name + ".off"));
+			try
+			{
+				admin.Page = admin.Browser.Get("/Admin/CmsAdmin/Users.aspx");
+				admin.ClickRole(role);
+				Assert.Contains("<td>" + user + "</td>", admin.Page.Body);
+				admin.PostBack(Regex.Match(admin.Page.Body, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\"[^>]*>Edit<").Groups[1].Value);
+				Assert.Contains("value=\"" + user + "@example.com\"", admin.Page.Body);
+
+				admin.Page = admin.Browser.Get("/Admin/CmsAdmin/Users.aspx");
+				admin.Click("Manage roles");
+				Match row = Regex.Match(admin.Page.Body, "<td>Administrators</td>.*?__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\"[^>]*>Edit<", RegexOptions.Singleline);
+				Assert.True(row.Success, "no role Administrators");
+				admin.PostBack(row.Groups[1].Value);
+				Assert.Contains("<td>" + site.Administrator + "@example.com</td>", admin.Page.Body);
+			}
+			finally
+			{
+				foreach (string name in new string[] { "UsersList.ascx", "Roles.ascx" })
+					System.IO.File.Move(System.IO.Path.Combine(templates, name + ".off"), System.IO.Path.Combine(templates, name));
+			}
+		}
+
+		[Fact]
 		public void UsersAdminIsRefusedToAUserWithoutRoles()
 		{
 			string user = "plain" + site.Suffix;

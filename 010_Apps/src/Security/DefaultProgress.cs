@@ -354,7 +354,7 @@ namespace Telerik.Security.WebControls
                 createNew.Text = Resources.Messages.ManageUsers_CreateNew;
                 container.Controls.Add(createNew);
 
-                RadGrid grid = new RadGrid();
+                WC.GridView grid = new WC.GridView();
                 //Begin Required Settings
                 grid.ID = "Grid1";
                 grid.AutoGenerateColumns = false;
@@ -363,32 +363,26 @@ namespace Telerik.Security.WebControls
                 grid.PageSize = 10;
                 grid.GridLines = WC.GridLines.None;
                 //End Required Settings
-                grid.SkinsPath = "~/Admin/Common/Skins/Grid";
-                grid.Skin = "Sitefinity";
 
-                GridBoundColumn bUsername = new GridBoundColumn();
+                WC.BoundField bUsername = new WC.BoundField();
                 bUsername.DataField = "Username";
-                bUsername.UniqueName = "Username";
                 bUsername.ReadOnly = true;
                 bUsername.HeaderText = Resources.Messages.UserName;
                 grid.Columns.Add(bUsername);
 
-                GridBoundColumn bEmail = new GridBoundColumn();
+                WC.BoundField bEmail = new WC.BoundField();
                 bEmail.DataField = "Email";
-                bEmail.UniqueName = "Email";
                 bEmail.ReadOnly = true;
                 bEmail.HeaderText = Resources.Messages.Email;
                 grid.Columns.Add(bEmail);
 
-                GridBoundColumn bCreationDate = new GridBoundColumn();
+                WC.BoundField bCreationDate = new WC.BoundField();
                 bCreationDate.DataField = "CreationDate";
-                bCreationDate.UniqueName = "CreationDate";
                 bCreationDate.ReadOnly = true;
                 bCreationDate.HeaderText = Resources.Messages.L0007;
                 grid.Columns.Add(bCreationDate);
 
-                GridTemplateColumn action = new GridTemplateColumn();
-                action.UniqueName = "Action";
+                WC.TemplateField action = new WC.TemplateField();
                 action.HeaderText = "Action";
                 action.ItemStyle.CssClass = "gridActions";
                 action.ItemTemplate = new GridActionColumnTemplate();
@@ -459,7 +453,7 @@ namespace Telerik.Security.WebControls
 
             public void InstantiateIn(System.Web.UI.Control container)
             {
-                RadGrid grid = new RadGrid();
+                WC.GridView grid = new WC.GridView();
                 //Begin Required Settings
                 grid.ID = "Grid1";
                 grid.AutoGenerateColumns = false;
@@ -468,18 +462,14 @@ namespace Telerik.Security.WebControls
                 grid.PageSize = 10;
                 grid.GridLines = WC.GridLines.None;
                 //End Required Settings
-                grid.SkinsPath = "~/Admin/Common/Skins/Grid";
-                grid.Skin = "Sitefinity";
 
-                GridBoundColumn bRolename = new GridBoundColumn();
-                bRolename.DataField = "Rolename";
-                bRolename.UniqueName = "Rolename";
+                WC.BoundField bRolename = new WC.BoundField();
+                bRolename.DataField = "Name";
                 bRolename.ReadOnly = true;
                 bRolename.HeaderText = Resources.Messages.L0028;
                 grid.Columns.Add(bRolename);
 
-                GridTemplateColumn action = new GridTemplateColumn();
-                action.UniqueName = "Action";
+                WC.TemplateField action = new WC.TemplateField();
                 action.HeaderText = "Action";
                 action.ItemStyle.CssClass = "gridActions";
                 action.ItemTemplate = new GridActionColumnTemplate();
@@ -506,7 +496,7 @@ namespace Telerik.Security.WebControls
 
                 WC.LinkButton edit = new WC.LinkButton();
                 edit.Text = "Edit";
-                edit.CommandName = "EditUser";
+                edit.CommandName = "Select";
                 edit.CssClass = "Rollback";
                 container.Controls.Add(edit);
             }
