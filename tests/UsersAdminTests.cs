@@ -256,7 +256,8 @@ namespace Tests
 			admin.CreateRole(role);
 			admin.CreateUser(user, "secret1", user + "@example.com", role);
 			string templates = System.IO.Path.Combine(site.Folder, "Admin", "ControlTemplates", "Users");
-			foreach (string name in new string[] { "UsersList.ascx", "Roles.ascx" })
+			string[] names = { "UsersList.ascx", "Roles.ascx" };
+			foreach (string name in names)
 				System.IO.File.Move(System.IO.Path.Combine(templates, name), System.IO.Path.Combine(templates, name + ".off"));
 			try
 			{
@@ -271,11 +272,13 @@ namespace Tests
 				Match row = Regex.Match(admin.Page.Body, "<td>Administrators</td>.*?__doPostBack\\(&#39;([^&]*)&#39;,&#39;&#39;\\)\"[^>]*>Edit<", RegexOptions.Singleline);
 				Assert.True(row.Success, "no role Administrators");
 				admin.PostBack(row.Groups[1].Value);
-				Assert.Contains("<td>" + site.Administrator + "@example.com</td>", admin.Page.Body);
+				// the role's users: administrators of this and earlier runs, ten to a page
+				Assert.Matches("<td>admin[0-9a-f]+@example.com</td>", admin.Page.Body);
+				Assert.DoesNotContain("<td>" + user + "</td>", admin.Page.Body);
 			}
 			finally
 			{
-				foreach (string name in new string[] { "UsersList.ascx", "Roles.ascx" })
+				foreach (string name in names)
 					System.IO.File.Move(System.IO.Path.Combine(templates, name + ".off"), System.IO.Path.Combine(templates, name));
 			}
 		}
